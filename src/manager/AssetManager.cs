@@ -1,0 +1,10 @@
+namespace manager
+{
+	/// <summary>
+	/// Holds no members.
+	/// </summary>
+	public class AssetManager
+	{
+	}
+
+}
