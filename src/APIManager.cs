@@ -7,9 +7,7 @@ using System.Text;
 using UnityEngine;
 using MiniJSON;
 using manager;
-using manager.network;
 using util;
-using com.velvevia.ad;
 
 /// <summary>
 /// Wraps the ad server calls, a background request thread and a file download queue that a

@@ -82,7 +82,7 @@ public class ActionManager : MonoBehaviour
     /// the UI. What actionObject holds depends on the action: a package index, a GameObject, a data
     /// object, or a boxed int amount.
     /// </summary>
-    public void DoAction(Actions action, object actionObject, bool showPopupMessage)
+    public void DoAction(Actions action, object actionObject, bool showPopupMessage = false)
     {
         UserData userData = DataManager.GetInstanse().userData;
         ConfigData configData = DataManager.GetInstanse().userData.configData;

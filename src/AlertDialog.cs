@@ -1,8 +1,6 @@
 using creature;
 using loader;
 using manager;
-using pool;
-using sound;
 using UnityEngine;
 using util;
 

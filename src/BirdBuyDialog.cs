@@ -2,8 +2,6 @@ using creature;
 using data;
 using loader;
 using manager;
-using pool;
-using sound;
 using System;
 using System.Collections;
 using UnityEngine;

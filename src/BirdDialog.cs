@@ -1,10 +1,7 @@
-using behaviour;
 using creature;
 using data;
 using loader;
 using manager;
-using pool;
-using sound;
 using System;
 using UnityEngine;
 using util;
@@ -237,7 +234,7 @@ public class BirdDialog : Dialog
 		{
 			Hide();
 			// This card closes first so the alert dialog is the only one showing.
-			DialogManager.GetInstance().ShowAlertDialog(null, string.Format(StringsConstants.sellBirdMessage, birdController.birdData.name, birdController.birdData.sellPriceCoins), StringsConstants.ok, StringsConstants.cancel, okIsGreen: false, delegate
+			DialogManager.GetInstance().ShowAlertDialog(null, string.Format(StringsConstants.sellBirdMessage, birdController.birdData.name, birdController.birdData.sellPriceCoins), StringsConstants.ok, StringsConstants.cancel, isCloseBtnExists: false, delegate
 			{
 				sellBird();
 			}, delegate
@@ -276,7 +273,7 @@ public class BirdDialog : Dialog
 	/// </summary>
 	public void RemovingBird()
 	{
-		ActionManager.getInstanse().DoAction(ActionManager.Actions.ACTION_SELL_BIRD, birdController.birdObject, upgradeCage: true);
+		ActionManager.getInstanse().DoAction(ActionManager.Actions.ACTION_SELL_BIRD, birdController.birdObject, showPopupMessage: true);
 		gameScene.RemoveBirdById(birdController.birdData.userBirdId);
 		DialogManager.GetInstance().HideLoadingScreen();
 	}
@@ -284,7 +281,7 @@ public class BirdDialog : Dialog
 	public void Move()
 	{
 		// OK sends to inventory, cancel opens the cage switcher; both close the alert themselves.
-		DialogManager.GetInstance().ShowAlertDialog("Move Fish", StringsConstants.MOVE_BIRD, StringsConstants.INVENTORY, StringsConstants.OTHER_CAGE, okIsGreen: true, delegate
+		DialogManager.GetInstance().ShowAlertDialog("Move Fish", StringsConstants.MOVE_BIRD, StringsConstants.INVENTORY, StringsConstants.OTHER_CAGE, isCloseBtnExists: true, delegate
 		{
 			MoveBirdToInventory();
 		}, delegate
@@ -298,7 +295,7 @@ public class BirdDialog : Dialog
 		DialogManager.GetInstance().HideAlertDialog();
 		Hide();
 		gameScene.cagesSwitchDialogScript.Show();
-		gameScene.cagesSwitchDialogScript.InitSwitchCageView(DataManager.GetInstanse().userData.cages, DataManager.GetInstanse().GetUserCurCage().index, birdController.birdData.userBirdId, DataManager.GetInstanse().userData.configData.cagesConfig.Count, isFromBirdDialog: true);
+		gameScene.cagesSwitchDialogScript.InitSwitchCageView(DataManager.GetInstanse().userData.cages, DataManager.GetInstanse().GetUserCurCage().index, birdController.birdData.userBirdId, DataManager.GetInstanse().userData.configData.cagesConfig.Count, true, false);
 	}
 
 	public void MoveBirdToInventory()
@@ -539,7 +536,7 @@ public class BirdDialog : Dialog
 				// Feathers are only accumulated on the action manager here; the sync and action
 				// carry the charge.
 				ActionManager.getInstanse().breedSpeedUpFeather += instantBreedFeather;
-				ActionManager.getInstanse().DoAction(ActionManager.Actions.ACTION_INSTANT_GROW, instantBreedFeather, upgradeCage: false);
+				ActionManager.getInstanse().DoAction(ActionManager.Actions.ACTION_INSTANT_GROW, instantBreedFeather, showPopupMessage: false);
 				gameScene.callSyncCage();
 				Util.SendSpeedupEvent(gameScene, "CanBreed", instantBreedFeather);
 			}
@@ -566,7 +563,7 @@ public class BirdDialog : Dialog
 				// grow.
 				gameScene.ChangeBirdAge(birdController, BirdData.adult);
 				ActionManager.getInstanse().instantGrowFeather += instantGrowFeather;
-				ActionManager.getInstanse().DoAction(ActionManager.Actions.ACTION_INSTANT_GROW, instantGrowFeather, upgradeCage: false);
+				ActionManager.getInstanse().DoAction(ActionManager.Actions.ACTION_INSTANT_GROW, instantGrowFeather, showPopupMessage: false);
 				Util.ShowToastMassage(StringsConstants.INSTANT_GROW, Color.white, Constants.TOAST_TIME);
 				gameScene.callSyncCage();
 				Util.SendSpeedupEvent(gameScene, "TeenToAdult", instantGrowFeather);

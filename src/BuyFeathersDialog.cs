@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using GoogleAnalyticsV3;
 
 /// <summary>
 /// Feather store dialog: four paid rows plus an optional video-ad row, with the layout chosen on

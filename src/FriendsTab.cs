@@ -5,9 +5,7 @@ using UnityEngine;
 using DG.Tweening;
 using manager;
 using data;
-using scene;
 using util;
-using utils;
 
 
 /// <summary>

@@ -18,7 +18,6 @@ using creature;
 using item;
 using UnityEngine.SocialPlatforms;
 using GooglePlayGames;
-using Spine.Unity;
 using Spine;
 
 public class GameScene : GlobalScene
@@ -1773,7 +1772,7 @@ public class GameScene : GlobalScene
                     string userId = responseData["restoringUserId"].ToString();
                     DataManager.GetInstanse().userData.id = userId;
                     PreferenceManager.getInstance().SetTutorialPassed(true);
-                    PreferenceManager.getInstance().SetSocialinUserId("-1");
+                    PreferenceManager.getInstance().SetBelvorixUserId("-1");
                     PreferenceManager.SetUserId(userId);
                     PreferenceManager.getInstance().SetHasName(true);
                     GlobalScene.RestartGame();
@@ -4235,7 +4234,9 @@ public class GameScene : GlobalScene
         HideSponge();
     }
     public enum GameMode {game_mode_interaction, game_mode_edit_bird, game_mode_edit_item, game_mode_clean_cage, game_mode_invalid_state,
-game_mode_feeding };
+game_mode_feeding, game_mode_cafe = game_mode_interaction, game_mode_use_item = game_mode_interaction,
+game_mode_regular = game_mode_interaction, game_mode_normal = game_mode_interaction };
+    public const GameMode GAME_MODE_PLAY = GameMode.game_mode_interaction;
 
     public static GameMode gameMode = GameMode.game_mode_interaction;
 

@@ -3,9 +3,7 @@ using DG.Tweening;
 using manager;
 using data;
 using util;
-using scene;
 using item;
-using optimal;
 
 /// <summary>
 /// Dialog showing a claimed gift's bird image, title, description and sell price.

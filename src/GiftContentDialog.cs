@@ -5,7 +5,6 @@ using DG.Tweening;
 using manager;
 using data;
 using util;
-using scene;
 
 /// <summary>
 /// Opens a gift box by buying the gift-box item from the server.

@@ -5,8 +5,6 @@ using DG.Tweening;
 using manager;
 using data;
 using item;
-using optimal;
-using scene;
 using loader;
 using util;
 

@@ -3,9 +3,7 @@ using UnityEngine;
 using DG.Tweening;
 using manager;
 using data;
-using optimal;
 using item;
-using scene;
 using util;
 using Random = UnityEngine.Random;
 

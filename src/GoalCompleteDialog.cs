@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
 using data;
-using optimal;
-using scene;
 using manager;
 using util;
 using loader;

@@ -10,8 +10,6 @@ using System;
 using System.IO;
 using util;
 using System.Collections.Generic;
-using resource;
-using Assets.Scripts;
 
 /// <summary>
 /// Row for one goal: progress, rewards, and claim, skip or go-to-shop buttons.
@@ -92,7 +90,7 @@ public class GoalItem : MonoBehaviour
     
     public void GoToShop()
     {
-        if (util.Global.currentViewMode == ViewMode.NORMAL)
+        if (util.Global.currentViewMode == Global.ViewMode.viewModeUser)
         {
             gameScene.goalsDialogScript.Hide();
             gameScene.ShopDialogScript.Show();

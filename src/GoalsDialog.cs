@@ -3,7 +3,6 @@ using UnityEngine;
 using DG.Tweening;
 using manager;
 using data;
-using optimal;
 using loader;
 
 /// <summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 using data;
 using manager;
 using util;
-using tutorial;
 
 /// <summary>
 /// Profile tab: rename button, social sign-in buttons and a login hint for players without a

@@ -2,7 +2,7 @@ using UnityEngine;
 using creature;
 using manager;
 using util;
-using FishAI;
+using static FishAI;
 
 using util;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using popup;
 
 /// <summary>
 /// Small label over a roulette egg that closes when a touch misses every circle collider.

@@ -2,7 +2,6 @@ using UnityEngine;
 using data;
 using manager;
 using System.IO;
-using utils;
 using util;
 using System;
 using System.Collections.Generic;

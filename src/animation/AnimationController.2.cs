@@ -1,8 +1,6 @@
 using UnityEngine;
 using constants;
-using resource;
 using util;
-using spc;
 using data;
 using texturePacker;
 using item;

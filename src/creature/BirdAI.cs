@@ -5,7 +5,6 @@ using manager;
 using UnityEngine;
 using creature;
 using item;
-using system;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
 

@@ -1,14 +1,11 @@
 using System.Xml;
 using System.Collections.Generic;
 using animation;
-using spc;
 using data;
 using manager;
 using UnityEngine;
-using resource;
 using item;
 using texturePacker;
-using actor;
 
 namespace creature
 {

@@ -2,8 +2,6 @@ using System;
 using creature;
 using data;
 using UnityEngine;
-using LitJson;
-using XUPorterJSON;
 using util;
 
 namespace creature

@@ -6,7 +6,6 @@ using animation;
 using System.Collections.Generic;
 using DG.Tweening;
 using texturePacker;
-using textureProxy;
 using util;
 
 namespace creature

@@ -10,8 +10,6 @@ using util;
 using texturePacker;
 using item;
 using data;
-using xmlUtil;
-using config;
 using manager;
 
 

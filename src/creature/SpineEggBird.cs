@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using manager;
-using config;
-using asset;
 using texturePacker;
 using util;
 using animation;
@@ -12,7 +10,6 @@ using Spine;
 using data;
 using item;
 using loader;
-using xmlUtil;
 
 
 namespace creature

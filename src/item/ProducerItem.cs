@@ -5,7 +5,6 @@ using util;
 using manager;
 using animation;
 using System.Collections.Generic;
-using controller;
 
 namespace item {
 	/// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using data;
 using util;
-using controller;
 using manager;
 
 namespace item {

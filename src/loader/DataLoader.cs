@@ -1,13 +1,11 @@
 using UnityEngine;
 using System.Collections;
 using item;
-using LitJson;
 using manager;
 using data;
 using System.Collections.Generic;
 using System.IO;
 using util;
-using controller;
 
 namespace loader {
 	/// <summary>
@@ -360,7 +358,7 @@ namespace loader {
 			return text;
 		}
 		
-		public Material[] GetMaterialByTexturePath(string path, bool loadFromResources){
+		public Material[] GetMaterialByTexturePath(string path, bool loadFromResources = false){
 			Material[] mats = null;
 			
 			if(allMaterials.ContainsKey(path)){

@@ -5,9 +5,7 @@ using creature;
 using data;
 using loader;
 using util;
-using click;
 using animation;
-using scene.component;
 
 namespace manager
 {

@@ -1,16 +1,7 @@
 using UnityEngine;
-using IFacebook;
-using spc;
-using spine;
 using util;
 using data;
 using constants;
-using state;
-using resource;
-using json;
-using NativeNotificationController;
-using NativeDialogInterface;
-using NativeDialogController;
 using NativeDialogModes;
 using UTNotifications;
 using DG.Tweening;

@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using loader;
 using creature;
-using AssemblyCSharp;
 
 namespace manager {
 
@@ -65,7 +64,7 @@ namespace manager {
         }
 		
 		//Get Init Bird
-		public void LoadOptimal(string specie, BirdProperties birdProps, UITexture birdTexture, bool female, float sizeCoef = 1) {
+		public void LoadOptimal(string specie, BirdProperties birdProps, UITexture birdTexture, bool female = false, float sizeCoef = 1) {
             // A loaded specie is cloned from its template. Otherwise the pack is read from disk,
             // or downloaded if it is missing.
             if (spineBirdObjects.ContainsKey(specie)) {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using NM;
 
 namespace manager
 {

@@ -190,7 +190,9 @@ namespace util
     /// </summary>
     public static class Global
     {
-        public enum ViewMode { viewModeUser = 0, viewModeFriend = 1 };
+        public enum ViewMode { viewModeUser = 0, viewModeFriend = 1, viewModeOwn = viewModeUser, viewModeMine = viewModeUser, ViewModeHome = viewModeUser, BIRDS = viewModeUser };
+        public static class view_mode { public const ViewMode view_mode_edit = ViewMode.viewModeUser; }
+        public static class ViewModes { public const ViewMode FARM_VIEW = ViewMode.viewModeUser; }
         public static ViewMode currentViewMode = ViewMode.viewModeUser;
         /// <summary>
         /// Worked out once, when Global is first used.
