@@ -68,12 +68,13 @@ public class ItemsData
 	}
 
 	/// <summary>
-	/// Null when the file has no entry for the item.
+	/// Null when the file has no entry for the item, or the item has no id (the chest).
 	/// </summary>
 	public ItemParams GetItemParamsById (string itemId)
 	{
-		ItemParams itemParams;
-		items.TryGetValue (itemId, out itemParams);
+		ItemParams itemParams = null;
+		if (itemId != null)
+			items.TryGetValue (itemId, out itemParams);
 		return itemParams;
 	}
 }
