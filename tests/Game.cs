@@ -37,7 +37,8 @@ public sealed class Game : IDisposable
 
 	public string Address => "http://127.0.0.1:" + Port;
 
-	/// <summary>Runs frames until the condition holds; fails after a bound of real time.</summary>
+	/// <summary>Runs frames until the condition holds; fails after a bound of real time. Frames
+	/// wait a little, so that game time does not run far ahead of the server's replies.</summary>
 	public void RunUntil(Func<bool> condition, string what, int seconds = 30)
 	{
 		DateTime end = DateTime.Now.AddSeconds(seconds);
@@ -45,8 +46,15 @@ public sealed class Game : IDisposable
 		{
 			Assert.True(DateTime.Now < end, "timed out waiting for " + what + "\n" + string.Join("\n", Errors));
 			Application.RunFrame();
-			System.Threading.Thread.Sleep(1);
+			System.Threading.Thread.Sleep(5);
 		}
+	}
+
+	/// <summary>Runs until the loading scene's alert dialog is open, and returns it.</summary>
+	public AlertDialog OpenAlert(string what)
+	{
+		RunUntil(() => Find<LoadingScene>()?.alertDialogScript?.IsOpen == true, what);
+		return Find<LoadingScene>().alertDialogScript;
 	}
 
 	public void RunFrames(int count)

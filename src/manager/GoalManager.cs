@@ -271,8 +271,9 @@ namespace manager
 		}
 
 		/// <summary>
-		/// Stores the new count; at the target the goal is completed and the reward dialog shown,
-		/// otherwise the goal button shakes when asked to. Returns whether anything changed.
+		/// Stores the new count; at the target the goal is completed, the reward dialog shown and the
+		/// goal button shaken, otherwise the button shakes when asked to. Returns whether anything
+		/// changed.
 		/// </summary>
 		private bool SetProgress (GoalData goal, int count, bool showProgress)
 		{
@@ -290,7 +291,11 @@ namespace manager
 				return true;
 			}
 			if (goal.Status == GoalData.STATUS_COMPLETED) {
-				gameScene.goalCompleteDialogScript.Show (goal);
+				// The reward dialog shows shop pictures, so before the shop list has loaded the
+				// completed goal only waits in the goals dialog.
+				if (ShopDataManager.IsInitialized) {
+					gameScene.goalCompleteDialogScript.Show (goal);
+				}
 				gameScene.ShowGoalProgress ();
 			} else if (showProgress) {
 				gameScene.ShowGoalProgress ();
