@@ -95,10 +95,13 @@ public class ClanInfo : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Adds a row for the member, replacing a row of the same user.
+	/// Adds a row for the member, replacing a row of the same user; nothing before a clan is shown.
 	/// </summary>
 	public void AddMemberItem (ClanMemberData member)
 	{
+		if (clanData == null) {
+			return;
+		}
 		RemoveMemberItem (member);
 		ClanMemberItem item = NGUITools.AddChild (membersListGrid.gameObject, memberItemPrefab).GetComponent<ClanMemberItem> ();
 		item.InitMemberItem (member, clanData);

@@ -2287,7 +2287,7 @@ public class GameScene : GlobalScene
         for (int i = 0; i < DataManager.GetInstanse().itemObjects.Count; i++)
         {
             itemController = DataManager.GetInstanse().itemObjects[i].GetComponent<ItemController>();
-            if (itemController.itemData.itemId.Equals(Constants.GIFT_BOX_ID))
+            if (Constants.GIFT_BOX_ID.Equals(itemController.itemData.itemId))
             {
                 return itemController;
             }
@@ -3614,6 +3614,22 @@ public class GameScene : GlobalScene
         }
     }
 
+    /// <summary>
+    /// A sync is on its way; a call meanwhile is sent once its answer is in, so the pending
+    /// counters are never sent twice.
+    /// </summary>
+    private bool syncInFlight, syncAgain;
+
+    private void SyncAnswered()
+    {
+        syncInFlight = false;
+        if (syncAgain)
+        {
+            syncAgain = false;
+            callSyncCage();
+        }
+    }
+
     public void callSyncCage()
     {
 
@@ -3712,23 +3728,34 @@ public class GameScene : GlobalScene
             || ActionManager.getInstanse().sendingMoney != 0 || ActionManager.getInstanse().sendingFeather != 0
             || ActionManager.getInstanse().sendingExp != 0 || removedGiftsDataList != null || claimedGoalsArr != null)
             {
+                if (syncInFlight)
+                {
+                    syncAgain = true;
+                    return;
+                }
+                syncInFlight = true;
+                ActionManager am = ActionManager.getInstanse();
+                int spin = am.rouletteSpin, money = am.sendingMoney, feather = am.sendingFeather, exp = am.sendingExp,
+                    grow = am.instantGrowFeather, speedUp = am.breedSpeedUpFeather, hatch = am.eggHatchFeather;
                 //make request
                 HttpClientManager.RequestObject requestObject = new HttpClientManager.RequestObject();
-                // The pending counters are zeroed only after the server accepts the sync. The
-                // reset runs on the main thread because this callback may arrive on another
-                // thread.
+                // The sent amounts leave the pending counters only after the server accepts the
+                // sync; what was added meanwhile stays for the next one. The change runs on the
+                // main thread because this callback may arrive on another thread.
+                requestObject.onError += (string error) => RunOnMainThread(new Runnable(SyncAnswered));
                 requestObject.onSuccess += (object jsonObject) =>
                 {
                     RunOnMainThread(new Runnable(delegate ()
                     {
-                        ActionManager.getInstanse().rouletteSpin = 0;
-                        ActionManager.getInstanse().sendingMoney = 0;
-                        ActionManager.getInstanse().sendingFeather = 0;
-                        ActionManager.getInstanse().sendingExp = 0;
-                        ActionManager.getInstanse().instantGrowFeather = 0;
-                        ActionManager.getInstanse().breedSpeedUpFeather = 0;
-                        ActionManager.getInstanse().eggHatchFeather = 0;
+                        am.rouletteSpin -= spin;
+                        am.sendingMoney -= money;
+                        am.sendingFeather -= feather;
+                        am.sendingExp -= exp;
+                        am.instantGrowFeather -= grow;
+                        am.breedSpeedUpFeather -= speedUp;
+                        am.eggHatchFeather -= hatch;
                         PreferenceManager.getInstance().saveUserData(true, true, true);
+                        SyncAnswered();
                     }));
 
                     bool claimedGoalsSaved = false;

@@ -99,10 +99,13 @@ public class GlobalScene : MonoBehaviour{
         manager.HttpClientManager.ClearInstance();
 		manager.InventoryManager.ClearInstance();
 		manager.LayoutManager.ClearInstance();
+		manager.MessageLogManager.ClearInstance();
+		manager.NewsManager.ClearInstance();
         manager.OptimalSpineManager.ClearInstance();
 		manager.PreferenceManager.ClearInstance();
 		PurchaseManager.ClearInstance();
 		manager.ShopDataManager.ClearInstance();
+		manager.SpecialOfferManager.ClearInstance();
 		manager.SoundManager.ClearInstance();
 		TutorialManager.ClearInstance();
 		manager.UnlockedGoodsManager.ClearInstance();

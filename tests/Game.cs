@@ -62,7 +62,7 @@ public sealed class Game : IDisposable
 		for (int i = 0; i < count; i++) Application.RunFrame();
 	}
 
-	public T Find<T>() where T : Component => GameObject.FindObjectsOfType<GameObject>().Select(g => g.GetComponent<T>()).FirstOrDefault(c => c != null);
+	public T Find<T>() where T : Component => UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault();
 
 	/// <summary>Runs until GameScene has started and built the player's tank.</summary>
 	public GameScene EnterGameScene()

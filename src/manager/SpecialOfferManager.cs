@@ -32,6 +32,11 @@ namespace manager
 
         public SpecialOfferManager(){}
 
+        public static void ClearInstance()
+        {
+            instance = null;
+        }
+
         #endregion
 
         public void Init(System.Object userOffersJson)

@@ -114,13 +114,13 @@ namespace util
 		}
 
 		/// <summary>
-		/// True for an optional sign followed by digits that fit an int; an empty text is not an
-		/// integer.
+		/// True for an optional sign followed by digits that fit an int, and for an empty text
+		/// (nothing entered; the clan dialog reads it as 0).
 		/// </summary>
 		public static bool isInteger(string text)
 		{
 			int value;
-			return int.TryParse(text, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out value);
+			return text.Length == 0 || int.TryParse(text, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out value);
 		}
 
 		/// <summary>

@@ -69,6 +69,7 @@ namespace GameServer
 				["user_themes"] = Data.Arr(u.Themes.Select(t => (JsonNode)new JsonObject { ["theme_id"] = t, ["spine"] = 0 })),
 				["elixirs"] = Data.Arr(u.Elixirs.Select(e => (JsonNode)new JsonObject { ["elixir_id"] = e.Key, ["count"] = e.Value })),
 				["rewarded_ads"] = Data.Ints(u.RewardedAds.ToArray()),
+				["user_offers"] = Data.Arr(u.Offers.Where(o => o.EndsAt > c.Now).Select(o => (JsonNode)o.Json(c.Now))),
 				["user_gifts"] = gifts,
 				["completed_goals"] = string.Join(",", u.ClaimedGoals),
 			};
@@ -77,7 +78,7 @@ namespace GameServer
 			return new JsonObject {
 				["user_info"] = info,
 				["current_cage"] = c.S.CageJson(u, cages[0]),
-				["config"] = Data.Config(c.S.UpdateVersion),
+				["config"] = Data.Config(c.S.UpdateVersion, c.S.ShopItemsVersion),
 				["friends"] = Data.Arr(u.Friends.Select(c.S.UserById).Where(f => f != null).Select(f => (JsonNode)c.S.FriendJson(f))),
 				["clan_levels"] = Data.ClanLevels(),
 			};
@@ -136,7 +137,7 @@ namespace GameServer
 
 		/// <summary>Every goal, a top-level array in GoalData's shape (the client picks by level and completed_goals).</summary>
 		public static JsonNode GetGoals(Call c) => Data.Arr(Data.Goals.Select((g, i) => (JsonNode)new JsonObject {
-				["goal_id"] = g.Id, ["title"] = g.Title, ["description"] = g.Title, ["value"] = 0, ["count"] = g.Count, ["goal_type"] = g.Type,
+				["goal_id"] = g.Id, ["title"] = g.Title, ["description"] = g.Title, ["value"] = g.Value, ["count"] = g.Count, ["goal_type"] = g.Type,
 				["reward"] = new JsonObject { ["Coin"] = g.Coin, ["Exp"] = g.Exp, ["Feather"] = g.Feather }.ToJsonString(),
 				["img_url"] = Data.HostUrl + "goals/" + g.Id + ".png", ["max_level"] = Data.MaxLevel, ["position"] = i, ["min_level"] = g.MinLevel,
 				["cage"] = 0, ["hint"] = "", ["released"] = 1, ["statistics"] = "", ["params"] = "" }));
@@ -158,12 +159,36 @@ namespace GameServer
 			return new JsonObject { ["exist"] = 0 };
 		}
 
-		public static JsonNode OfferPurchase(Call c) => new JsonObject { ["exists"] = c.Me.Orders.Add("offer:" + c["orderId"]) ? 0 : 1 };
+		/// <summary>exists 0 for a new order: the offer of this id is paid (its rewards come with SetOfferEndDate).</summary>
+		public static JsonNode OfferPurchase(Call c)
+		{
+			if (!c.Me.Orders.Add("offer:" + c["orderId"])) return new JsonObject { ["exists"] = 1 };
+			foreach (var o in c.Me.Offers.Where(o => o.Id == c["offerId"] && o.Sku == c["sku"])) o.Paid = true;
+			return new JsonObject { ["exists"] = 0 };
+		}
 
-		public static JsonNode SetOfferEndDate(Call c) => Ok();
+		/// <summary>Ends the player's offer; a paid one (feather offers are paid by the sync's feathers) gives its coins and feathers.</summary>
+		public static JsonNode SetOfferEndDate(Call c)
+		{
+			var o = c.Me.Offers.Find(x => x.UserOfferId == c["userOfferId"] && x.EndsAt > c.Now) ?? throw new Refusal(404, "no such offer");
+			if (o.Currency != "feather" && !o.Paid) throw new Refusal(402, "offer not paid");
+			c.Me.Money += o.Coins;
+			c.Me.Feather += o.Feathers;
+			o.EndsAt = c.Now;
+			return Ok();
+		}
 
-		/// <summary>Unlocking a good for feathers (the config's unlock prices are 0).</summary>
-		public static JsonNode UnlockGood(Call c) => new JsonObject { ["status"] = "ok", ["unlock_id"] = c["code"] };
+		/// <summary>Unlocks a shop good (type theme, item or fish) before its level, for the config's unlock feathers; kept once.</summary>
+		public static JsonNode UnlockGood(Call c)
+		{
+			string key = c["type"] + ":" + c["code"];
+			if (!c.Me.Unlocked.ContainsKey(key))
+			{
+				c.Charge(0, Data.UnlockFeather);
+				c.Me.Unlocked[key] = c.S.NextId();
+			}
+			return new JsonObject { ["status"] = "ok", ["unlock_id"] = int.Parse(c.Me.Unlocked[key]) };
+		}
 
 		// ---- the ad server ----------------------------------------------------------------------
 
@@ -174,7 +199,8 @@ namespace GameServer
 				["image_url"] = "http://ads.example/appservice/images/" + a.Id + ".png", ["action_url"] = "market://details?id=" + a.Package,
 				["title"] = a.Title, ["description"] = a.Description, ["package_name"] = a.Package, ["reward_type"] = a.RewardType,
 				["reward_value"] = a.RewardValue, ["fullscreen_count"] = a.FullscreenCount })),
-			["video_ads"] = new JsonArray(),
+			// The rewarded-video network (its SDK stand-in has a video only when a test makes one ready).
+			["video_ads"] = new JsonArray(new JsonObject { ["ad_id"] = "1", ["name"] = "vungle", ["probability"] = 100, ["view_conut"] = 10 }),
 		};
 
 		/// <summary>Records that the player got an ad's reward (user_info.rewarded_ads); the client adds the feathers itself, with the next sync.</summary>

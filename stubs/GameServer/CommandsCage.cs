@@ -22,11 +22,15 @@ namespace GameServer
 		static JsonArray PackList(IEnumerable<Item> items) => Data.Arr(items.Select(i => Data.ItemById(i.ItemId).Pack).Distinct().OrderBy(p => p)
 			.Select(p => (JsonNode)new JsonObject { ["name"] = p, ["images"] = Data.Strs(Data.PackFiles(p)) }));
 
-		/// <summary>The cage named by cageOwnerId / userCageId (the owner's first cage when none is named).</summary>
+		/// <summary>
+		/// The cage named by userCageId, whoever owns it (coming home from a friend the client still
+		/// names the friend as cageOwnerId); with none named, cageOwnerId's first cage.
+		/// </summary>
 		static (User, Cage) ShownCage(Call c)
 		{
-			var owner = c.S.UserById(c["cageOwnerId"]) ?? c.Me;
-			return (owner, owner.Cage(c["userCageId"]) ?? owner.OrderedCages.First());
+			var cage = c.S.FindCage(c["userCageId"]);
+			var owner = c.S.UserById(cage?.OwnerId ?? c["cageOwnerId"]) ?? c.Me;
+			return (owner, cage ?? owner.OrderedCages.First());
 		}
 
 		/// <summary>Files of the cage on screen: its species and item packs, every fish's XML, the item XML and the theme.</summary>
@@ -233,17 +237,20 @@ namespace GameServer
 
 		// ---- fish and items -------------------------------------------------------------------
 
-		/// <summary>Buys a fish into the tank on screen at its coin or feather price (free from an offer).</summary>
+		/// <summary>Buys a fish into the tank on screen at its coin or feather price (free from an offer, into the inventory).</summary>
 		public static JsonNode BuyBirdAsync(Call c)
 		{
 			var f = Data.FishById(c["birdId"]) ?? throw new Refusal(404, "no such fish");
 			var cage = c.MyCage();
 			if (c.Me.Level < f.Level) throw new Refusal(403, "level too low");
-			if (c.Me.Birds.Count(b => b.CageId == cage.Id && !b.InInventory) >= MaxFishInCage) throw new Refusal(409, "tank full");
-			if (c.R.Int("fromOffer") == 0) c.Charge(f.Price, f.Feather);
+			bool fromOffer = c.R.Int("fromOffer") == 1;
+			if (!fromOffer && c.Me.Birds.Count(b => b.CageId == cage.Id && !b.InInventory) >= MaxFishInCage) throw new Refusal(409, "tank full");
+			if (!fromOffer) c.Charge(f.Price, f.Feather);
 			c.AddExp(f.BuyExp);
 			int stage = Math.Clamp(c.R.Int("stage", 2), 1, 3);
 			var b = c.S.AddBird(c.Me, f, cage.Id, string.IsNullOrEmpty(c["name"]) ? f.Name : c["name"], c.R.Int("gender") == 1 ? 1 : 0, stage);
+			// A fish of a special offer goes to the inventory (the client puts it there).
+			b.InInventory = fromOffer;
 			return new JsonObject { ["status"] = "ok", ["parrot"] = c.S.BirdJson(b), ["resources"] = BirdResources(f.Specie) };
 		}
 
@@ -279,6 +286,7 @@ namespace GameServer
 			{
 				if (c.Me.Level < t.Level) throw new Refusal(403, "level too low");
 				c.Charge(t.Price, t.Feather);
+				c.NoEvents = true;
 			}
 			c.Me.Themes.Add(t.Id);
 			return Ok();
@@ -391,7 +399,7 @@ namespace GameServer
 			int breedType = Math.Clamp(c.R.Int("breedType"), 0, 3);
 			var from = random.Next(2) == 0 ? mother : father;
 			var child = c.S.AddBird(c.Me, Data.FishById(from.FishId), cage.Id, c["name"] ?? from.Name, c.R.Int("gender") == 1 ? 1 : 0, 1);
-			if (breedType > 0)
+			if (breedType > 1) // 1: the parents' own colours (BREED_TYPE_PARENTS); above: mixed
 			{
 				child.Colours = mother.Colours.Concat(father.Colours).Distinct().Take(2).ToArray();
 				child.ColourNames = mother.ColourNames.Concat(father.ColourNames).Distinct().Take(2).ToArray();

@@ -1,6 +1,7 @@
 // Stand-in for the game's server: its data in the plainest working form — the config that
 // ConfigData reads, the catalogue (species, fish, items, themes, elixirs, goals, news) and the files
-// the game downloads (atlas "pack" files and XML for src/loader, blank PNG images made in code).
+// the game downloads (atlas "pack" files and XML for src/loader, the fish's Spine files, blank PNG
+// images made in code).
 using System.IO.Compression;
 using System.Text;
 using System.Text.Json.Nodes;
@@ -20,7 +21,7 @@ namespace GameServer
 	public class ItemType
 	{
 		public string Id, Pack, Name, Type, PositionType = "bottom", Description = "";
-		public bool Standable, Animate;
+		public bool Standable, Animate, New;
 		public int Level = 1, Price, Feather, Sell, SellFeather, BuyExp, MaxValue, ClaimSeconds;
 	}
 
@@ -29,7 +30,7 @@ namespace GameServer
 		public const string HostUrl = "http://contenthost.example/fishgame_new/";
 		public const int EggMinutes = 10, TeenMinutes = 30, BreedMinutes = 60, ChestRefillSeconds = 4 * 3600, DirtySeconds = 2 * 3600;
 		public const int ChestMoney = 50, ChestExp = 10, ChestFeather = 1, FriendChestMoney = 20, FriendChestExp = 5;
-		public const int CleanMoney = 10, CleanExp = 5, FeederExp = 5, FriendFeederExp = 3, BreedingExp = 20, InviteBonus = 10;
+		public const int UnlockFeather = 3, CleanMoney = 10, CleanExp = 5, FeederExp = 5, FriendFeederExp = 3, BreedingExp = 20, InviteBonus = 10;
 		public const double FeederMoney = 0.5, FriendFeederMoney = 0.25;
 		public static readonly int[] InventoryLimits = { 5, 10 };
 		public const int GiftClaimSeconds = 3600, GiftExpireSeconds = 3 * 24 * 3600, ItemFrame = 64, FishW = 48, FishH = 32;
@@ -53,11 +54,12 @@ namespace GameServer
 			new ItemType { Id = "11", Pack = "food", Name = "Feeder", Type = "food", Price = 50, Sell = 25, BuyExp = 5, MaxValue = 10 },
 			new ItemType { Id = "21", Pack = "deco", Name = "Rock", Type = "decorative", Standable = true, Price = 80, Sell = 40, BuyExp = 5 },
 			new ItemType { Id = "22", Pack = "deco", Name = "Plant", Type = "decorative", Price = 60, Sell = 30, BuyExp = 5 },
-			new ItemType { Id = "23", Pack = "deco", Name = "Shell", Type = "decorative", Level = 2, Feather = 3, SellFeather = 1, BuyExp = 10 },
+			new ItemType { Id = "23", Pack = "deco", Name = "Shell", Type = "decorative", New = true, Level = 2, Feather = 3, SellFeather = 1, BuyExp = 10 },
 			new ItemType { Id = "31", Pack = "deco", Name = "Oyster", Type = "producer", Level = 2, Price = 200, Sell = 100, BuyExp = 10, ClaimSeconds = 3600 },
 			new ItemType { Id = GiftBoxId, Pack = "gift", Name = "Gift basket", Type = "collect" },
 			new ItemType { Id = "1", Name = "Ocean", Type = "background" },
 			new ItemType { Id = "2", Name = "Reef", Type = "background", Level = 2, Price = 500 },
+			new ItemType { Id = "3", Name = "Lagoon", Type = "background", Price = 300 },
 		};
 
 		public static readonly string[] FemaleNames = { "Bella", "Daisy", "Coco", "Ginger" };
@@ -83,7 +85,7 @@ namespace GameServer
 		public static JsonArray Strs(IEnumerable<string> values) => Arr(values.Select(v => (JsonNode)v));
 
 		/// <summary>The config object with every key ConfigData requires. updateVersion is the server's setting.</summary>
-		public static JsonObject Config(int updateVersion)
+		public static JsonObject Config(int updateVersion, int shopItemsVersion = 1)
 		{
 			var leveling = new int[MaxLevel + 1];
 			for (int i = 1; i < leveling.Length; i++) leveling[i] = Leveling(i);
@@ -131,15 +133,15 @@ namespace GameServer
 				["club_exp_coefficient"] = 1.5,
 				["halloween_candies_probabilites"] = new JsonArray(), ["christmas_toys_probabilites"] = new JsonArray(),
 				["package_stuff"] = new JsonObject(),
-				["send_notifications"] = 1, ["allow_sharing"] = 0, ["shop_items_version"] = 1, ["goal_limit"] = 5,
+				["send_notifications"] = 1, ["allow_sharing"] = 0, ["shop_items_version"] = shopItemsVersion, ["goal_limit"] = 5,
 				["goal_list_version"] = 1, ["show_goals"] = 1, ["video_ads_limit"] = 10, ["goal_skip_feather"] = 10,
 				["ad_reward_feathers"] = 2, ["show_roulette"] = 1, ["roulette_free_spins"] = 1, ["roulette_spin_feather"] = 2,
-				["show_ads"] = 1, ["tutorial_flag"] = 1, ["show_banner"] = 0, ["clear_local_cache"] = 0, ["enable_gifts"] = 1,
+				["show_ads"] = 1, ["show_ad_package"] = 1, ["tutorial_flag"] = 1, ["show_banner"] = 0, ["clear_local_cache"] = 0, ["enable_gifts"] = 1,
 				["easter_gift_delay_for_friend"] = 60, ["new_easter_gift_delay_for_friend"] = 60, ["create_clan_coins"] = 500,
 				["pulling_seconds"] = 10, ["max_members_in_clan"] = 20, ["show_clubexp_view"] = 1, ["items_data_version"] = 1,
 				["update_version"] = updateVersion, ["update_dialog_text"] = "A new version is available.",
 				["update_dialog_url"] = HostUrl + "update", ["instant_grow_feather"] = 1, ["remove_friend_delay"] = 24,
-				["remove_friend_limit"] = 4, ["oyster_claim_feather"] = 1, ["oyster_produce_time"] = 3600,
+				["remove_friend_limit"] = 4, ["oyster_claim_feather"] = 1, ["fish_unlock_feather"] = UnlockFeather, ["item_unlock_feather"] = UnlockFeather, ["theme_unlock_feather"] = UnlockFeather, ["oyster_produce_time"] = 3600,
 				["easter_claim_feather"] = 2, ["min_period_toset_notification"] = 1,
 				["breed_categories"] = Arr(BreedCategories.Select(b => (JsonNode)new JsonObject {
 					["name"] = b.Name, ["id"] = b.Id,
@@ -151,15 +153,17 @@ namespace GameServer
 
 		public static readonly (int Level, int Price, string Type)[] Cages = { (1, 0, "coin"), (3, 1000, "coin"), (5, 20, "feather"), (8, 5000, "coin") };
 		public static readonly (int Id, string Name, int Hue, int Price)[] Elixirs = { (1, "Red elixir", 0, 5), (2, "Green elixir", 120, 5), (3, "Blue elixir", 220, 8) };
-		public static readonly (double Usd, int Amount, int Discount, string Sku)[] CoinPackages = { (0.99, 1000, 0, "coins_1"), (4.99, 6000, 10, "coins_2") };
-		public static readonly (double Usd, int Amount, int Discount, string Sku)[] FeatherPackages = { (0.99, 10, 0, "feathers_1"), (4.99, 60, 10, "feathers_2") };
+		public static readonly (double Usd, int Amount, int Discount, string Sku)[] CoinPackages = { (0.99, 1000, 0, "coins_1"), (4.99, 6000, 10, "coins_2"), (9.99, 13000, 20, "coins_3"), (19.99, 28000, 30, "coins_4") };
+		public static readonly (double Usd, int Amount, int Discount, string Sku)[] FeatherPackages = { (0.99, 10, 0, "feathers_1"), (4.99, 60, 10, "feathers_2"), (9.99, 130, 20, "feathers_3"), (19.99, 280, 30, "feathers_4") };
 		public static readonly (int Id, string Name, int[] Spins)[] BreedCategories = { (1, "Common", new[] { 0, 2, 4 }), (2, "Rare", new[] { 2, 4, 8 }) };
 
-		/// <summary>Goals in the shape GoalData reads; goal_type indexes Constants.GOALS_DESCRIPTION.</summary>
-		public static readonly (long Id, string Title, int Type, int Count, int Coin, int Exp, int Feather, int MinLevel)[] Goals = {
-			(1, "Adopt a fish", 18, 1, 100, 20, 0, 1), (2, "Love your fish", 13, 5, 50, 10, 0, 1),
-			(3, "Clean a tank", 15, 1, 50, 10, 1, 1), (4, "Empty the chest", 20, 1, 30, 10, 0, 1),
-			(5, "Breed a fish", 21, 1, 200, 50, 2, 2), (6, "Get a second tank", 4, 2, 300, 50, 3, 3),
+		/// <summary>Goals in the shape GoalData reads; goal_type is GoalData's TYPE_ code (Constants.GOALS_DESCRIPTION index + 1).
+		/// Value is the good a goal is about (an item or fish id; 0 for any).</summary>
+		public static readonly (long Id, string Title, int Type, int Count, int Coin, int Exp, int Feather, int MinLevel, int Value)[] Goals = {
+			(1, "Spend coins", 18, 100, 100, 20, 0, 1, 0), (2, "Love your fish", 14, 5, 50, 10, 0, 1, 0),
+			(3, "Clean a tank", 16, 1, 50, 10, 1, 1, 0), (4, "Empty the chest", 21, 1, 30, 10, 0, 1, 0),
+			(5, "Breed a fish", 22, 1, 200, 50, 2, 2, 0), (6, "Get a second tank", 5, 2, 300, 50, 3, 3, 0),
+			(7, "Buy a plant", 4, 1, 40, 10, 0, 1, 22),
 		};
 
 		public static readonly (int Id, string Title, string Description, int Cards)[] News = {
@@ -170,7 +174,7 @@ namespace GameServer
 		public static JsonObject ShopItem(ItemType t) => new JsonObject {
 			["item_id"] = t.Id, ["type"] = t.Type, ["name"] = t.Name,
 			["description"] = t.Description, ["level"] = t.Level, ["price"] = t.Price, ["buy_price_feather"] = t.Feather, ["sale"] = 0,
-			["sell_price_coins"] = t.Sell, ["buy_exp"] = t.BuyExp, ["is_new"] = 0, ["is_special"] = 0, ["is_animate"] = t.Animate ? 1 : 0, ["spine"] = 0,
+			["sell_price_coins"] = t.Sell, ["buy_exp"] = t.BuyExp, ["is_new"] = t.New ? 1 : 0, ["is_special"] = 0, ["is_animate"] = t.Animate ? 1 : 0, ["spine"] = 0,
 		};
 
 		/// <summary>A shop entry in the shape ShopBirdData reads.</summary>
@@ -182,8 +186,8 @@ namespace GameServer
 
 		// ---- files -------------------------------------------------------------------------
 
-		/// <summary>Image names under the resources url for a species (its atlas and page).</summary>
-		public static string[] SpeciesFiles(string specie) => new[] { "birds/" + specie + "/pack", "birds/" + specie + "/pack.png" };
+		/// <summary>A species' Spine files (the fish behaviours drive Spine fish only); shop.json is the preview's skeleton.</summary>
+		public static string[] SpeciesFiles(string specie) => new[] { "skeleton.json", "skeleton.atlas.txt", "skeleton.png", "shop.json" }.Select(f => "birds/" + specie + "/" + f).ToArray();
 		public static string[] PackFiles(string pack) => new[] { "items/" + pack + "/pack", "items/" + pack + "/pack.png" };
 		public static string[] ThemeFiles(string theme) => new[] { "backgrounds/" + theme + "/" + theme + ".png" };
 		public const string ItemsXml = "items/items_data.xml";
@@ -203,9 +207,9 @@ namespace GameServer
 					+ "<keyframe name=\"eat\" start=\"2\" end=\"3\"/></bird>");
 			if (p.Length == 3 && p[0] == "birds" && Species.Any(s => s.Id == p[1]))
 			{
-				var kinds = Fish.Where(f => f.Specie == p[1]).ToList();
-				if (name == "pack") return Atlas(kinds.SelectMany(f => Enumerable.Range(0, 4).Select(n => (f.Id, n))).ToList(), FishW, FishH);
-				if (name == "pack.png") return Png(FishW * 4 * kinds.Count, FishH);
+				if (name.EndsWith(".json")) return Encoding.UTF8.GetBytes("{\"skeleton\":{\"width\":" + FishW + ",\"height\":" + FishH + "},\"bones\":[{\"name\":\"root\"}],\"animations\":{\"swim\":{}}}");
+				if (name == "skeleton.atlas.txt") return Encoding.UTF8.GetBytes("skeleton.png\nformat: RGBA8888\nfilter: Linear,Linear\nrepeat: none\n");
+				if (name == "skeleton.png") return Png(FishW, FishH);
 			}
 			if (p.Length == 2 && p[0] == "items" && name == "items_data.xml")
 			{
@@ -216,9 +220,10 @@ namespace GameServer
 			}
 			if (p.Length == 3 && p[0] == "items" && Packs.Contains(p[1]))
 			{
-				var kinds = Items.Where(t => t.Pack == p[1]).ToList();
-				if (name == "pack") return Atlas(kinds.Select(t => (t.Id, 0)).ToList(), ItemFrame, ItemFrame);
-				if (name == "pack.png") return Png(ItemFrame * kinds.Count, ItemFrame);
+				// A producer's produce, open and close animation runs over frames 0-50; other kinds have one frame.
+				var frames = Items.Where(t => t.Pack == p[1]).SelectMany(t => Enumerable.Range(0, t.Type == "producer" ? 51 : 1).Select(k => (t.Id, k))).ToList();
+				if (name == "pack") return Atlas(frames, ItemFrame, ItemFrame);
+				if (name == "pack.png") return Png(ItemFrame * frames.Count, ItemFrame);
 			}
 			if (p.Length == 3 && p[0] == "backgrounds" && name == p[1] + ".png") return Png(800, 480);
 			if (name.EndsWith(".png") || name.EndsWith(".jpg")) return Png(64, 64);

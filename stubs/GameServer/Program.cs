@@ -116,7 +116,7 @@ namespace GameServer
 				try { reply = (JsonNode)method.Invoke(null, new object[] { call }); }
 				catch (TargetInvocationException e) when (e.InnerException != null) { throw e.InnerException; }
 				if (call.U != null) call.U.LastOnline = State.Now;
-				if (reply is JsonObject o && had != null && (had.Money, had.Feather, had.Exp) != before)
+				if (reply is JsonObject o && had != null && !call.NoEvents && (had.Money, had.Feather, had.Exp) != before)
 					o["events"] = new JsonObject { ["money"] = had.Money, ["feather"] = had.Feather, ["experience"] = had.Exp };
 				return reply;
 			}
@@ -154,6 +154,8 @@ namespace GameServer
 		public GameState S;
 		public Request R;
 		public User U;
+		/// <summary>Set by a command whose charge the client takes off its own balance (BuyTheme, by ACTION_BUY_THEME): its answer carries no events.</summary>
+		public bool NoEvents;
 
 		public string this[string name] => R[name];
 		public long Now => S.Now;

@@ -1,6 +1,6 @@
 // Stand-in for the game's server: its state in memory (users, cages, fish, items, elixirs, gifts,
-// goals, friends, clans with chat, inbox messages, news, ads) and the JSON shapes the game's
-// parsers read (UserData, CageData, BirdData, ItemData, GiftData, FriendData, ChatItemData).
+// goals, friends, clans with chat, inbox messages, news, ads, special offers) and the JSON shapes the game's
+// parsers read (UserData, CageData, BirdData, ItemData, GiftData, FriendData, ChatItemData, OfferData).
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -18,9 +18,12 @@ namespace GameServer
 		public Dictionary<int, int> Elixirs = new Dictionary<int, int>();
 		public List<string> Friends = new List<string>();
 		public List<long> ClaimedGoals = new List<long>();
+		/// <summary>Shop goods unlocked early: "type:code" → unlock id.</summary>
+		public Dictionary<string, string> Unlocked = new Dictionary<string, string>();
 		public List<JsonObject> BreedLog = new List<JsonObject>();
 		public HashSet<string> Orders = new HashSet<string>();
 		public List<int> RewardedAds = new List<int>();
+		public List<Offer> Offers = new List<Offer>();
 		public int SpentOnSpeedUps, RouletteSpins;
 
 		public IEnumerable<Cage> OrderedCages => Cages.OrderBy(c => c.Order);
@@ -28,6 +31,23 @@ namespace GameServer
 		public Bird Bird(string id) => Birds.Find(b => b.Id == id);
 		public Item Item(string id) => Items.Find(i => i.Id == id);
 		public bool ChestFull(long now) => ChestOpenedAt < 0 || now - ChestOpenedAt >= Data.ChestRefillSeconds;
+	}
+
+	/// <summary>A time-limited special offer of one player (user_info.user_offers, in OfferData's shape).</summary>
+	public class Offer
+	{
+		public string Id = "1", UserOfferId = "1", Name = "Special offer", Description = "", Currency = "money", Sku = "offer_1", ThemeId = "0", CreatureId = "0";
+		public int Coins, Feathers;
+		public double Price = 9.99, DiscountPrice = 4.99;
+		public long EndsAt;
+		public bool Paid;
+
+		public JsonObject Json(long now) => new JsonObject {
+			["offer_id"] = Id, ["user_offer_id"] = UserOfferId, ["name"] = Name, ["description"] = Description, ["time_left"] = EndsAt - now,
+			["reward"] = new JsonObject {
+				["coins"] = Coins.ToString(), ["feathers"] = Feathers.ToString(), ["theme_id"] = ThemeId, ["creature_id"] = CreatureId,
+				["price"] = Price.ToString(System.Globalization.CultureInfo.InvariantCulture),
+				["discount_price"] = DiscountPrice.ToString(System.Globalization.CultureInfo.InvariantCulture), ["currency"] = Currency, ["sku"] = Sku } };
 	}
 
 	public class Cage
@@ -96,6 +116,8 @@ namespace GameServer
 	{
 		/// <summary>Sent as config.update_version; above the game's APP_VERSION (13) it forces the update dialog.</summary>
 		public int UpdateVersion;
+		/// <summary>Sent as config.shop_items_version; a change makes the client fetch the shop catalogue again.</summary>
+		public int ShopItemsVersion = 1;
 		/// <summary>Seconds added to the clock, so a test can let time pass (eggs hatch, chests refill).</summary>
 		public long ClockOffset;
 		public readonly object Lock = new object();
@@ -190,7 +212,7 @@ namespace GameServer
 				["cleanness"] = b.Cleanness, ["remain_breed_seconds"] = breedLeft, ["breed_period"] = Data.BreedMinutes,
 				["egg_period"] = Data.EggMinutes, ["teen_period"] = Data.TeenMinutes,
 				["properties"] = new JsonObject { ["colours"] = Data.Strs(b.Colours), ["base_colour_names"] = Data.Strs(b.ColourNames), ["egg_type"] = b.EggType },
-				["spine"] = 0, ["breed_category"] = b.BreedCategory, ["breed_price_coins"] = f.BreedPrice, ["scale"] = 1,
+				["spine"] = 1, ["breed_category"] = b.BreedCategory, ["breed_price_coins"] = f.BreedPrice, ["scale"] = 1,
 			};
 		}
 
@@ -203,7 +225,9 @@ namespace GameServer
 				["position_type"] = t.PositionType, ["standable"] = t.Standable ? "1" : "0", ["is_animate"] = t.Animate ? "1" : "0",
 				["level"] = t.Level, ["price"] = t.Price, ["sell_price_coins"] = t.Sell, ["buy_price_feather"] = t.Feather,
 				["sell_price_feather"] = t.SellFeather, ["sale"] = 0, ["buy_exp"] = t.BuyExp, ["type"] = t.Type,
-				["description"] = t.Description, ["claim_time"] = (int)Math.Max(0, i.ClaimAt - Now), ["expire_time"] = 0, ["on_off"] = -1,
+				["description"] = t.Description, ["claim_time"] = (int)Math.Max(0, i.ClaimAt - Now),
+				// Producers never expire here (an expire_time of 0 reads as expired).
+				["expire_time"] = t.ClaimSeconds > 0 ? int.MaxValue : 0, ["on_off"] = -1,
 			};
 		}
 
@@ -236,12 +260,12 @@ namespace GameServer
 			["expire_time"] = (int)Math.Max(0, g.ExpireAt - Now), ["sender_id"] = g.SenderId, ["message"] = g.Message, ["sender_name"] = g.SenderName,
 		};
 
-		/// <summary>FriendData's second shape (user_id, name, icon, clan_name).</summary>
+		/// <summary>FriendData's second shape (user_id, name, icon, clan_name; the club ones null without a club).</summary>
 		public JsonObject FriendJson(User f)
 		{
 			var clan = f.ClanId != null && Clans.TryGetValue(f.ClanId, out var c) ? c : null;
 			return new JsonObject {
-				["user_id"] = f.Id, ["name"] = f.Name, ["icon"] = clan?.Icon ?? "", ["clan_name"] = clan?.Name ?? "",
+				["user_id"] = f.Id, ["name"] = f.Name, ["icon"] = clan?.Icon, ["clan_name"] = clan?.Name,
 				["experience"] = f.Exp, ["level"] = f.Level,
 			};
 		}

@@ -111,7 +111,7 @@ namespace UnityEngine
 			foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (Type need in new[] { r.m_Type0, r.m_Type1 })
 					if (need != null && !need.IsAbstract && Existing(need) == null) AddComponent(need);
-			var c = (Component)Activator.CreateInstance(componentType, true);
+			var c = NewComponent(componentType);
 			Attach(c);
 			Placeholders.Fill(c);
 			if (c is MonoBehaviour b && !asset)
@@ -120,6 +120,18 @@ namespace UnityEngine
 				b.Sync();
 			}
 			return c;
+		}
+
+		/// <summary>A script instance as the engine makes it: by its parameterless constructor; a
+		/// script that declares only constructors with parameters gets its base class's one.</summary>
+		internal static Component NewComponent(Type type)
+		{
+			object c = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+			for (Type t = type; ; t = t.BaseType)
+			{
+				ConstructorInfo ctor = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+				if (ctor != null) { ctor.Invoke(c, null); return (Component)c; }
+			}
 		}
 
 		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);

@@ -94,7 +94,7 @@ namespace UnityEngine
 			foreach (Component c in source.components)
 			{
 				if (c is Transform) continue;
-				var n = (Component)Activator.CreateInstance(c.GetType(), true);
+				var n = GameObject.NewComponent(c.GetType());
 				go.Attach(n);
 				map[c] = n;
 			}

@@ -33,10 +33,12 @@ public class EventDelegate
 		}
 	}
 
-	/// <summary>Appends the callback; adding the same one twice makes it run twice.</summary>
+	/// <summary>Appends the callback, unless an equal one (same target and method) is already in the list.</summary>
 	public static EventDelegate Add(List<EventDelegate> list, Callback callback)
 	{
-		EventDelegate del = new EventDelegate(callback);
+		EventDelegate del = list.Find(d => d != null && d.mCallback == callback);
+		if (del != null) return del;
+		del = new EventDelegate(callback);
 		list.Add(del);
 		return del;
 	}

@@ -19,6 +19,7 @@ namespace UTNotifications
 	public class Manager
 	{
 		static Manager instance;
+		static string testRegistrationId;
 
 		public readonly List<ReceivedNotification> notifications = new List<ReceivedNotification>();
 		int badge;
@@ -40,14 +41,24 @@ namespace UTNotifications
 		public event Action<string, string> OnSendRegistrationId;
 		public event Action<IList<ReceivedNotification>> OnNotificationsReceived;
 
+		/// <summary>Test hook: the registration id the push service hands out (null means none).</summary>
+		public static void SetTestRegistrationId(string id)
+		{
+			testRegistrationId = id;
+		}
+
 		/// <summary>
-		/// Returns false: there is no notification service to register with, so no registration id
-		/// is ever sent and no notifications arrive.
+		/// There is no push service here: unless a test has given a registration id, none is sent
+		/// and false is returned. No notifications arrive.
 		/// </summary>
 		public bool Initialize(bool useSandboxForTokenRegistration, int badgesToClearOnStart = 0, bool autoLoadNotificationOnStart = true)
 		{
 			NotificationsEnabled = true;
-			return false;
+			if (testRegistrationId != null && OnSendRegistrationId != null)
+			{
+				OnSendRegistrationId("GooglePlay", testRegistrationId);
+			}
+			return testRegistrationId != null;
 		}
 
 		public void PostLocalNotification(string title, string text, int id, IDictionary<string, string> data)

@@ -4,6 +4,7 @@ using Spine;
 using UnityEngine;
 
 [StandIn]
+[RequireComponent(typeof(MeshRenderer))]
 public class SkeletonRenderer : MonoBehaviour
 {
 	public SkeletonDataAsset skeletonDataAsset;

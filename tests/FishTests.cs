@@ -1,0 +1,196 @@
+using System.IO;
+using System.Linq;
+using creature;
+using UnityEngine;
+using Xunit;
+
+/// <summary>A fish: its card, selling, renaming, speed-ups with feathers or a video, eggs and quick breed.</summary>
+public class FishTests
+{
+	static BirdController Fish(string name) => DataManager.GetInstanse().birdObjects.First(b => b.birdData.name == name);
+
+	/// <summary>Picks the fish tool and taps the named fish; its card opens.</summary>
+	static BirdController Tap(Game game, GameScene scene, string name)
+	{
+		scene.onBirdChange();
+		BirdController fish = Fish(name);
+		fish.birdObject.SendMessage("OnMouseDown");
+		game.RunUntil(() => scene.birdDialogScript.IsOpen, "the fish card");
+		return fish;
+	}
+
+	static bool Toasted(string message) =>
+		Object.FindObjectsOfType<ToastLabel>().Any(t => t.label.text == message || t.longLabel.text == message);
+
+	/// <summary>A new player who has seen the first-run tutorial, so nothing covers the tank.</summary>
+	static Game NewGame()
+	{
+		var game = new Game();
+		manager.PreferenceManager.getInstance().SetTutorialPassed(true);
+		return game;
+	}
+
+	/// <summary>A returning player whose tank also holds a teenage fish and an egg (the server's state at the start).</summary>
+	static Game WithYoungFish(out GameServer.User user)
+	{
+		GameServer.User made = null;
+		string dir = Directory.CreateTempSubdirectory("game-").FullName;
+		var game = new Game(dir, setUp: state =>
+		{
+			made = state.NewUser(null);
+			state.AddBird(made, GameServer.Data.FishById("101"), made.Cages[0].Id, "Teeny", 1, 2);
+			state.AddBird(made, GameServer.Data.FishById("101"), made.Cages[0].Id, "Eggy", 0, 1);
+			Application.persistentDataPath = dir;
+			PlayerPrefs.SetString(manager.PreferenceManager.ID, made.Id);
+			manager.PreferenceManager.getInstance().SetTutorialPassed(true);
+		});
+		user = made;
+		return game;
+	}
+
+	[Fact]
+	public void LookAtAFishLoadsItsPreview()
+	{
+		using Game game = NewGame();
+		GameScene scene = game.EnterGameScene();
+		Directory.Delete(DataManager.GetInstanse().birdPackPath + "/1", true);
+		Tap(game, scene, "Daisy");
+		BirdDialog card = scene.birdDialogScript;
+		Assert.Equal("Daisy", card.birdName.text);
+		Assert.Equal(BirdDialog.FEMALE_SPRITE, card.birdSexSprite.spriteName);
+		game.RunUntil(() => card.image.GetComponentInChildren<OptimalSpine>() != null, "the preview from getBirdResources");
+		Assert.Equal("1", card.image.GetComponentInChildren<OptimalSpine>().Specie);
+	}
+
+	[Fact]
+	public void SellAFishFromItsCard()
+	{
+		using Game game = NewGame();
+		GameScene scene = game.EnterGameScene();
+		GameServer.User user = game.Server.State.Users.Values.Single();
+		Tap(game, scene, "Nemo");
+		scene.birdDialogScript.confirmBirdSellDialog();
+		EventDelegate.Execute(scene.alertDialogScript.okButton.onClick);
+		game.RunUntil(() => DataManager.GetInstanse().birdObjects.Count == 1, "the fish to leave");
+		Assert.DoesNotContain(user.Birds, b => b.Name == "Nemo");
+		Assert.Equal(1050, user.Money);
+		Assert.Equal("1050", scene.coinsLabel.text);
+	}
+
+	[Fact]
+	public void SellAFishFromTheFishList()
+	{
+		using Game game = NewGame();
+		GameScene scene = game.EnterGameScene();
+		GameServer.User user = game.Server.State.Users.Values.Single();
+		EventDelegate.Execute(scene.birdButton.onClick);
+		game.RunFrames(2);
+		BirdListItem[] items = scene.birdListDialog.GetComponentsInChildren<BirdListItem>();
+		Assert.Equal(new[] { "Daisy", "Nemo" }, items.Select(i => i.name.text).OrderBy(n => n));
+		items.Single(i => i.name.text == "Daisy").confirmBirdSellDialog();
+		game.RunUntil(() => DataManager.GetInstanse().birdObjects.Count == 1, "the fish to leave");
+		Assert.DoesNotContain(user.Birds, b => b.Name == "Daisy");
+		Assert.Equal("1050", scene.coinsLabel.text);
+		Assert.Equal("0", scene.birdListDialog.femaleCountLabel.text);
+	}
+
+	[Fact]
+	public void RenameAFish()
+	{
+		using Game game = NewGame();
+		GameScene scene = game.EnterGameScene();
+		GameServer.User user = game.Server.State.Users.Values.Single();
+		BirdController fish = Tap(game, scene, "Nemo");
+		scene.birdDialogScript.RenameBird();
+		Assert.Equal("Nemo", scene.renameBirdScript.input.value);
+		scene.renameBirdScript.input.value = "Goldie";
+		scene.renameBirdScript.Rename();
+		game.RunUntil(() => !scene.renameBirdScript.IsOpen, "the rename");
+		Assert.Equal("Goldie", fish.birdData.name);
+		Assert.Equal("Goldie", user.Bird(fish.birdData.userBirdId).Name);
+	}
+
+	[Fact]
+	public void GrowATeenAndHatchAnEggWithFeathers()
+	{
+		using Game game = WithYoungFish(out GameServer.User user);
+		GameScene scene = game.EnterGameScene();
+		BirdController teen = Tap(game, scene, "Teeny");
+		scene.birdDialogScript.InstantGrow();
+		game.RunUntil(() => user.Feather == 19 && ActionManager.getInstanse().sendingFeather == 0, "the sync of the instant grow");
+		Assert.Equal(data.BirdData.adult, teen.birdData.age);
+
+		BirdController egg = Fish("Eggy");
+		egg.birdObject.GetComponent<SpineEggBird>().ShowEggDialog();
+		Assert.True(scene.eggDialogScript.IsOpen);
+		EventDelegate.Execute(scene.eggDialogScript.hatchBtn.onClick);
+		game.RunUntil(() => Fish("Eggy").birdObject.GetComponent<FishAI>() != null, "the egg to hatch");
+		Assert.Equal("18", scene.feathersLabel.text);
+		game.RunUntil(() => user.Feather == 18, "the sync of the speed-ups");
+		Assert.Equal(3, user.Bird(teen.birdData.userBirdId).Stage);
+		Assert.Equal(2, user.Bird(egg.birdData.userBirdId).Stage);
+	}
+
+	[Fact]
+	public void QuickBreedRunsToItsEndAndTheCooldownIsSpedUp()
+	{
+		using Game game = NewGame();
+		GameScene scene = game.EnterGameScene();
+		BirdController nemo = Tap(game, scene, "Nemo");
+		scene.birdDialogScript.Breed();
+		Assert.Equal(GameScene.GameMode.game_mode_invalid_state, GameScene.gameMode);
+		game.RunFrames(30);
+		scene.SkipBreeding();
+		Assert.Equal(GameScene.GameMode.game_mode_edit_bird, GameScene.gameMode);
+		Assert.False(nemo.birdData.canBreed);
+		Assert.False(Fish("Daisy").birdData.canBreed);
+
+		nemo.birdObject.SendMessage("OnMouseDown");
+		game.RunUntil(() => scene.birdDialogScript.IsOpen, "the fish card");
+		Assert.True(scene.birdDialogScript.breedSpeedUpBtn.gameObject.activeSelf);
+		EventDelegate.Execute(scene.birdDialogScript.breedSpeedUpBtn.onClick);
+		game.RunFrames(1);
+		Assert.True(nemo.birdData.canBreed);
+		Assert.Equal("19", scene.feathersLabel.text);
+	}
+
+	[Fact]
+	public void VideoSpeedUpFromTheFishList()
+	{
+		using Game game = WithYoungFish(out GameServer.User user);
+		GameScene scene = game.EnterGameScene();
+		EventDelegate.Execute(scene.birdButton.onClick);
+		game.RunFrames(2);
+		BirdListItem teen = scene.birdListDialog.GetComponentsInChildren<BirdListItem>().Single(i => i.name.text == "Teeny");
+		teen.ShowVideo();
+		Assert.True(Toasted(StringsConstants.NO_VIDEO_AVAILABLE));
+		Assert.Equal(data.BirdData.teenage, teen.birdData.age);
+
+		Vungle.MakeAdReady();
+		game.RunUntil(() => teen.videoSpeedUp.gameObject.activeSelf, "the video button");
+		EventDelegate.Execute(teen.videoSpeedUp.onClick);
+		game.RunFrames(1);
+		Assert.Equal(data.BirdData.adult, teen.birdData.age);
+		Assert.Equal("20", scene.feathersLabel.text);
+		game.RunUntil(() => user.Bird(teen.birdData.userBirdId).Stage == 3, "the sync of the grown fish");
+		Assert.Equal(20, user.Feather);
+	}
+
+	[Fact]
+	public void TeenCannotBeSoldNorGrownWithoutFeathers()
+	{
+		using Game game = WithYoungFish(out GameServer.User user);
+		user.Feather = 0;
+		GameScene scene = game.EnterGameScene();
+		BirdController teen = Tap(game, scene, "Teeny");
+		scene.birdDialogScript.confirmBirdSellDialog();
+		Assert.True(Toasted(StringsConstants.CANT_SELL_TEEN));
+		Assert.False(scene.alertDialogScript.IsOpen);
+
+		scene.birdDialogScript.InstantGrow();
+		game.RunFrames(1);
+		Assert.True(scene.buyFeathersDialog.IsOpen);
+		Assert.Equal(data.BirdData.teenage, teen.birdData.age);
+		Assert.Contains(user.Birds, b => b.Name == "Teeny" && b.Stage == 2);
+	}
+}

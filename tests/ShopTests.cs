@@ -1,0 +1,145 @@
+using System.IO;
+using System.Linq;
+using data;
+using manager;
+using UnityEngine;
+using Xunit;
+
+public class ShopTests
+{
+	/// <summary>Opens the shop with its button and one category with its button; returns the category's tiles.</summary>
+	internal static FlingerItem[] OpenCategory(Game game, GameScene scene, System.Func<ShopDialog, UIButton> category)
+	{
+		game.RunUntil(() => ShopDataManager.GetInstance().birds != null, "the shop catalogue");
+		EventDelegate.Execute(scene.shopBtn.onClick);
+		EventDelegate.Execute(category(scene.ShopDialogScript).onClick);
+		game.RunFrames(2);
+		return scene.ShopDialogScript.uiGrid.GetComponentsInChildren<FlingerItem>();
+	}
+
+	/// <summary>A new player's tank, the first-run tutorial seen before, so no dialog is open.</summary>
+	internal static GameScene Enter(Game game)
+	{
+		PreferenceManager.getInstance().SetTutorialPassed(true);
+		return game.EnterGameScene();
+	}
+
+	static FlingerItem Tile(FlingerItem[] tiles, string title) => tiles.Single(t => t.title.text == title);
+
+	[Fact]
+	public void BrowsingShowsEachCategoryWithImagesAndMarks()
+	{
+		using var game = new Game();
+		GameScene scene = Enter(game);
+		FlingerItem[] fish = OpenCategory(game, scene, s => s.birdButton);
+		Assert.True(scene.ShopDialogScript.IsOpen);
+		Assert.Equal(GameServer.Data.Fish.Select(f => f.Name), fish.Select(t => t.title.text));
+		game.RunUntil(() => fish.All(t => t.image.mainTexture != null), "the tile images");
+		Assert.False(Tile(fish, "Goldfish").unlockLayout.activeSelf);
+		Assert.True(Tile(fish, "Angelfish").unlockLayout.activeSelf);
+		Assert.Equal(StringsConstants.UNLOCKS_AT + " 2", Tile(fish, "Angelfish").unlockLabel.text);
+
+		FlingerItem[] decorations = OpenCategory(game, scene, s => s.decorButton);
+		Assert.Equal(new[] { "Plant", "Rock", "Shell" }, decorations.Select(t => t.title.text).OrderBy(n => n));
+		Assert.True(Tile(decorations, "Shell").newIcon.gameObject.activeSelf);
+		Assert.False(Tile(decorations, "Rock").newIcon.gameObject.activeSelf);
+		Assert.Equal(new[] { "Shell" }, OpenCategory(game, scene, s => s.newButton).Select(t => t.title.text));
+		Assert.Equal(new[] { "Lagoon", "Ocean", "Reef" }, OpenCategory(game, scene, s => s.themeButton).Select(t => t.title.text).OrderBy(n => n));
+	}
+
+	[Fact]
+	public void TheCachedCatalogueServesUntilItsVersionChanges()
+	{
+		var first = new Game();
+		first.EnterGameScene();
+		first.RunUntil(() => PreferenceManager.getInstance().GetShopItemsVersion() == 1, "the shop catalogue");
+		first.Close(keepServer: true);
+		string path = ShopDataManager.PATH_JSON_CACHE;
+		File.WriteAllText(path, File.ReadAllText(path).Replace("\"name\":\"Goldfish\"", "\"name\":\"Cached fish\""));
+
+		var second = new Game(Application.persistentDataPath, first);
+		second.EnterGameScene();
+		Assert.Equal("Cached fish", ((ShopBirdData)ShopDataManager.GetInstance().birds[0]).Title);
+		second.Close(keepServer: true);
+
+		second.Server.State.ShopItemsVersion = 2;
+		using var third = new Game(Application.persistentDataPath, second);
+		third.EnterGameScene();
+		third.RunUntil(() => PreferenceManager.getInstance().GetShopItemsVersion() == 2, "the new catalogue");
+		Assert.Equal("Goldfish", ((ShopBirdData)ShopDataManager.GetInstance().birds[0]).Title);
+		Assert.Contains("\"name\":\"Goldfish\"", File.ReadAllText(path));
+	}
+
+	[Fact]
+	public void BuyingAFishPutsItInTheTank()
+	{
+		using var game = new Game();
+		GameScene scene = Enter(game);
+		GameServer.User user = game.Server.State.Users.Values.Single();
+		int fish = DataManager.GetInstanse().birdObjects.Count;
+		EventDelegate.Execute(Tile(OpenCategory(game, scene, s => s.birdButton), "Goldfish").buyBtn.onClick);
+		Assert.True(scene.birdBuyDialogScript.IsOpen);
+		EventDelegate.Execute(scene.birdBuyDialogScript.buyBtn.onClick);
+		game.RunUntil(() => DataManager.GetInstanse().birdObjects.Count == fish + 1, "the new fish");
+		Assert.Equal(3, user.Birds.Count);
+		Assert.Equal("900", scene.coinsLabel.text);
+		Assert.False(scene.ShopDialogScript.IsOpen);
+	}
+
+	[Fact]
+	public void BuyingAnItemPutsItInTheTank()
+	{
+		using var game = new Game();
+		GameScene scene = Enter(game);
+		GameServer.User user = game.Server.State.Users.Values.Single();
+		EventDelegate.Execute(Tile(OpenCategory(game, scene, s => s.decorButton), "Rock").buyBtn.onClick);
+		Assert.True(scene.itemBuyDialogScript.IsOpen);
+		EventDelegate.Execute(scene.itemBuyDialogScript.buyBtn.onClick);
+		GameServer.Item rock = null;
+		game.RunUntil(() => (rock = user.Items.Find(i => i.ItemId == "21")) != null && scene.GetItemById(rock.Id) != null, "the rock in the tank");
+		Assert.Equal("920", scene.coinsLabel.text);
+	}
+
+	[Fact]
+	public void BuyingAThemeChangesTheBackground()
+	{
+		using var game = new Game();
+		GameScene scene = Enter(game);
+		GameServer.User user = game.Server.State.Users.Values.Single();
+		EventDelegate.Execute(Tile(OpenCategory(game, scene, s => s.themeButton), "Lagoon").buyBtn.onClick);
+		EventDelegate.Execute(scene.itemBuyDialogScript.buyBtn.onClick);
+		game.RunUntil(() => DataManager.GetInstanse().backGroundId == "3" && !scene.ShopDialogScript.IsOpen, "the new background");
+		Assert.Equal("3", user.Cages[0].Theme);
+		Assert.Contains("3", user.Themes);
+		Assert.Equal(700, user.Money);
+		game.RunFrames(5);
+		Assert.Equal("700", scene.coinsLabel.text);
+	}
+
+	[Fact]
+	public void UnlockingAGoodSpendsFeathersAndIsKept()
+	{
+		using var game = new Game();
+		GameScene scene = Enter(game);
+		GameServer.User user = game.Server.State.Users.Values.Single();
+		FlingerItem angelfish = Tile(OpenCategory(game, scene, s => s.birdButton), "Angelfish");
+		scene.ShopDialogScript.UnlockGoods(angelfish.flingerItemData);
+		game.RunUntil(() => UnlockedGoodsManager.GetInstance().unlockedGoods.Count == 1, "the unlocked good");
+		UserUnlockedGoodData good = UnlockedGoodsManager.GetInstance().unlockedGoods[0];
+		Assert.Equal((UnlockedGoodsManager.TYPE_FISH, 201), (good.Type, good.GoodId));
+		Assert.Equal(20 - GameServer.Data.UnlockFeather, user.Feather);
+		game.RunFrames(2);
+		Assert.Equal(user.Feather.ToString(), scene.feathersLabel.text);
+	}
+
+	[Fact]
+	public void AFishAboveThePlayersLevelIsNotSold()
+	{
+		using var game = new Game();
+		GameScene scene = Enter(game);
+		EventDelegate.Execute(Tile(OpenCategory(game, scene, s => s.birdButton), "Angelfish").buyBtn.onClick);
+		game.RunFrames(2);
+		Assert.False(scene.birdBuyDialogScript.IsOpen);
+		Assert.Equal(2, game.Server.State.Users.Values.Single().Birds.Count);
+	}
+}
