@@ -3496,7 +3496,7 @@ public class GameScene : GlobalScene
             DataManager.GetInstanse().dirts.Clear();
             DataManager.GetInstanse().userData.cageData.isDirty = false;
             HttpClientManager.RequestObject requestObject = new HttpClientManager.RequestObject();
-            HttpClientManager.getInstance().cleanCage(DataManager.GetInstanse().GetUserCurCage().userCageId, requestObject);
+            HttpClientManager.getInstance().cleanCage(DataManager.GetInstanse().userData.cageData.userCageId, requestObject);
             allCleanDialogScript.Show();
         }
     }

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using GameServer;
 using item;
@@ -9,21 +7,6 @@ using Xunit;
 /// <summary>The tank (issue 6): tool modes, feeding, feeders, petting, cleaning, chest and elixirs, pearls, timers, a tap on the water.</summary>
 public class TankTests
 {
-	/// <summary>A game whose player the server knows already (made and changed by the set-up) and the device remembers.</summary>
-	static Game Start(Action<GameState, User> setUp)
-	{
-		string dir = Directory.CreateTempSubdirectory("game-").FullName;
-		return new Game(dir, setUp: s =>
-		{
-			User u = s.NewUser(null);
-			u.FirstTime = false;
-			setUp(s, u);
-			Application.persistentDataPath = dir;
-			PlayerPrefs.SetString(manager.PreferenceManager.ID, u.Id);
-			manager.PreferenceManager.getInstance().SetTutorialPassed(true);
-		});
-	}
-
 	/// <summary>
 	/// The back key until the exit prompt shows (a first press may close an ad): the tank is synced
 	/// (syncCage) before the prompt, which is then cancelled.
@@ -39,15 +22,23 @@ public class TankTests
 		EventDelegate.Execute(scene.alertDialogScript.cancelButton.onClick);
 	}
 
+	/// <summary>A touch that begins at this screen point, as Unity reports it for one frame.</summary>
+	static void Touch(Game game, Vector2 at)
+	{
+		Input.mousePosition = at;
+		Input.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
+		game.RunFrames(1);
+		Input.SetTouches();
+	}
+
 	/// <summary>The tank's item of this kind (Game.Find would add one to a placeholder).</summary>
 	static T Item<T>() where T : ItemController => DataManager.GetInstanse().itemObjects.Select(i => i.GetComponent<ItemController>()).OfType<T>().First();
 
 	[Fact]
 	public void RefillAFeederIsPaidAtTheNextSync()
 	{
-		using var game = Start((s, u) => u.Items.First(i => i.ItemId == Data.FeederId).Value = 2);
+		using var game = Game.Known(out User user, (s, u) => u.Items.First(i => i.ItemId == Data.FeederId).Value = 2);
 		GameScene scene = game.EnterGameScene();
-		User user = game.Server.State.Users.Values.Single();
 		FeederItem feeder = Item<FeederItem>();
 		feeder.gameObject.SendMessage("OnMouseDown");
 		Assert.Equal(10, feeder.itemData.currentFullness);
@@ -60,7 +51,7 @@ public class TankTests
 	[Fact]
 	public void TooFewCoinsLeaveTheFeederAsItWas()
 	{
-		using var game = Start((s, u) => { u.Money = 3; u.Items.First(i => i.ItemId == Data.FeederId).Value = 2; });
+		using var game = Game.Known(out _, (s, u) => { u.Money = 3; u.Items.First(i => i.ItemId == Data.FeederId).Value = 2; });
 		GameScene scene = game.EnterGameScene();
 		FeederItem feeder = Item<FeederItem>();
 		feeder.gameObject.SendMessage("OnMouseDown");
@@ -71,9 +62,8 @@ public class TankTests
 	[Fact]
 	public void PetAFishPaysAtTheNextSync()
 	{
-		using var game = Start((s, u) => u.Birds.First(b => b.Name == "Nemo").Happiness = 40);
+		using var game = Game.Known(out User user, (s, u) => u.Birds.First(b => b.Name == "Nemo").Happiness = 40);
 		GameScene scene = game.EnterGameScene();
-		User user = game.Server.State.Users.Values.Single();
 		creature.BirdController nemo = DataManager.GetInstanse().birdObjects.First(b => b.birdData.name == "Nemo");
 		nemo.birdObject.SendMessage("OnMouseUp");
 		Assert.Equal(nemo.birdData.maxValue, nemo.birdData.happy);
@@ -87,9 +77,8 @@ public class TankTests
 	[Fact]
 	public void CleanTheTank()
 	{
-		using var game = Start((s, u) => { });
+		using var game = Game.Known(out User user);
 		GameScene scene = game.EnterGameScene();
-		User user = game.Server.State.Users.Values.Single();
 		scene.onCleanChange();
 		foreach (GameObject dirt in DataManager.GetInstanse().dirts.ToList())
 			dirt.SendMessage("OnMouseOver");
@@ -100,11 +89,40 @@ public class TankTests
 	}
 
 	[Fact]
+	public void CleanAFriendsTankWhereFishAndDecorModesAreRefused()
+	{
+		User friend = null;
+		using var game = Game.Known(out User user, (s, u) =>
+		{
+			u.Cages[0].CleanedAt = s.Now;
+			friend = s.NewUser(null);
+			friend.Name = "Bob";
+			u.Friends.Add(friend.Id);
+			friend.Friends.Add(u.Id);
+		});
+		GameScene scene = game.EnterGameScene();
+		scene.InitFriendsDialog();
+		EventDelegate.Execute(scene.friendsDialogScript.friendsTabBtn.onClick);
+		game.RunFrames(2);
+		FriendItem bob = scene.friendsDialogScript.friendsTabScript.gridView.GetComponentsInChildren<FriendItem>().Single(i => i.userName.text == "Bob");
+		EventDelegate.Execute(bob.visitBtn.onClick);
+		game.RunUntil(() => DataManager.GetInstanse().userData.cageData.userId == friend.Id && DataManager.GetInstanse().dirts.Count > 0, "Bob's dirty tank");
+		scene.onBirdChange();
+		scene.onItemChange();
+		Assert.Equal(GameScene.GameMode.game_mode_interaction, GameScene.gameMode);
+		scene.onCleanChange();
+		foreach (GameObject dirt in DataManager.GetInstanse().dirts.ToList())
+			dirt.SendMessage("OnMouseOver");
+		game.RunUntil(() => scene.allCleanDialogScript.IsOpen, "the all-clean dialog");
+		game.RunUntil(() => friend.Cages[0].CleanedAt > 0, "cleanCage of Bob's tank");
+		Assert.Equal(1010, user.Money);
+	}
+
+	[Fact]
 	public void OpenTheChestAndClaimItsElixirs()
 	{
-		using var game = Start((s, u) => u.Level = 3);
+		using var game = Game.Known(out User user, (s, u) => u.Level = 3);
 		GameScene scene = game.EnterGameScene();
-		User user = game.Server.State.Users.Values.Single();
 		// The config lets every elixir drop once.
 		foreach (data.ElixirData e in DataManager.GetInstanse().userData.configData.elixirDataList)
 		{
@@ -126,9 +144,8 @@ public class TankTests
 	[Fact]
 	public void CollectAPearlThenSeeTheTimer()
 	{
-		using var game = Start((s, u) => s.AddItem(u, Data.ItemById("31"), u.Cages[0].Id, "dir:1,x:400,y:100,flip:1,zoom:0").ClaimAt = 0);
+		using var game = Game.Known(out User user, (s, u) => s.AddItem(u, Data.ItemById("31"), u.Cages[0].Id, "dir:1,x:400,y:100,flip:1,zoom:0").ClaimAt = 0);
 		GameScene scene = game.EnterGameScene();
-		User user = game.Server.State.Users.Values.Single();
 		ProducerItem oyster = Item<ProducerItem>();
 		oyster.gameObject.SendMessage("OnMouseDown");
 		Assert.Equal(DataManager.GetInstanse().userData.configData.oysterProduceTime, oyster.itemData.claimTime);
@@ -140,19 +157,10 @@ public class TankTests
 		Assert.True(scene.producerItemDialog.IsOpen);
 	}
 
-	/// <summary>A touch that begins at this screen point, as Unity reports it for one frame.</summary>
-	static void Touch(Game game, Vector2 at)
-	{
-		Input.mousePosition = at;
-		Input.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
-		game.RunFrames(1);
-		Input.SetTouches();
-	}
-
 	[Fact]
 	public void ChooseAToolModeAndOpenTheSelector()
 	{
-		using var game = Start((s, u) => { });
+		using var game = Game.Known(out _);
 		GameScene scene = game.EnterGameScene();
 		var dm = DataManager.GetInstanse();
 		scene.initRightSelector();
@@ -181,9 +189,8 @@ public class TankTests
 	[Fact]
 	public void FeedTheFish()
 	{
-		using var game = Start((s, u) => u.Birds.First(b => b.Name == "Nemo").Hunger = 20);
+		using var game = Game.Known(out User user, (s, u) => u.Birds.First(b => b.Name == "Nemo").Hunger = 20);
 		GameScene scene = game.EnterGameScene();
-		User user = game.Server.State.Users.Values.Single();
 		Assert.Equal(0.6f, scene.hungerProgressBar.value, 3);
 		scene.onFeedChange();
 		creature.BirdController nemo = DataManager.GetInstanse().birdObjects.First(b => b.birdData.name == "Nemo");
@@ -199,7 +206,7 @@ public class TankTests
 	[Fact]
 	public void TapTheWaterAndTheFishFlee()
 	{
-		using var game = Start((s, u) => { });
+		using var game = Game.Known(out _);
 		GameScene scene = game.EnterGameScene();
 		Transform fish = DataManager.GetInstanse().birdObjects[0].birdObject.transform;
 		Vector2 at = util.Util.GetWorldPositionOnPlane(Camera.main.WorldToScreenPoint(fish.position));
@@ -211,5 +218,4 @@ public class TankTests
 		Assert.True(Vector2.Distance(fish.position, at) > before);
 		Assert.Contains(GameObject.FindObjectsOfType<GameObject>(), g => g.name.StartsWith("ScreenTouchParticleSystem") && g.activeSelf);
 	}
-
 }
