@@ -36,19 +36,11 @@ public class AccountTests : System.IDisposable
 		Assert.Empty(game.Errors);
 	}
 
-	/// <summary>A game whose first-run tutorial was seen before, so no dialog is open in the tank.</summary>
-	static Game Returning(out GameScene scene, System.Action<GameServer.GameState> setUp = null)
-	{
-		var game = new Game(setUp: setUp);
-		manager.PreferenceManager.getInstance().SetTutorialPassed(true);
-		scene = game.EnterGameScene();
-		return game;
-	}
-
 	[Fact]
 	public void SettingsTogglesAreKeptAndApplied()
 	{
-		using var game = Returning(out GameScene scene);
+		using var game = Game.Known(out _);
+		GameScene scene = game.EnterGameScene();
 		SettingsDialog settings = scene.settingsDialog;
 		EventDelegate.Execute(scene.settingsBtn.onClick);
 		Assert.Equal(new[] { "ON", "ON", "ON" }, new[] { settings.musicLabel.text, settings.soundLabel.text, settings.notificationLbl.text });
@@ -78,7 +70,8 @@ public class AccountTests : System.IDisposable
 	[Fact]
 	public void PlayerWithoutANameIsAskedForOneBeforeTheFriends()
 	{
-		using var game = Returning(out GameScene scene);
+		using var game = Game.Known(out _, (s, u) => manager.PreferenceManager.getInstance().SetHasName(false));
+		GameScene scene = game.EnterGameScene();
 		GameServer.User user = game.Server.State.Users.Values.Single();
 		scene.InitFriendsDialog();
 		Rename rename = scene.renameUserScript;
@@ -95,7 +88,8 @@ public class AccountTests : System.IDisposable
 	[Fact]
 	public void AnEmptyNameIsRefused()
 	{
-		using var game = Returning(out GameScene scene);
+		using var game = Game.Known(out _, (s, u) => manager.PreferenceManager.getInstance().SetHasName(false));
+		GameScene scene = game.EnterGameScene();
 		GameServer.User user = game.Server.State.Users.Values.Single();
 		string name = user.Name;
 		scene.renameUserScript.Show();
@@ -119,7 +113,8 @@ public class AccountTests : System.IDisposable
 	[Fact]
 	public void GoogleSignInLinksTheAccountAndSignOutLeavesIt()
 	{
-		using var game = Returning(out GameScene scene);
+		using var game = Game.Known(out _);
+		GameScene scene = game.EnterGameScene();
 		GameServer.User user = game.Server.State.Users.Values.Single();
 		GooglePlayGames.PlayGamesPlatform.SetTestUser("g-42", "Marina");
 		ProfileTab profile = OpenProfile(game, scene);
@@ -143,7 +138,8 @@ public class AccountTests : System.IDisposable
 	public void AGoogleAccountWithAnotherSaveOffersItsRestore(bool restore)
 	{
 		GameServer.User other = null;
-		using var game = Returning(out GameScene scene, s => { other = s.NewUser(null); other.GoogleId = "g-42"; other.Level = 7; other.FirstTime = false; });
+		using var game = Game.Known(out _, (s, u) => { other = s.NewUser(null); other.GoogleId = "g-42"; other.Level = 7; other.FirstTime = false; });
+		GameScene scene = game.EnterGameScene();
 		GameServer.User me = game.Server.State.Users.Values.Single(u => u != other);
 		GooglePlayGames.PlayGamesPlatform.SetTestUser("g-42", "Marina");
 		OpenProfile(game, scene).GPlusSignIn();
@@ -171,7 +167,8 @@ public class AccountTests : System.IDisposable
 	[Fact]
 	public void FacebookLoginLinksTheAccount()
 	{
-		using var game = Returning(out GameScene scene);
+		using var game = Game.Known(out _);
+		GameScene scene = game.EnterGameScene();
 		GameServer.User user = game.Server.State.Users.Values.Single();
 		FB.SetTestUser("fb-7");
 		ProfileTab profile = OpenProfile(game, scene);
@@ -185,7 +182,8 @@ public class AccountTests : System.IDisposable
 	[Fact]
 	public void NewsAreListedWithTheirImagesAndTutorialCards()
 	{
-		using var game = Returning(out GameScene scene);
+		using var game = Game.Known(out _);
+		GameScene scene = game.EnterGameScene();
 		Assert.True(scene.newsInfoBg.gameObject.activeSelf);
 		scene.ShowNewsDialog();
 		NewsItem[] items = scene.newsDialog.gridView.GetComponentsInChildren<NewsItem>();
@@ -212,7 +210,8 @@ public class AccountTests : System.IDisposable
 	[Fact]
 	public void ScreenShotIsWrittenAndShown()
 	{
-		using var game = Returning(out GameScene scene);
+		using var game = Game.Known(out _);
+		GameScene scene = game.EnterGameScene();
 		string file = util.Constants.SCREENSHOT_PATH + "/screenshot.png";
 		scene.ScreenShot();
 		try
@@ -231,25 +230,14 @@ public class AccountTests : System.IDisposable
 		}
 	}
 
-	/// <summary>A player the server and this device know, set up before the game starts.</summary>
-	static Game Known(out GameScene scene, out GameServer.User me, System.Action<GameServer.GameState, GameServer.User> setUp)
-	{
-		GameServer.User user = null;
-		var game = new Game(setUp: s => { user = s.NewUser(null); user.FirstTime = false; setUp(s, user); });
-		manager.PreferenceManager.SetUserId(user.Id);
-		manager.PreferenceManager.getInstance().SetTutorialPassed(true);
-		scene = game.EnterGameScene();
-		me = user;
-		return game;
-	}
-
 	[Fact]
 	public void AnEggHatchIsNotifiedWhileAwayUnlessSwitchedOff()
 	{
 		UTNotifications.Manager notifications = UTNotifications.Manager.Instance;
 		notifications.CancelAllNotifications();
 		UTNotifications.Manager.SetTestRegistrationId("reg-1");
-		using var game = Known(out GameScene scene, out GameServer.User me, (s, u) => s.AddBird(u, GameServer.Data.FishById("101"), u.Cages[0].Id, "Egg", 0, 1));
+		using var game = Game.Known(out GameServer.User me, (s, u) => s.AddBird(u, GameServer.Data.FishById("101"), u.Cages[0].Id, "Egg", 0, 1));
+		GameScene scene = game.EnterGameScene();
 		game.RunUntil(() => me.RegistrationId == "reg-1", "the registration id");
 		UTNotifications.ReceivedNotification hatch = notifications.notifications.Single(n => n.id == NotificationManager.EGG_HATCH_NOTIFICATION_ID);
 		Assert.InRange(hatch.delay, GameServer.Data.EggMinutes * 60 - 30, GameServer.Data.EggMinutes * 60);
@@ -268,7 +256,8 @@ public class AccountTests : System.IDisposable
 	[Fact]
 	public void TheTankIsReloadedOnlyAfter90SecondsAway()
 	{
-		using var game = Returning(out GameScene scene);
+		using var game = Game.Known(out _);
+		GameScene scene = game.EnterGameScene();
 		GameServer.User me = game.Server.State.Users.Values.Single();
 		InputController input = game.Find<InputController>();
 		input.OnApplicationPause(true);
@@ -289,7 +278,8 @@ public class AccountTests : System.IDisposable
 	[Fact]
 	public void BackKeySyncsTheTankThenQuitsWhenConfirmed()
 	{
-		using var game = Returning(out GameScene scene);
+		using var game = Game.Known(out _);
+		GameScene scene = game.EnterGameScene();
 		GameServer.Bird fish = game.Server.State.Users.Values.Single().Birds[0];
 		DataManager.GetInstanse().birdObjects.Single(b => b.birdData.userBirdId == fish.Id).birdData.happy = 40;
 		Input.SetKeyDown(KeyCode.Escape);

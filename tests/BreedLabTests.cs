@@ -21,9 +21,10 @@ public class BreedLabTests
 	[Fact]
 	public void BreedWithAnElixirThenSpeedUpTheMother()
 	{
-		using var game = KnownPlayer.Start((s, u) => { u.Level = 3; u.Elixirs[1] = 1; });
+		using var game = Game.Known(out _, (s, u) => { u.Level = 3; u.Elixirs[1] = 1; });
 		GameScene scene = game.EnterGameScene();
 		User user = game.Server.State.Users.Values.Single();
+		Bird daisy = user.Birds.Single(b => b.Name == "Daisy"); // taken now: the egg may get the same name
 		BreedLabDialog lab = ChoosePair(scene);
 		EventDelegate.Execute(lab.elixirGridView.transform.GetChild(0).GetComponent<UIButton>().onClick);
 		lab.AnimateLeftContainer();
@@ -40,7 +41,7 @@ public class BreedLabTests
 		BreedLabItem mother = First(lab.femaleGrid);
 		Assert.True(mother.isBlocked);
 		EventDelegate.Execute(mother.speedUpBtn.onClick);
-		game.RunUntil(() => user.Birds.Single(b => b.Name == "Daisy").BreedReadyAt <= game.Server.State.Now, "the mother ready");
+		game.RunUntil(() => daisy.BreedReadyAt <= game.Server.State.Now, "the mother ready");
 		Assert.False(mother.isBlocked);
 		Assert.Equal(user.Feather, DataManager.GetInstanse().userData.feather);
 		Assert.Empty(game.Errors);
@@ -49,7 +50,7 @@ public class BreedLabTests
 	[Fact]
 	public void RespinsCostTheCategorysFeathersAndWidenTheWheel()
 	{
-		using var game = KnownPlayer.Start((s, u) => u.Level = 3);
+		using var game = Game.Known(out _, (s, u) => u.Level = 3);
 		GameScene scene = game.EnterGameScene();
 		User user = game.Server.State.Users.Values.Single();
 		BreedLabDialog lab = ChoosePair(scene);
@@ -70,7 +71,7 @@ public class BreedLabTests
 	[Fact]
 	public void TheLogShowsEarlierBreeds()
 	{
-		using var game = KnownPlayer.Start((s, u) => {
+		using var game = Game.Known(out _, (s, u) => {
 			Bird egg = s.AddBird(u, Data.FishById("101"), u.Cages[0].Id, "Bubbles", 0, 1);
 			JsonObject Props(string colour) => new JsonObject { ["colours"] = new JsonArray(colour), ["egg_type"] = 2 };
 			u.BreedLog.Add(new JsonObject {
@@ -79,7 +80,6 @@ public class BreedLabTests
 				["father_properties"] = Props("FF9900"), ["properties"] = Props("FF9900"), ["specie"] = "1",
 				["father_name"] = "Nemo", ["mother_name"] = "Daisy", ["elixir_id"] = 0 });
 		});
-		BreedLabDialog.isRequestSentFlag = false;
 		GameScene scene = game.EnterGameScene();
 		scene.InitBreedLab();
 		BreedLabDialog lab = scene.breedLabScript;
@@ -102,7 +102,7 @@ public class BreedLabTests
 	[InlineData(1000, 2)]
 	public void NoBreedWithoutCoinsOrAnAdultPair(int money, int motherStage)
 	{
-		using var game = KnownPlayer.Start((s, u) => { u.Money = money; u.Birds.Single(b => b.Gender == 0).Stage = motherStage; u.Birds.Single(b => b.Gender == 0).StageEndsAt = s.Now + 600; });
+		using var game = Game.Known(out _, (s, u) => { u.Money = money; u.Birds.Single(b => b.Gender == 0).Stage = motherStage; u.Birds.Single(b => b.Gender == 0).StageEndsAt = s.Now + 600; });
 		GameScene scene = game.EnterGameScene();
 		BreedLabDialog lab = ChoosePair(scene);
 		Assert.Equal(motherStage == 3, lab.breedBtn.enabled);

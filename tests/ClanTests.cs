@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using GameServer;
 using UnityEngine;
@@ -8,18 +7,8 @@ using Xunit;
 /// <summary>Clubs (J32), club chat (J30) and the club inbox (J31), from GameScene as the Player starts it.</summary>
 public class ClanTests
 {
-	const string MyId = "7";
-
-	/// <summary>A game whose player (level 4, when clubs open) is on the server and the device already.</summary>
-	static Game Start(Action<GameState, User> setUp = null)
-	{
-		string dir = Directory.CreateTempSubdirectory("game-").FullName;
-		Application.persistentDataPath = dir;
-		manager.PreferenceManager.SetUserId(MyId);
-		manager.PreferenceManager.getInstance().SetTutorialPassed(true);
-		manager.PreferenceManager.getInstance().SetHasName(true);
-		return new Game(dir, setUp: s => { User u = s.NewUser(MyId); u.Level = 4; u.FirstTime = false; setUp?.Invoke(s, u); });
-	}
+	/// <summary>A known player at level 4, when clubs open.</summary>
+	static Game StartAtClubLevel(out User me, Action<GameState, User> setUp = null) => Game.Known(out me, (s, u) => { u.Level = 4; setUp?.Invoke(s, u); });
 
 	/// <summary>A club of another player (its owner), with the given members besides.</summary>
 	static Clan AddClub(GameState s, string name, params User[] members)
@@ -47,7 +36,7 @@ public class ClanTests
 	public void BrowseJoinAndLeaveAClub()
 	{
 		Clan clan = null;
-		using var game = Start((s, me) => clan = AddClub(s, "Coral Reef"));
+		using var game = StartAtClubLevel(out User me, (s, u) => clan = AddClub(s, "Coral Reef"));
 		GameScene scene = game.EnterGameScene();
 		scene.initClanDialog(null);
 		game.RunUntil(() => scene.clanDialog.joinListgridView.GetComponentsInChildren<ClanItem>().Length == 1, "the join list");
@@ -61,22 +50,22 @@ public class ClanTests
 		Click(info.joinBtn);
 		Confirm(scene);
 		game.RunUntil(() => Me.clanData != null, "joining");
-		Assert.Contains(clan.Members, m => m.UserId == MyId && m.Role == "member");
+		Assert.Contains(clan.Members, m => m.UserId == me.Id && m.Role == "member");
 		Assert.Equal("2/20", info.membersCountLabel.text);
 
 		Assert.True(info.leaveBtn.gameObject.activeSelf);
 		Click(info.leaveBtn);
 		Confirm(scene);
 		game.RunUntil(() => Me.clanData == null, "leaving");
-		Assert.DoesNotContain(clan.Members, m => m.UserId == MyId);
-		Assert.Null(game.Server.State.Users[MyId].ClanId);
+		Assert.DoesNotContain(clan.Members, m => m.UserId == me.Id);
+		Assert.Null(game.Server.State.Users[me.Id].ClanId);
 		Assert.Empty(game.Errors);
 	}
 
 	[Fact]
 	public void SearchFindsClubsByName()
 	{
-		using var game = Start((s, me) => { AddClub(s, "Coral Reef"); AddClub(s, "Deep Sea"); });
+		using var game = StartAtClubLevel(out _, (s, me) => { AddClub(s, "Coral Reef"); AddClub(s, "Deep Sea"); });
 		GameScene scene = game.EnterGameScene();
 		scene.initClanDialog(null);
 		scene.clanDialog.SelectSearchTab("coral");
@@ -90,7 +79,7 @@ public class ClanTests
 	[Fact]
 	public void CreateAClubForCoinsThenEditIt()
 	{
-		using var game = Start();
+		using var game = StartAtClubLevel(out User me);
 		GameScene scene = game.EnterGameScene();
 		int coins = Me.coin;
 		scene.initClanDialog(null);
@@ -102,7 +91,7 @@ public class ClanTests
 		game.RunUntil(() => Me.clanData != null, "the new club");
 		Clan clan = game.Server.State.Clans.Values.Single();
 		Assert.Equal("Goldies", clan.Name);
-		Assert.Equal(MyId, clan.Members.Single(m => m.Role == "owner").UserId);
+		Assert.Equal(me.Id, clan.Members.Single(m => m.Role == "owner").UserId);
 		Assert.Equal(coins - ClanDialog.createClanPrice, Me.coin);
 
 		scene.initClanDialog(null);
@@ -119,7 +108,7 @@ public class ClanTests
 	[Fact]
 	public void TooFewCoinsForAClubOpensTheCoinShop()
 	{
-		using var game = Start((s, me) => me.Money = 10);
+		using var game = StartAtClubLevel(out _, (s, me) => me.Money = 10);
 		GameScene scene = game.EnterGameScene();
 		scene.initClanDialog(null);
 		scene.clanDialog.CreateClanTabSelected(false);
@@ -136,7 +125,7 @@ public class ClanTests
 	public void OwnerPromotesAndDemotesAMember()
 	{
 		Clan clan = null;
-		using var game = Start((s, me) => {
+		using var game = StartAtClubLevel(out _, (s, me) => {
 			User fin = s.NewUser(null);
 			fin.Name = "Fin";
 			clan = AddClub(s, "Coral Reef", me, fin);
@@ -162,7 +151,7 @@ public class ClanTests
 	[Fact]
 	public void ClubLevelsShowTheirBoosts()
 	{
-		using var game = Start((s, me) => {
+		using var game = StartAtClubLevel(out _, (s, me) => {
 			Clan clan = AddClub(s, "Coral Reef", me);
 			clan.Exp = 1500;
 		});
@@ -184,7 +173,7 @@ public class ClanTests
 	{
 		User fin = null;
 		Clan clan = null;
-		using var game = Start((s, me) => { fin = s.NewUser(null); fin.Name = "Fin"; clan = AddClub(s, "Coral Reef", me, fin); });
+		using var game = StartAtClubLevel(out _, (s, me) => { fin = s.NewUser(null); fin.Name = "Fin"; clan = AddClub(s, "Coral Reef", me, fin); });
 		GameScene scene = game.EnterGameScene();
 		scene.initChat();
 		scene.chatScript.messageInput.value = "hello all";
@@ -217,11 +206,11 @@ public class ClanTests
 	public void InboxInvitationsAreAcceptedOrRejected()
 	{
 		Clan reef = null, deep = null;
-		using var game = Start((s, me) => {
+		using var game = StartAtClubLevel(out User me, (s, u) => {
 			reef = AddClub(s, "Coral Reef");
 			deep = AddClub(s, "Deep Sea");
 			foreach (Clan c in new[] { reef, deep })
-				s.Inbox.Add(new InboxMessage { Id = s.NextId(), ToId = me.Id, SenderId = c.OwnerId, SenderName = "Owner", Type = "invite_to_clan", Time = s.Now,
+				s.Inbox.Add(new InboxMessage { Id = s.NextId(), ToId = u.Id, SenderId = c.OwnerId, SenderName = "Owner", Type = "invite_to_clan", Time = s.Now,
 					Extra = System.Text.Json.Nodes.JsonNode.Parse("{\"clan_id\":\"" + c.Id + "\",\"clan_name\":\"" + c.Name + "\",\"icon\":\"flag-3\"}") });
 		});
 		GameScene scene = game.EnterGameScene();
@@ -236,12 +225,12 @@ public class ClanTests
 		Confirm(scene);
 		game.RunUntil(() => Me.clanData != null && game.Server.State.Inbox.Count == 1, "joining by invitation");
 		Assert.Equal(reef.Id, Me.clanData.clanId);
-		Assert.Contains(reef.Members, m => m.UserId == MyId);
+		Assert.Contains(reef.Members, m => m.UserId == me.Id);
 
 		toDeep.Reject();
 		Confirm(scene);
 		game.RunUntil(() => game.Server.State.Inbox.Count == 0 && manager.MessageLogManager.GetInstance().inboxMessages.Count == 0, "the rejection");
-		Assert.DoesNotContain(deep.Members, m => m.UserId == MyId);
+		Assert.DoesNotContain(deep.Members, m => m.UserId == me.Id);
 		Assert.Empty(game.Errors);
 	}
 
@@ -250,7 +239,7 @@ public class ClanTests
 	{
 		User friend = null;
 		Clan clan = null;
-		using var game = Start((s, me) => {
+		using var game = StartAtClubLevel(out _, (s, me) => {
 			friend = s.NewUser(null);
 			friend.Friends.Add(me.Id);
 			me.Friends.Add(friend.Id);

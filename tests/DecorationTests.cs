@@ -29,8 +29,8 @@ public class DecorationTests
 	[Fact]
 	public void AMovedFlippedAndZoomedDecorationIsSavedByTheTimer()
 	{
-		using var game = new Game();
-		GameScene scene = ShopTests.Enter(game);
+		using var game = Game.Known(out _);
+		GameScene scene = game.EnterGameScene();
 		GameServer.User user = game.Server.State.Users.Values.Single();
 		GameServer.Item plant = user.Items.Single(i => i.ItemId == "22");
 		scene.onItemChange();
@@ -57,8 +57,8 @@ public class DecorationTests
 	[Fact]
 	public void SellingADecorationPaysItsPrice()
 	{
-		using var game = new Game();
-		GameScene scene = ShopTests.Enter(game);
+		using var game = Game.Known(out _);
+		GameScene scene = game.EnterGameScene();
 		GameServer.User user = game.Server.State.Users.Values.Single();
 		scene.onItemChange();
 		ItemController plant = Placed(scene, user, "22");
@@ -75,8 +75,8 @@ public class DecorationTests
 	[Fact]
 	public void TheLastStandableDecorationIsNotSold()
 	{
-		using var game = new Game();
-		GameScene scene = ShopTests.Enter(game);
+		using var game = Game.Known(out _);
+		GameScene scene = game.EnterGameScene();
 		GameServer.User user = game.Server.State.Users.Values.Single();
 		EventDelegate.Execute(ShopTests.OpenCategory(game, scene, s => s.decorButton).Single(t => t.title.text == "Rock").buyBtn.onClick);
 		EventDelegate.Execute(scene.itemBuyDialogScript.buyBtn.onClick);
@@ -95,8 +95,8 @@ public class DecorationTests
 	[Fact]
 	public void TheInventoryTakesAFishAndAnItemAndGivesThemBackOrSells()
 	{
-		using var game = new Game();
-		GameScene scene = ShopTests.Enter(game);
+		using var game = Game.Known(out _);
+		GameScene scene = game.EnterGameScene();
 		GameServer.User user = game.Server.State.Users.Values.Single();
 		int fish = DataManager.GetInstanse().birdObjects.Count;
 
@@ -136,8 +136,8 @@ public class DecorationTests
 	[Fact]
 	public void TheInventoryRefusesAnItemOverItsLimit()
 	{
-		var first = new Game();
-		ShopTests.Enter(first);
+		var first = Game.Known(out _);
+		first.EnterGameScene();
 		first.Close(keepServer: true);
 		GameServer.GameState state = first.Server.State;
 		GameServer.User user = state.Users.Values.Single();
@@ -145,8 +145,8 @@ public class DecorationTests
 		for (int i = 0; i < GameServer.Data.InventoryLimits[0]; i++)
 			state.AddItem(user, GameServer.Data.ItemById("21"), user.Cages[0].Id, null).InInventory = true;
 
-		using var game = new Game(Application.persistentDataPath, first);
-		GameScene scene = ShopTests.Enter(game);
+		using var game = new Game(first.DataPath, first);
+		GameScene scene = game.EnterGameScene();
 		Assert.Equal(GameServer.Data.InventoryLimits[0], DataManager.GetInstanse().userData.userInventoryItemsLimit);
 		scene.onItemChange();
 		Touch(Placed(scene, user, "22"));

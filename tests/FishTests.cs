@@ -22,36 +22,17 @@ public class FishTests
 	static bool Toasted(string message) =>
 		Object.FindObjectsOfType<ToastLabel>().Any(t => t.label.text == message || t.longLabel.text == message);
 
-	/// <summary>A new player who has seen the first-run tutorial, so nothing covers the tank.</summary>
-	static Game NewGame()
+	/// <summary>A teenage fish and an egg beside the pair in the player's tank (the server's state at the start).</summary>
+	static void AddYoungFish(GameServer.GameState state, GameServer.User user)
 	{
-		var game = new Game();
-		manager.PreferenceManager.getInstance().SetTutorialPassed(true);
-		return game;
-	}
-
-	/// <summary>A returning player whose tank also holds a teenage fish and an egg (the server's state at the start).</summary>
-	static Game WithYoungFish(out GameServer.User user)
-	{
-		GameServer.User made = null;
-		string dir = Directory.CreateTempSubdirectory("game-").FullName;
-		var game = new Game(dir, setUp: state =>
-		{
-			made = state.NewUser(null);
-			state.AddBird(made, GameServer.Data.FishById("101"), made.Cages[0].Id, "Teeny", 1, 2);
-			state.AddBird(made, GameServer.Data.FishById("101"), made.Cages[0].Id, "Eggy", 0, 1);
-			Application.persistentDataPath = dir;
-			PlayerPrefs.SetString(manager.PreferenceManager.ID, made.Id);
-			manager.PreferenceManager.getInstance().SetTutorialPassed(true);
-		});
-		user = made;
-		return game;
+		state.AddBird(user, GameServer.Data.FishById("101"), user.Cages[0].Id, "Teeny", 1, 2);
+		state.AddBird(user, GameServer.Data.FishById("101"), user.Cages[0].Id, "Eggy", 0, 1);
 	}
 
 	[Fact]
 	public void LookAtAFishLoadsItsPreview()
 	{
-		using Game game = NewGame();
+		using Game game = Game.Known(out _);
 		GameScene scene = game.EnterGameScene();
 		Directory.Delete(DataManager.GetInstanse().birdPackPath + "/1", true);
 		Tap(game, scene, "Daisy");
@@ -65,7 +46,7 @@ public class FishTests
 	[Fact]
 	public void SellAFishFromItsCard()
 	{
-		using Game game = NewGame();
+		using Game game = Game.Known(out _);
 		GameScene scene = game.EnterGameScene();
 		GameServer.User user = game.Server.State.Users.Values.Single();
 		Tap(game, scene, "Nemo");
@@ -80,7 +61,7 @@ public class FishTests
 	[Fact]
 	public void SellAFishFromTheFishList()
 	{
-		using Game game = NewGame();
+		using Game game = Game.Known(out _);
 		GameScene scene = game.EnterGameScene();
 		GameServer.User user = game.Server.State.Users.Values.Single();
 		EventDelegate.Execute(scene.birdButton.onClick);
@@ -97,7 +78,7 @@ public class FishTests
 	[Fact]
 	public void RenameAFish()
 	{
-		using Game game = NewGame();
+		using Game game = Game.Known(out _);
 		GameScene scene = game.EnterGameScene();
 		GameServer.User user = game.Server.State.Users.Values.Single();
 		BirdController fish = Tap(game, scene, "Nemo");
@@ -113,7 +94,7 @@ public class FishTests
 	[Fact]
 	public void GrowATeenAndHatchAnEggWithFeathers()
 	{
-		using Game game = WithYoungFish(out GameServer.User user);
+		using Game game = Game.Known(out GameServer.User user, AddYoungFish);
 		GameScene scene = game.EnterGameScene();
 		BirdController teen = Tap(game, scene, "Teeny");
 		scene.birdDialogScript.InstantGrow();
@@ -134,7 +115,7 @@ public class FishTests
 	[Fact]
 	public void QuickBreedRunsToItsEndAndTheCooldownIsSpedUp()
 	{
-		using Game game = NewGame();
+		using Game game = Game.Known(out _);
 		GameScene scene = game.EnterGameScene();
 		BirdController nemo = Tap(game, scene, "Nemo");
 		scene.birdDialogScript.Breed();
@@ -157,7 +138,7 @@ public class FishTests
 	[Fact]
 	public void VideoSpeedUpFromTheFishList()
 	{
-		using Game game = WithYoungFish(out GameServer.User user);
+		using Game game = Game.Known(out GameServer.User user, AddYoungFish);
 		GameScene scene = game.EnterGameScene();
 		EventDelegate.Execute(scene.birdButton.onClick);
 		game.RunFrames(2);
@@ -179,7 +160,7 @@ public class FishTests
 	[Fact]
 	public void TeenCannotBeSoldNorGrownWithoutFeathers()
 	{
-		using Game game = WithYoungFish(out GameServer.User user);
+		using Game game = Game.Known(out GameServer.User user, AddYoungFish);
 		user.Feather = 0;
 		GameScene scene = game.EnterGameScene();
 		BirdController teen = Tap(game, scene, "Teeny");

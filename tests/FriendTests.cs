@@ -6,25 +6,17 @@ public class FriendTests
 {
 	GameServer.User me, friend;
 
-	/// <summary>A returning player (its id kept on the device, a name set, the tutorial seen) with one friend, Bob, who has a tank of his own.</summary>
-	Game Start(System.Action<GameServer.GameState> setUp = null)
+	/// <summary>A known player with one friend, Bob, who has a tank of his own.</summary>
+	Game Start(System.Action<GameServer.GameState> setUp = null) => Game.Known(out _, (s, u) =>
 	{
-		var game = new Game(setUp: s =>
-		{
-			me = s.NewUser(null);
-			me.FirstTime = false;
-			friend = s.NewUser(null);
-			friend.Name = "Bob";
-			friend.Level = 5;
-			me.Friends.Add(friend.Id);
-			friend.Friends.Add(me.Id);
-			setUp?.Invoke(s);
-		});
-		manager.PreferenceManager.SetUserId(me.Id);
-		manager.PreferenceManager.getInstance().SetHasName(true);
-		manager.PreferenceManager.getInstance().SetTutorialPassed(true);
-		return game;
-	}
+		me = u;
+		friend = s.NewUser(null);
+		friend.Name = "Bob";
+		friend.Level = 5;
+		me.Friends.Add(friend.Id);
+		friend.Friends.Add(me.Id);
+		setUp?.Invoke(s);
+	});
 
 	/// <summary>A gift basket in the player's tank with a gift in it from a player who is not a friend.</summary>
 	static GameServer.Gift GiftFromStranger(GameServer.GameState s, GameServer.User to, string type, int goodId, long claimIn = 0)

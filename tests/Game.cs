@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -17,6 +18,8 @@ public sealed class Game : IDisposable
 {
 	public readonly GameServer.Server Server;
 	public readonly int Port;
+	/// <summary>The device's folder (persistentDataPath).</summary>
+	public readonly string DataPath;
 	public readonly List<string> Errors = new List<string>();
 	readonly Application.LogCallback log;
 
@@ -24,8 +27,10 @@ public sealed class Game : IDisposable
 	{
 		Port = previous?.Port ?? FreePort();
 		Server = previous?.Server ?? GameServer.Server.Start(Port);
+		DataPath = dataPath ?? Directory.CreateTempSubdirectory("game-").FullName;
+		Application.persistentDataPath = DataPath;
+		FreshProcess(previous?.DataPath == DataPath);
 		setUp?.Invoke(Server.State);
-		Application.persistentDataPath = dataPath ?? Directory.CreateTempSubdirectory("game-").FullName;
 		Application.Reset();
 		GlobalScene.ClearManagers();
 		Player.UseServer(Address);
@@ -33,6 +38,64 @@ public sealed class Game : IDisposable
 		Application.logMessageReceived += log;
 		Player.AddScenes();
 		Application.LoadLevel(0);
+	}
+
+	/// <summary>
+	/// A game of a player the server and this device know already: the server's user (made with
+	/// NewUser, its first start past), its id kept on the device with the tutorial seen, a name set,
+	/// music and sound on. setUp changes the server's state, or the device's, before the game starts.
+	/// </summary>
+	public static Game Known(out GameServer.User me, Action<GameServer.GameState, GameServer.User> setUp = null)
+	{
+		GameServer.User user = null;
+		var game = new Game(setUp: s =>
+		{
+			user = s.NewUser(null);
+			user.FirstTime = false;
+			manager.PreferenceManager.SetUserId(user.Id);
+			manager.PreferenceManager device = manager.PreferenceManager.getInstance();
+			device.SetTutorialPassed(true);
+			device.SetHasName(true);
+			device.SetMusic(1);
+			device.SetSound(1);
+			setUp?.Invoke(s, user);
+		});
+		me = user;
+		return game;
+	}
+
+	/// <summary>
+	/// The real game runs one game a process; here many run in one, so what a process starts with is
+	/// put back: the goal store's singleton (its save timer stopped) and, on another device, its file,
+	/// whose path is fixed at the process's first start; the SDKs' static events and cached ads, and the
+	/// advert manager that subscribes to them once a run; the game's static flags.
+	/// </summary>
+	static void FreshProcess(bool sameDevice)
+	{
+		const BindingFlags statics = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static;
+		FieldInfo goals = typeof(DbAdapter).GetField("instance", statics);
+		var store = (DbAdapter)goals.GetValue(null);
+		if (store != null)
+			((System.Threading.Timer)typeof(DbAdapter).GetField("timer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(store))?.Dispose();
+		goals.SetValue(null, null);
+		if (!sameDevice && File.Exists(util.Constants.GOAL_DATA_FILE_PATH))
+			File.Delete(util.Constants.GOAL_DATA_FILE_PATH);
+		foreach (string e in new[] { "onBillerReady", "onPurchaseCompleteEvent", "onPurchaseFailed" })
+			typeof(Unibiller).GetField(e, statics).SetValue(null, null);
+		Unibiller.testPaysNext = null;
+		typeof(AdvertManager).GetField("instance", statics).SetValue(null, null);
+		foreach (string e in new[] { "onAdStartedEvent", "onCachedAdAvailableEvent", "onAdFinishedEvent" })
+			typeof(Vungle).GetField(e, statics).SetValue(null, null);
+		typeof(Vungle).GetField("adReady", statics).SetValue(null, false);
+		AdColony.OnVideoStarted = null;
+		AdColony.OnV4VCResult = null;
+		AdColony.OnAdAvailabilityChange = null;
+		((HashSet<string>)typeof(AdColony).GetField("readyZones", statics).GetValue(null)).Clear();
+		BreedLabDialog.isRequestSentFlag = false;
+		BreedLabDialog.userCageId = "0";
+		InputController.gamePaused = false;
+		manager.ShopDataManager.IsInitialized = false;
+		manager.ShopDataManager.IsInventorySelected = false;
 	}
 
 	public string Address => "http://127.0.0.1:" + Port;
@@ -87,8 +150,8 @@ public sealed class Game : IDisposable
 	public void Close(bool keepServer)
 	{
 		Application.logMessageReceived -= log;
-		GlobalScene.ClearManagers();
 		Application.Reset();
+		GlobalScene.ClearManagers();
 		if (!keepServer) Server.Stop();
 	}
 }

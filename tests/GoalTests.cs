@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using GameServer;
 using manager;
@@ -9,38 +7,12 @@ using Xunit;
 /// <summary>Goals and level up (issue 12): a goal reached and claimed, "go" to its good, a goal skipped, a level reached.</summary>
 public class GoalTests
 {
-	/// <summary>
-	/// A new device has no goals file: the goal store is a process-wide singleton (its save timer
-	/// stopped here) and its file path is fixed at the process's first start, so both are reset.
-	/// </summary>
-	static void ForgetGoals()
+	/// <summary>A known player in their tank, with the goal list and the shop list loaded.</summary>
+	static GameScene EnterWithGoals(Game game)
 	{
-		var field = typeof(DbAdapter).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-		var old = (DbAdapter)field.GetValue(null);
-		if (old == null)
-			return;
-		((System.Threading.Timer)typeof(DbAdapter).GetField("timer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(old)).Dispose();
-		field.SetValue(null, null);
-		File.Delete(util.Constants.GOAL_DATA_FILE_PATH);
-	}
-
-	/// <summary>A returning player (the server knows them, the tutorial was seen) in their tank, with the goal list loaded.</summary>
-	static Game Start(out GameScene scene, Action<User> setUp = null)
-	{
-		ForgetGoals();
-		string dir = Directory.CreateTempSubdirectory("game-").FullName;
-		var game = new Game(dir, setUp: s =>
-		{
-			User u = s.NewUser(null);
-			u.FirstTime = false;
-			setUp?.Invoke(u);
-			Application.persistentDataPath = dir;
-			PlayerPrefs.SetString(PreferenceManager.ID, u.Id);
-			PreferenceManager.getInstance().SetTutorialPassed(true);
-		});
-		scene = game.EnterGameScene();
+		GameScene scene = game.EnterGameScene();
 		game.RunUntil(() => GoalManager.getInstance().GetCurrentGoals(false).Count > 0 && ShopDataManager.IsInitialized, "the goals and the shop list");
-		return game;
+		return scene;
 	}
 
 	static void TapChest() => DataManager.GetInstanse().itemObjects.Select(i => i.GetComponent<item.ItemController>()).OfType<ChestItem>().First().gameObject.SendMessage("OnMouseDown");
@@ -57,7 +29,8 @@ public class GoalTests
 	[Fact]
 	public void EmptyingTheChestCompletesAGoalThatIsClaimed()
 	{
-		using var game = Start(out GameScene scene);
+		using var game = Game.Known(out _);
+		GameScene scene = EnterWithGoals(game);
 		User user = game.Server.State.Users.Values.Single();
 		TapChest();
 		Assert.True(scene.goalCompleteDialogScript.IsOpen);
@@ -78,7 +51,8 @@ public class GoalTests
 	[Fact]
 	public void GoOpensTheShopAtTheGoalsGood()
 	{
-		using var game = Start(out GameScene scene);
+		using var game = Game.Known(out _);
+		GameScene scene = EnterWithGoals(game);
 		GoalItem row = OpenGoal(game, scene, "Buy a plant");
 		game.RunFrames(2);
 		Assert.True(row.GoToItemBtn.gameObject.activeSelf);
@@ -94,7 +68,8 @@ public class GoalTests
 	[InlineData(5)]
 	public void SkippingAGoalCostsFeathers(int feathers)
 	{
-		using var game = Start(out GameScene scene, u => u.Feather = feathers);
+		using var game = Game.Known(out _, (s, u) => u.Feather = feathers);
+		GameScene scene = EnterWithGoals(game);
 		User user = game.Server.State.Users.Values.Single();
 		GoalItem row = OpenGoal(game, scene, "Love your fish");
 		Assert.Equal("0 / 5", row.Value.text);
@@ -118,7 +93,8 @@ public class GoalTests
 	public void ExperienceToTheNextLevelShowsTheLevelUpAndTheRating()
 	{
 		// Level 4 with 10 experience to go: the chest gives 10; reaching level 5 asks for a rating.
-		using var game = Start(out GameScene scene, u => { u.Level = 4; u.Exp = Data.Leveling(4) - 10; });
+		using var game = Game.Known(out _, (s, u) => { u.Level = 4; u.Exp = Data.Leveling(4) - 10; });
+		GameScene scene = EnterWithGoals(game);
 		User user = game.Server.State.Users.Values.Single();
 		TapChest();
 		Assert.Equal(5, DataManager.GetInstanse().userData.level);

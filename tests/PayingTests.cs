@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using GameServer;
 using manager;
@@ -10,27 +8,6 @@ using Xunit;
 /// <summary>Paying (issue 15): coins and feathers behind the billing stand-in, the special offer, free videos, the ad icon.</summary>
 public class PayingTests
 {
-	/// <summary>A returning player (the server knows them, the tutorial was seen) in their tank.</summary>
-	static Game Start(out GameScene scene, Action<GameState, User> setUp = null)
-	{
-		// The billing plugin's events are static: games of earlier tests in this process leave
-		// their purchase handlers on them.
-		foreach (string e in new[] { "onBillerReady", "onPurchaseCompleteEvent" })
-			typeof(Unibiller).GetField(e, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-		string dir = Directory.CreateTempSubdirectory("game-").FullName;
-		var game = new Game(dir, setUp: s =>
-		{
-			User u = s.NewUser(null);
-			u.FirstTime = false;
-			setUp?.Invoke(s, u);
-			Application.persistentDataPath = dir;
-			PlayerPrefs.SetString(PreferenceManager.ID, u.Id);
-			PreferenceManager.getInstance().SetTutorialPassed(true);
-		});
-		scene = game.EnterGameScene();
-		return game;
-	}
-
 	/// <summary>What the store hands over for a paid order: the order data and its signature.</summary>
 	static string Receipt(string orderId) => MiniJSON.Json.Serialize(new Dictionary<string, object> {
 		["json"] = MiniJSON.Json.Serialize(new Dictionary<string, object> { ["orderId"] = orderId }), ["signature"] = "signed" });
@@ -43,7 +20,8 @@ public class PayingTests
 	[InlineData(true)]
 	public void AnUnpaidPurchaseCreditsNothing(bool offer)
 	{
-		using var game = Start(out GameScene scene, (s, u) => { if (offer) Offer(s, u); });
+		using var game = Game.Known(out _, (s, u) => { if (offer) Offer(s, u); });
+		GameScene scene = game.EnterGameScene();
 		User user = game.Server.State.Users.Values.Single();
 		int fish = user.Birds.Count;
 		if (offer)
@@ -67,7 +45,8 @@ public class PayingTests
 	[Fact]
 	public void PaidCoinsAreCheckedByTheServerAndCredited()
 	{
-		using var game = Start(out GameScene scene);
+		using var game = Game.Known(out _);
+		GameScene scene = game.EnterGameScene();
 		User user = game.Server.State.Users.Values.Single();
 		EventDelegate.Execute(scene.coinButton.onClick);
 		Assert.Equal("6000", scene.buyCoinsDialogScript.row2CoinLabel.text);
@@ -91,7 +70,8 @@ public class PayingTests
 	[Fact]
 	public void APaidSpecialOfferGivesItsCoinsFishAndTheme()
 	{
-		using var game = Start(out GameScene scene, Offer);
+		using var game = Game.Known(out _, Offer);
+		GameScene scene = game.EnterGameScene();
 		User user = game.Server.State.Users.Values.Single();
 		Assert.True(scene.specialOfferBtn.gameObject.activeSelf);
 		string left = scene.specialOfferTimeLbl.text;
@@ -112,7 +92,8 @@ public class PayingTests
 	[Fact]
 	public void AFeatherOfferIsPaidOnce()
 	{
-		using var game = Start(out GameScene scene, (s, u) => u.Offers.Add(new GameServer.Offer { Feathers = 30, Currency = "feather", Price = 20, DiscountPrice = 15, EndsAt = s.Now + 3600 }));
+		using var game = Game.Known(out _, (s, u) => u.Offers.Add(new GameServer.Offer { Feathers = 30, Currency = "feather", Price = 20, DiscountPrice = 15, EndsAt = s.Now + 3600 }));
+		GameScene scene = game.EnterGameScene();
 		User user = game.Server.State.Users.Values.Single();
 		scene.specialOfferDialog.Show();
 		scene.specialOfferDialog.BuyOffer();
@@ -126,7 +107,8 @@ public class PayingTests
 	[Fact]
 	public void AWatchedVideoGivesFeathers()
 	{
-		using var game = Start(out GameScene scene);
+		using var game = Game.Known(out _);
+		GameScene scene = game.EnterGameScene();
 		User user = game.Server.State.Users.Values.Single();
 		Vungle.MakeAdReady();
 		game.RunUntil(() => scene.getFreeSeastarBtn.gameObject.activeSelf, "the free feathers button");
@@ -141,7 +123,8 @@ public class PayingTests
 	[Fact]
 	public void TheAdIconsDialogSendsThePlayerAndRewardsThem()
 	{
-		using var game = Start(out GameScene scene);
+		using var game = Game.Known(out _);
+		GameScene scene = game.EnterGameScene();
 		User user = game.Server.State.Users.Values.Single();
 		game.RunUntil(() => AdManager.GetInstance().adIcon?.ready == true, "the ad icon");
 		AdIconScript icon = AdManager.GetInstance().adIcon;

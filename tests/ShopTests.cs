@@ -17,20 +17,13 @@ public class ShopTests
 		return scene.ShopDialogScript.uiGrid.GetComponentsInChildren<FlingerItem>();
 	}
 
-	/// <summary>A new player's tank, the first-run tutorial seen before, so no dialog is open.</summary>
-	internal static GameScene Enter(Game game)
-	{
-		PreferenceManager.getInstance().SetTutorialPassed(true);
-		return game.EnterGameScene();
-	}
-
 	static FlingerItem Tile(FlingerItem[] tiles, string title) => tiles.Single(t => t.title.text == title);
 
 	[Fact]
 	public void BrowsingShowsEachCategoryWithImagesAndMarks()
 	{
-		using var game = new Game();
-		GameScene scene = Enter(game);
+		using var game = Game.Known(out _);
+		GameScene scene = game.EnterGameScene();
 		FlingerItem[] fish = OpenCategory(game, scene, s => s.birdButton);
 		Assert.True(scene.ShopDialogScript.IsOpen);
 		Assert.Equal(GameServer.Data.Fish.Select(f => f.Name), fish.Select(t => t.title.text));
@@ -73,8 +66,8 @@ public class ShopTests
 	[Fact]
 	public void BuyingAFishPutsItInTheTank()
 	{
-		using var game = new Game();
-		GameScene scene = Enter(game);
+		using var game = Game.Known(out _);
+		GameScene scene = game.EnterGameScene();
 		GameServer.User user = game.Server.State.Users.Values.Single();
 		int fish = DataManager.GetInstanse().birdObjects.Count;
 		EventDelegate.Execute(Tile(OpenCategory(game, scene, s => s.birdButton), "Goldfish").buyBtn.onClick);
@@ -89,8 +82,8 @@ public class ShopTests
 	[Fact]
 	public void BuyingAnItemPutsItInTheTank()
 	{
-		using var game = new Game();
-		GameScene scene = Enter(game);
+		using var game = Game.Known(out _);
+		GameScene scene = game.EnterGameScene();
 		GameServer.User user = game.Server.State.Users.Values.Single();
 		EventDelegate.Execute(Tile(OpenCategory(game, scene, s => s.decorButton), "Rock").buyBtn.onClick);
 		Assert.True(scene.itemBuyDialogScript.IsOpen);
@@ -103,8 +96,8 @@ public class ShopTests
 	[Fact]
 	public void BuyingAThemeChangesTheBackground()
 	{
-		using var game = new Game();
-		GameScene scene = Enter(game);
+		using var game = Game.Known(out _);
+		GameScene scene = game.EnterGameScene();
 		GameServer.User user = game.Server.State.Users.Values.Single();
 		EventDelegate.Execute(Tile(OpenCategory(game, scene, s => s.themeButton), "Lagoon").buyBtn.onClick);
 		EventDelegate.Execute(scene.itemBuyDialogScript.buyBtn.onClick);
@@ -119,8 +112,8 @@ public class ShopTests
 	[Fact]
 	public void UnlockingAGoodSpendsFeathersAndIsKept()
 	{
-		using var game = new Game();
-		GameScene scene = Enter(game);
+		using var game = Game.Known(out _);
+		GameScene scene = game.EnterGameScene();
 		GameServer.User user = game.Server.State.Users.Values.Single();
 		FlingerItem angelfish = Tile(OpenCategory(game, scene, s => s.birdButton), "Angelfish");
 		scene.ShopDialogScript.UnlockGoods(angelfish.flingerItemData);
@@ -135,8 +128,8 @@ public class ShopTests
 	[Fact]
 	public void AFishAboveThePlayersLevelIsNotSold()
 	{
-		using var game = new Game();
-		GameScene scene = Enter(game);
+		using var game = Game.Known(out _);
+		GameScene scene = game.EnterGameScene();
 		EventDelegate.Execute(Tile(OpenCategory(game, scene, s => s.birdButton), "Angelfish").buyBtn.onClick);
 		game.RunFrames(2);
 		Assert.False(scene.birdBuyDialogScript.IsOpen);

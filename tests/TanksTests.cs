@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using GameServer;
 using UnityEngine;
@@ -14,7 +12,7 @@ public class TanksTests
 	[Fact]
 	public void SwitchToAnotherTank()
 	{
-		using var game = KnownPlayer.Start((s, u) => {
+		using var game = Game.Known(out _, (s, u) => {
 			u.Level = 3;
 			var c = s.AddCage(u);
 			c.Name = "Reef";
@@ -34,7 +32,7 @@ public class TanksTests
 	[Fact]
 	public void BuyATank()
 	{
-		using var game = KnownPlayer.Start((s, u) => u.Level = 3);
+		using var game = Game.Known(out _, (s, u) => u.Level = 3);
 		GameScene scene = game.EnterGameScene();
 		User user = game.Server.State.Users.Values.Single();
 		scene.InitCageCells();
@@ -52,7 +50,7 @@ public class TanksTests
 	[InlineData(3, 999)]
 	public void TankOutOfReachIsNotBought(int level, int money)
 	{
-		using var game = KnownPlayer.Start((s, u) => { u.Level = level; u.Money = money; });
+		using var game = Game.Known(out _, (s, u) => { u.Level = level; u.Money = money; });
 		GameScene scene = game.EnterGameScene();
 		scene.InitCageCells();
 		Tap(Cell(scene.cagesDialogScript, 1));
@@ -67,7 +65,7 @@ public class TanksTests
 	[Fact]
 	public void MakeATankTheDefault()
 	{
-		using var game = KnownPlayer.Start((s, u) => {
+		using var game = Game.Known(out _, (s, u) => {
 			u.Level = 3;
 			s.AddItem(u, Data.ItemById(Data.GiftBoxId), u.Cages[0].Id, null);
 			s.AddCage(u);
@@ -88,7 +86,7 @@ public class TanksTests
 	[Fact]
 	public void MoveAFishAndAnItemToAnotherTank()
 	{
-		using var game = KnownPlayer.Start((s, u) => { u.Level = 3; s.AddCage(u); });
+		using var game = Game.Known(out _, (s, u) => { u.Level = 3; s.AddCage(u); });
 		GameScene scene = game.EnterGameScene();
 		User user = game.Server.State.Users.Values.Single();
 		string target = user.Cages[1].Id;
@@ -124,20 +122,5 @@ public class TanksTests
 		scene.renameCageScript.Rename();
 		game.RunUntil(() => scene.cageNameLabel.text == "Reef", "the new name");
 		Assert.Equal("Reef", game.Server.State.Users.Values.Single().Cages[0].Name);
-	}
-}
-
-/// <summary>A player the server knows already (made and changed by the set-up), whose device remembers them.</summary>
-static class KnownPlayer
-{
-	public static Game Start(Action<GameState, User> setUp)
-	{
-		string dir = Directory.CreateTempSubdirectory("game-").FullName;
-		return new Game(dir, setUp: s => {
-			User u = s.NewUser(null);
-			setUp(s, u);
-			Application.persistentDataPath = dir;
-			PlayerPrefs.SetString(manager.PreferenceManager.ID, u.Id);
-		});
 	}
 }

@@ -642,19 +642,16 @@ namespace manager
 			object jsonObject = null;
 			try {
 				if (requestObject.errorMessage != null) {
-					requestObject.OnRequestOnError (requestObject.errorMessage);
+					requestObject.onError?.Invoke (requestObject.errorMessage);
 					return;
 				}
-				requestObject.OnGetStringResponse (requestObject.response);
-				try {
-					jsonObject = Json.Deserialize (requestObject.response);
-				} catch (Exception) {
-				}
+				requestObject.onGetStringResponse?.Invoke (requestObject.response);
+				jsonObject = Json.Deserialize (requestObject.response);
 				if (!(jsonObject is IDictionary) && !(jsonObject is IList)) {
-					requestObject.OnRequestOnError ("Bad response from server..");
+					requestObject.onError?.Invoke ("Bad response from server..");
 					return;
 				}
-				requestObject.OnRequestOnSuccess (jsonObject);
+				requestObject.onSuccess?.Invoke (jsonObject);
 			} catch (Exception ex) {
 				Debug.LogException (ex);
 				SendLog (ex);
@@ -774,27 +771,6 @@ namespace manager
 			public RequestOnSuccess onSuccess;
 			public RequestOnError onError;
 			public GetStringResponse onGetStringResponse;
-
-			public void OnRequestOnSuccess (object jsonObject)
-			{
-				if (onSuccess != null) {
-					onSuccess (jsonObject);
-				}
-			}
-
-			public void OnRequestOnError (string errorMessage)
-			{
-				if (onError != null) {
-					onError (errorMessage);
-				}
-			}
-
-			public void OnGetStringResponse (string response)
-			{
-				if (onGetStringResponse != null) {
-					onGetStringResponse (response);
-				}
-			}
 
 			/// <summary>
 			/// Removes all request listeners.
