@@ -133,6 +133,10 @@ public class ActionManager : MonoBehaviour
             case Actions.ACTION_FEED:
                 if (gameScene.hungerProgressBar.value < 0.9f)
                 {
+                    moneyIncrement = configData.hungerMoney;
+                    expIncrement = configData.hungerExp;
+                    sendingMoney += moneyIncrement;
+                    sendingExp += expIncrement;
                 }
                 else
                 {

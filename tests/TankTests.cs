@@ -201,6 +201,7 @@ public class TankTests
 		Assert.Equal(1f, scene.hungerProgressBar.value);
 		Back(game, scene);
 		game.RunUntil(() => user.Birds.First(b => b.Name == "Nemo").Hunger == 100, "hunger sent with syncCage");
+		Assert.Equal(1000 + DataManager.GetInstanse().userData.configData.hungerMoney, user.Money);
 	}
 
 	[Fact]
