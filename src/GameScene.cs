@@ -1817,6 +1817,7 @@ public class GameScene : GlobalScene
     {
         if (!breedCompletedScript.gameObject.activeSelf)
         {
+            breedCompletedScript.Show();
         }
     }
     

@@ -115,17 +115,23 @@ public class FishTests
 	[Fact]
 	public void QuickBreedRunsToItsEndAndTheCooldownIsSpedUp()
 	{
-		using Game game = Game.Known(out _);
+		using Game game = Game.Known(out GameServer.User user);
 		GameScene scene = game.EnterGameScene();
 		BirdController nemo = Tap(game, scene, "Nemo");
 		scene.birdDialogScript.Breed();
 		Assert.Equal(GameScene.GameMode.game_mode_invalid_state, GameScene.gameMode);
-		game.RunFrames(30);
-		scene.SkipBreeding();
+		// The pair swims to the nest; both arrivals send the request, the egg joins the tank.
+		game.RunUntil(() => DataManager.GetInstanse().birdObjects.Count == 3, "the egg");
+		Assert.Equal(data.BirdData.egg, DataManager.GetInstanse().birdObjects[2].birdData.age);
+		Assert.Contains(user.Birds, b => b.Stage == 1);
+		Assert.False(scene.breedCompletedScript.IsOpen);
+		game.RunFrames((int)(manager.BreedManager.ANIMATION_SECONDS * 30) + 5);
+		Assert.True(scene.breedCompletedScript.IsOpen);
 		Assert.Equal(GameScene.GameMode.game_mode_edit_bird, GameScene.gameMode);
 		Assert.False(nemo.birdData.canBreed);
 		Assert.False(Fish("Daisy").birdData.canBreed);
 
+		EventDelegate.Execute(scene.breedCompletedScript.okBtn.onClick);
 		nemo.birdObject.SendMessage("OnMouseDown");
 		game.RunUntil(() => scene.birdDialogScript.IsOpen, "the fish card");
 		Assert.True(scene.birdDialogScript.breedSpeedUpBtn.gameObject.activeSelf);
@@ -133,6 +139,24 @@ public class FishTests
 		game.RunFrames(1);
 		Assert.True(nemo.birdData.canBreed);
 		Assert.Equal("19", scene.feathersLabel.text);
+	}
+
+	/// <summary>Skipping before the pair reaches the nest sends the one request and ends the breeding at once.</summary>
+	[Fact]
+	public void SkippedQuickBreedStillBreedsOnce()
+	{
+		using Game game = Game.Known(out GameServer.User user);
+		GameScene scene = game.EnterGameScene();
+		Tap(game, scene, "Nemo");
+		scene.birdDialogScript.Breed();
+		game.RunFrames(1);
+		scene.SkipBreeding();
+		Assert.True(scene.breedCompletedScript.IsOpen);
+		Assert.Equal(GameScene.GameMode.game_mode_edit_bird, GameScene.gameMode);
+		game.RunUntil(() => DataManager.GetInstanse().birdObjects.Count == 3, "the egg");
+		game.RunFrames((int)(manager.BreedManager.ANIMATION_SECONDS * 30) + 5);
+		Assert.Equal(3, user.Birds.Count);
+		Assert.Equal(3, DataManager.GetInstanse().birdObjects.Count);
 	}
 
 	[Fact]

@@ -211,6 +211,19 @@ public class BirdAI : FishAI
         return timeScale;
     }
 
+    /// <summary>
+    /// Arrival messages of BreedManager.MoveBirdsToBreedPosition, sent by name when the swim ends.
+    /// </summary>
+    public void OnBreedFirstMoveCompleted()
+    {
+        BreedManager.GetInstanse().OnBreedFirstMoveCompleted();
+    }
+
+    public void OnBreedSecondMoveCompleted()
+    {
+        BreedManager.GetInstanse().OnBreedSecondMoveCompleted();
+    }
+
     #endregion Swim
 
     #region Food

@@ -367,6 +367,18 @@ namespace manager
                     );
         }
 
+        public void OnBreedFirstMoveCompleted()
+        {
+            firstBirdOnPosition = true;
+            StartAnimation();
+        }
+
+        public void OnBreedSecondMoveCompleted()
+        {
+            secondBirdOnPosition = true;
+            StartAnimation();
+        }
+
         private void StartAnimation()
         {
             // Runs from each bird's arrival callback. Only the second arrival starts the timer, so
@@ -389,6 +401,8 @@ namespace manager
             if(!isBreedRequestSent)
             {
                 isBreedRequestSent = true;
+                // A quick breed mixes no colours and brings no club exp, cage level or elixir.
+                BreedBirds(BREED_TYPE_PARENTS, 0, -1, -1);
             }
         }
 
@@ -584,11 +598,14 @@ namespace manager
         
         private void ShowBreedCompleteDialog()
         {
+            gameScene.InitBreedCompletedDialog();
         }
 
         #endregion
         public void Dispose()
         {
+            disposed = true;
+            DisposeTimerIfNotNull(animationCompleteTimer);
         }
 
         /// <summary>

@@ -71,6 +71,8 @@ public static class Player
 			camera.GetComponent<GameScene>().newsInfoBg.gameObject.SetActive(false);
 			// The roulette egg's label starts hidden (shown, it closes on a touch that misses the egg).
 			manager.LayoutManager.GetInstance().GetLayoutByName<RouletteEggDialog>(manager.LayoutManager.ROULETTE_EGG_DIALOG).gameObject.SetActive(false);
+			// The breed-complete dialog waits hidden (GameScene.InitBreedCompletedDialog shows it only then).
+			manager.LayoutManager.GetInstance().GetLayoutByName<BreedCompletedDialog>(manager.LayoutManager.BREED_COMPLETED_DIALOG).gameObject.SetActive(false);
 			// The club chat panel waits closed beyond the screen's right edge (Chat.Open slides it
 			// in by its width), so touches on the water do not land on it.
 			Chat chat = manager.LayoutManager.GetInstance().GetLayoutByName<Chat>(manager.LayoutManager.CHAT_DIALOG);
