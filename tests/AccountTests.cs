@@ -113,9 +113,8 @@ public class AccountTests : System.IDisposable
 	[Fact]
 	public void GoogleSignInLinksTheAccountAndSignOutLeavesIt()
 	{
-		using var game = Game.Known(out _);
+		using var game = Game.Known(out GameServer.User user);
 		GameScene scene = game.EnterGameScene();
-		GameServer.User user = game.Server.State.Users.Values.Single();
 		GooglePlayGames.PlayGamesPlatform.SetTestUser("g-42", "Marina");
 		ProfileTab profile = OpenProfile(game, scene);
 		Assert.Equal(StringsConstants.LOGIN_PROGRESS, profile.loginTxt.text);
@@ -167,9 +166,8 @@ public class AccountTests : System.IDisposable
 	[Fact]
 	public void FacebookLoginLinksTheAccount()
 	{
-		using var game = Game.Known(out _);
+		using var game = Game.Known(out GameServer.User user);
 		GameScene scene = game.EnterGameScene();
-		GameServer.User user = game.Server.State.Users.Values.Single();
 		FB.SetTestUser("fb-7");
 		ProfileTab profile = OpenProfile(game, scene);
 		Assert.True(profile.FBButton.activeSelf);

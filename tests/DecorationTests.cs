@@ -29,9 +29,8 @@ public class DecorationTests
 	[Fact]
 	public void AMovedFlippedAndZoomedDecorationIsSavedByTheTimer()
 	{
-		using var game = Game.Known(out _);
+		using var game = Game.Known(out GameServer.User user);
 		GameScene scene = game.EnterGameScene();
-		GameServer.User user = game.Server.State.Users.Values.Single();
 		GameServer.Item plant = user.Items.Single(i => i.ItemId == "22");
 		scene.onItemChange();
 		ItemController item = scene.GetItemById(plant.Id);
@@ -57,9 +56,8 @@ public class DecorationTests
 	[Fact]
 	public void SellingADecorationPaysItsPrice()
 	{
-		using var game = Game.Known(out _);
+		using var game = Game.Known(out GameServer.User user);
 		GameScene scene = game.EnterGameScene();
-		GameServer.User user = game.Server.State.Users.Values.Single();
 		scene.onItemChange();
 		ItemController plant = Placed(scene, user, "22");
 		Touch(plant);
@@ -75,9 +73,8 @@ public class DecorationTests
 	[Fact]
 	public void TheLastStandableDecorationIsNotSold()
 	{
-		using var game = Game.Known(out _);
+		using var game = Game.Known(out GameServer.User user);
 		GameScene scene = game.EnterGameScene();
-		GameServer.User user = game.Server.State.Users.Values.Single();
 		EventDelegate.Execute(ShopTests.OpenCategory(game, scene, s => s.decorButton).Single(t => t.title.text == "Rock").buyBtn.onClick);
 		EventDelegate.Execute(scene.itemBuyDialogScript.buyBtn.onClick);
 		game.RunUntil(() => user.Items.Any(i => i.ItemId == "21") && Placed(scene, user, "21") != null, "the rock in the tank");
@@ -95,9 +92,8 @@ public class DecorationTests
 	[Fact]
 	public void TheInventoryTakesAFishAndAnItemAndGivesThemBackOrSells()
 	{
-		using var game = Game.Known(out _);
+		using var game = Game.Known(out GameServer.User user);
 		GameScene scene = game.EnterGameScene();
-		GameServer.User user = game.Server.State.Users.Values.Single();
 		int fish = DataManager.GetInstanse().birdObjects.Count;
 
 		scene.onBirdChange();

@@ -46,9 +46,8 @@ public class FishTests
 	[Fact]
 	public void SellAFishFromItsCard()
 	{
-		using Game game = Game.Known(out _);
+		using Game game = Game.Known(out GameServer.User user);
 		GameScene scene = game.EnterGameScene();
-		GameServer.User user = game.Server.State.Users.Values.Single();
 		Tap(game, scene, "Nemo");
 		scene.birdDialogScript.confirmBirdSellDialog();
 		EventDelegate.Execute(scene.alertDialogScript.okButton.onClick);
@@ -61,9 +60,8 @@ public class FishTests
 	[Fact]
 	public void SellAFishFromTheFishList()
 	{
-		using Game game = Game.Known(out _);
+		using Game game = Game.Known(out GameServer.User user);
 		GameScene scene = game.EnterGameScene();
-		GameServer.User user = game.Server.State.Users.Values.Single();
 		EventDelegate.Execute(scene.birdButton.onClick);
 		game.RunFrames(2);
 		BirdListItem[] items = scene.birdListDialog.GetComponentsInChildren<BirdListItem>();
@@ -78,9 +76,8 @@ public class FishTests
 	[Fact]
 	public void RenameAFish()
 	{
-		using Game game = Game.Known(out _);
+		using Game game = Game.Known(out GameServer.User user);
 		GameScene scene = game.EnterGameScene();
-		GameServer.User user = game.Server.State.Users.Values.Single();
 		BirdController fish = Tap(game, scene, "Nemo");
 		scene.birdDialogScript.RenameBird();
 		Assert.Equal("Nemo", scene.renameBirdScript.input.value);

@@ -66,9 +66,8 @@ public class ShopTests
 	[Fact]
 	public void BuyingAFishPutsItInTheTank()
 	{
-		using var game = Game.Known(out _);
+		using var game = Game.Known(out GameServer.User user);
 		GameScene scene = game.EnterGameScene();
-		GameServer.User user = game.Server.State.Users.Values.Single();
 		int fish = DataManager.GetInstanse().birdObjects.Count;
 		EventDelegate.Execute(Tile(OpenCategory(game, scene, s => s.birdButton), "Goldfish").buyBtn.onClick);
 		Assert.True(scene.birdBuyDialogScript.IsOpen);
@@ -82,9 +81,8 @@ public class ShopTests
 	[Fact]
 	public void BuyingAnItemPutsItInTheTank()
 	{
-		using var game = Game.Known(out _);
+		using var game = Game.Known(out GameServer.User user);
 		GameScene scene = game.EnterGameScene();
-		GameServer.User user = game.Server.State.Users.Values.Single();
 		EventDelegate.Execute(Tile(OpenCategory(game, scene, s => s.decorButton), "Rock").buyBtn.onClick);
 		Assert.True(scene.itemBuyDialogScript.IsOpen);
 		EventDelegate.Execute(scene.itemBuyDialogScript.buyBtn.onClick);
@@ -96,9 +94,8 @@ public class ShopTests
 	[Fact]
 	public void BuyingAThemeChangesTheBackground()
 	{
-		using var game = Game.Known(out _);
+		using var game = Game.Known(out GameServer.User user);
 		GameScene scene = game.EnterGameScene();
-		GameServer.User user = game.Server.State.Users.Values.Single();
 		EventDelegate.Execute(Tile(OpenCategory(game, scene, s => s.themeButton), "Lagoon").buyBtn.onClick);
 		EventDelegate.Execute(scene.itemBuyDialogScript.buyBtn.onClick);
 		game.RunUntil(() => DataManager.GetInstanse().backGroundId == "3" && !scene.ShopDialogScript.IsOpen, "the new background");
@@ -112,9 +109,8 @@ public class ShopTests
 	[Fact]
 	public void UnlockingAGoodSpendsFeathersAndIsKept()
 	{
-		using var game = Game.Known(out _);
+		using var game = Game.Known(out GameServer.User user);
 		GameScene scene = game.EnterGameScene();
-		GameServer.User user = game.Server.State.Users.Values.Single();
 		FlingerItem angelfish = Tile(OpenCategory(game, scene, s => s.birdButton), "Angelfish");
 		scene.ShopDialogScript.UnlockGoods(angelfish.flingerItemData);
 		game.RunUntil(() => UnlockedGoodsManager.GetInstance().unlockedGoods.Count == 1, "the unlocked good");
