@@ -1449,9 +1449,10 @@ public class GameScene : GlobalScene
                       .SetEventValue(elixirCount));
                     if (elixirCount > 0)
                     {
-                        // The id and count strings are closed with "]" only after the last
+                        // The id and count strings are closed with "]" after the last
                         // configured entry or the single friend-mode hit. Other hits are followed
-                        // by ",".
+                        // by ",", and the lists are closed after the loop when the last entry
+                        // was not drawn.
                         if ((i + 1) == DataManager.GetInstanse().userData.configData.elixirDataList.Count || Global.currentViewMode == Global.ViewMode.viewModeFriend)
                         {
                             elixirsData += elixirToAdd.id + "]";
@@ -1469,7 +1470,11 @@ public class GameScene : GlobalScene
                     break;
                 }
             }
-            
+            if (!elixirsData.EndsWith("]"))
+            {
+                elixirsData = elixirsData.TrimEnd(',') + "]";
+                elixirCounts = elixirCounts.TrimEnd(',') + "]";
+            }
             HttpClientManager.getInstance().UpdateUserElixir(elixirsData, elixirCounts, requestObject);
         }
     }

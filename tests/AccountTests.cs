@@ -117,6 +117,7 @@ public class AccountTests : System.IDisposable
 		GameScene scene = game.EnterGameScene();
 		GooglePlayGames.PlayGamesPlatform.SetTestUser("g-42", "Marina");
 		ProfileTab profile = OpenProfile(game, scene);
+		Assert.True(profile.gplusSignInBtn.activeSelf && !profile.gplusSignOutBtn.activeSelf);
 		Assert.Equal(StringsConstants.LOGIN_PROGRESS, profile.loginTxt.text);
 		profile.GPlusSignIn();
 		game.RunUntil(() => user.GoogleId == "g-42", "the linked account");
@@ -153,7 +154,7 @@ public class AccountTests : System.IDisposable
 			Assert.Equal("7", restored.userLevelLabel.text);
 			Assert.Equal(2, manager.NewsManager.GetInstance().allNews.Count);
 			Assert.False(restored.friendsDialogScript.profileTabScript.gplusSignInBtn.activeSelf);
-			Assert.DoesNotContain(game.Errors, e => e.Contains("GameScene.Start"));
+			Assert.Empty(game.Errors);
 		}
 		else
 		{
@@ -274,15 +275,21 @@ public class AccountTests : System.IDisposable
 	}
 
 	[Fact]
-	public void BackKeySyncsTheTankThenQuitsWhenConfirmed()
+	public void BackKeyClosesADialogThenSyncsTheTankAndQuitsWhenConfirmed()
 	{
 		using var game = Game.Known(out _);
 		GameScene scene = game.EnterGameScene();
 		GameServer.Bird fish = game.Server.State.Users.Values.Single().Birds[0];
 		DataManager.GetInstanse().birdObjects.Single(b => b.birdData.userBirdId == fish.Id).birdData.happy = 40;
+		AlertDialog alert = scene.alertDialogScript;
+		// Back first closes an open dialog, with no exit prompt.
+		scene.settingsDialog.Show();
 		Input.SetKeyDown(KeyCode.Escape);
 		game.RunFrames(1);
-		AlertDialog alert = scene.alertDialogScript;
+		Assert.False(scene.settingsDialog.IsOpen);
+		Assert.False(alert.IsOpen);
+		Input.SetKeyDown(KeyCode.Escape);
+		game.RunFrames(1);
 		Assert.True(alert.IsOpen);
 		Assert.Equal(StringsConstants.exitGameMessage, alert.description.text);
 		game.RunUntil(() => fish.Happiness == 40, "the synced tank");

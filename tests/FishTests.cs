@@ -22,11 +22,11 @@ public class FishTests
 	static bool Toasted(string message) =>
 		Object.FindObjectsOfType<ToastLabel>().Any(t => t.label.text == message || t.longLabel.text == message);
 
-	/// <summary>A teenage fish and an egg beside the pair in the player's tank (the server's state at the start).</summary>
+	/// <summary>A teenage fish and an egg of the parents' colours beside the pair in the player's tank (the server's state at the start).</summary>
 	static void AddYoungFish(GameServer.GameState state, GameServer.User user)
 	{
 		state.AddBird(user, GameServer.Data.FishById("101"), user.Cages[0].Id, "Teeny", 1, 2);
-		state.AddBird(user, GameServer.Data.FishById("101"), user.Cages[0].Id, "Eggy", 0, 1);
+		state.AddBird(user, GameServer.Data.FishById("101"), user.Cages[0].Id, "Eggy", 0, 1).EggType = manager.BreedManager.BREED_TYPE_PARENTS;
 	}
 
 	[Fact]
@@ -99,7 +99,8 @@ public class FishTests
 		Assert.Equal(data.BirdData.adult, teen.birdData.age);
 
 		BirdController egg = Fish("Eggy");
-		egg.birdObject.GetComponent<SpineEggBird>().ShowEggDialog();
+		// A touch on the egg's body (its collider sits above the pivot).
+		game.Touch(Camera.main.WorldToScreenPoint(egg.birdObject.transform.position + new Vector3(0, 0.2f, 0)));
 		Assert.True(scene.eggDialogScript.IsOpen);
 		EventDelegate.Execute(scene.eggDialogScript.hatchBtn.onClick);
 		game.RunUntil(() => Fish("Eggy").birdObject.GetComponent<FishAI>() != null, "the egg to hatch");

@@ -120,6 +120,15 @@ public sealed class Game : IDisposable
 		return Find<LoadingScene>().alertDialogScript;
 	}
 
+	/// <summary>A touch that begins at this screen point, as Unity reports it for one frame.</summary>
+	public void Touch(Vector2 at)
+	{
+		Input.mousePosition = at;
+		Input.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
+		RunFrames(1);
+		Input.SetTouches();
+	}
+
 	public void RunFrames(int count)
 	{
 		for (int i = 0; i < count; i++) Application.RunFrame();

@@ -99,6 +99,9 @@ public class GoalTests
 		TapChest();
 		Assert.Equal(5, DataManager.GetInstanse().userData.level);
 		Assert.Equal("5", scene.userLevelLabel.text);
+		// The level-up waits for the goal's reward dialog that the chest opened.
+		Assert.False(scene.levelUpDialogScript.IsOpen);
+		scene.goalCompleteDialogScript.Hide();
 		Assert.True(scene.levelUpDialogScript.IsOpen);
 		Assert.Equal("5", scene.levelUpDialogScript.level.text);
 		EventDelegate.Execute(scene.levelUpDialogScript.okButton.onClick);

@@ -22,15 +22,6 @@ public class TankTests
 		EventDelegate.Execute(scene.alertDialogScript.cancelButton.onClick);
 	}
 
-	/// <summary>A touch that begins at this screen point, as Unity reports it for one frame.</summary>
-	static void Touch(Game game, Vector2 at)
-	{
-		Input.mousePosition = at;
-		Input.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
-		game.RunFrames(1);
-		Input.SetTouches();
-	}
-
 	/// <summary>The tank's item of this kind (Game.Find would add one to a placeholder).</summary>
 	static T Item<T>() where T : ItemController => DataManager.GetInstanse().itemObjects.Select(i => i.GetComponent<ItemController>()).OfType<T>().First();
 
@@ -60,11 +51,19 @@ public class TankTests
 	}
 
 	[Fact]
-	public void PetAFishPaysAtTheNextSync()
+	public void PetAFishPaysAtTheNextSyncButNotThroughADialog()
 	{
 		using var game = Game.Known(out User user, (s, u) => u.Birds.First(b => b.Name == "Nemo").Happiness = 40);
 		GameScene scene = game.EnterGameScene();
 		creature.BirdController nemo = DataManager.GetInstanse().birdObjects.First(b => b.birdData.name == "Nemo");
+		// A touch does not reach the fish through an open dialog.
+		scene.goalsDialogScript.Show();
+		nemo.birdObject.SendMessage("OnMouseUp");
+		Assert.Equal(40, nemo.birdData.happy);
+		// A touch beside the ready dialog closes it.
+		game.RunUntil(() => scene.goalsDialogScript.IsReady, "the dialog's show tween");
+		game.Touch(new Vector2(5, 5));
+		Assert.False(scene.goalsDialogScript.IsOpen);
 		nemo.birdObject.SendMessage("OnMouseUp");
 		Assert.Equal(nemo.birdData.maxValue, nemo.birdData.happy);
 		Assert.Equal(1002, DataManager.GetInstanse().userData.coin);
@@ -123,21 +122,24 @@ public class TankTests
 	{
 		using var game = Game.Known(out User user, (s, u) => u.Level = 3);
 		GameScene scene = game.EnterGameScene();
-		// The config lets every elixir drop once.
+		// The config lets every elixir but the last drop once.
 		foreach (data.ElixirData e in DataManager.GetInstanse().userData.configData.elixirDataList)
 		{
 			e.chestProbability = 0;
 			e.countProbability = new[] { new data.ElixirData.CountProbability { countProbability = 100, count = 1 } };
 		}
+		DataManager.GetInstanse().userData.configData.elixirDataList.Last().chestProbability = 100;
 		Item<ChestItem>().gameObject.SendMessage("OnMouseDown");
-		Assert.Equal(3, scene.userElixirsList.Count);
-		game.RunUntil(() => user.Elixirs.Count == 3 && user.Elixirs.Values.All(c => c == 1), "UpdateUserElixir");
+		Assert.Equal(2, scene.userElixirsList.Count);
+		game.RunUntil(() => user.Elixirs.Count == 2 && user.Elixirs.Values.All(c => c == 1), "UpdateUserElixir");
 		game.RunUntil(() => user.Money == 1050 && user.Feather == 21, "chest_money from setOpenChest, chest_feather from syncCage");
 		Assert.Equal(10, user.Exp);
 		ElixirPopupPrefab popup = scene.userElixirsList[0].GetComponent<ElixirPopupPrefab>();
 		game.RunUntil(() => popup.isReady, "the elixir to land");
-		popup.ClaimElixir();
-		Assert.Equal(2, scene.userElixirsList.Count);
+		// The chest's goal reward dialog is closed first: a touch does not go through it.
+		scene.goalCompleteDialogScript.Hide();
+		game.Touch(Camera.main.WorldToScreenPoint(popup.transform.position));
+		Assert.Single(scene.userElixirsList);
 		game.RunUntil(() => popup == null, "the claimed elixir to fly away");
 	}
 
@@ -194,7 +196,7 @@ public class TankTests
 		Assert.Equal(0.6f, scene.hungerProgressBar.value, 3);
 		scene.onFeedChange();
 		creature.BirdController nemo = DataManager.GetInstanse().birdObjects.First(b => b.birdData.name == "Nemo");
-		Touch(game, Camera.main.WorldToScreenPoint(nemo.birdObject.transform.position));
+		game.Touch(Camera.main.WorldToScreenPoint(nemo.birdObject.transform.position));
 		Assert.Equal(4, scene.foodList.Count);
 		game.RunUntil(() => nemo.birdData.hunger == 100, "Nemo to eat two pellets, 50 each");
 		game.RunFrames(160);
@@ -214,7 +216,7 @@ public class TankTests
 		at.y -= 0.8f;
 		Vector2 screen = Camera.main.WorldToScreenPoint(new Vector3(at.x, at.y, 0));
 		float before = Vector2.Distance(fish.position, at);
-		Touch(game, screen);
+		game.Touch(screen);
 		game.RunFrames(15);
 		Assert.True(Vector2.Distance(fish.position, at) > before);
 		Assert.Contains(GameObject.FindObjectsOfType<GameObject>(), g => g.name.StartsWith("ScreenTouchParticleSystem") && g.activeSelf);

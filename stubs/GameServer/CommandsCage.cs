@@ -1,7 +1,6 @@
 // Stand-in for the game's server: tanks, fish, items, themes, shop, inventory, chest, breeding
 // and the resources (files to download) that go with them.
 using System.Text.Json.Nodes;
-using System.Text.RegularExpressions;
 
 namespace GameServer
 {
@@ -154,8 +153,8 @@ namespace GameServer
 		/// <summary>Adds elixirs: elixirIds and elixirCounts are JSON arrays of the same length.</summary>
 		public static JsonNode UpdateUserElixir(Call c)
 		{
-			var ids = Regex.Matches(c["elixirIds"] ?? "", @"\d+").Select(m => int.Parse(m.Value)).ToList();
-			var counts = Regex.Matches(c["elixirCounts"] ?? "", @"-?\d+").Select(m => int.Parse(m.Value)).ToList();
+			var ids = c.R.Json("elixirIds").AsArray().Select(n => (int)n).ToList();
+			var counts = c.R.Json("elixirCounts").AsArray().Select(n => (int)n).ToList();
 			for (int i = 0; i < Math.Min(ids.Count, counts.Count); i++)
 				c.Me.Elixirs[ids[i]] = Math.Max(0, c.Me.Elixirs.GetValueOrDefault(ids[i]) + counts[i]);
 			return Ok();

@@ -3,10 +3,12 @@
 // server's address the process's default proxy (the game's own URLs stay as written), loads
 // scene 0 and runs frames until Application.Quit.
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Threading;
 using UnityEngine;
+using L = manager.LayoutManager;
 
 public static class Player
 {
@@ -33,8 +35,29 @@ public static class Player
 		WebRequest.DefaultWebProxy = proxy;
 	}
 
+	/// <summary>The scene's dialogs under "Dialog Container": layout name, then the dialog's script.</summary>
+	static readonly object[] Dialogs =
+	{
+		L.BIRD_DIALOG, typeof(BirdDialog), L.FRIENDS_BIRD_DIALOG, typeof(FriendsBirdDialog), L.CAGES_DIALOG, typeof(CagesDialog),
+		L.GOALS_DIALOG, typeof(GoalsDialog), L.CAGES_SWITCH_PANEL, typeof(CagesDialog), L.ITEM_PROPERTIES, typeof(ItemPropertiesDialog),
+		L.RENAME_CONTAINER, typeof(RenameBird), L.CAGE_RENAME_CONTAINER, typeof(RenameCage), L.PROFILE_RENAME_CONTAINER, typeof(Rename),
+		L.ALL_CLEAN_DIALOG, typeof(AllCleanDialog), L.BREED_COMPLETED_DIALOG, typeof(BreedCompletedDialog), L.SHOP_DIALOG, typeof(ShopDialog),
+		L.GOAL_COMPLETE, typeof(GoalCompleteDialog), L.SCREEN_SHOT, typeof(ScreenShotDialog), L.ALERT_DIALOG, typeof(AlertDialog),
+		L.LEVEL_UP_DIALOG, typeof(LevelUpDialog), L.TUTORIAL_DIALOG, typeof(TutorialDialog), L.TUTORIAL_DIALOG_DYNAMIC, typeof(TutorialDialogDynamic),
+		L.FRIENDS_DIALOG, typeof(FriendsDialog), L.BIRD_BUY_DIALOG, typeof(BirdBuyDialog), L.ITEM_BUY_DIALOG, typeof(ItemBuyDialog),
+		L.GIFTS_LIST_DIALOG, typeof(GiftsListDialog), L.GIFT_DIALOG, typeof(GiftDialog), L.CLAIMED_GIFT_DIALOG, typeof(ClaimedGiftDialog),
+		L.GIFT_CONTENT_DIALOG, typeof(GiftContentDialog), L.EGG_DIALOG, typeof(EggDialog), L.BUY_COINS_DIALOG, typeof(BuyCoinsDialog),
+		L.BUY_FEATHERS_DIALOG, typeof(BuyFeathersDialog), L.PRODUCER_ITEM_DIALOG, typeof(ProducerItemDialog), L.SETTINGS_DIALOG, typeof(SettingsDialog),
+		L.HELP_DIALOG, typeof(HelpDialog), L.BREED_LAB_DIALOG, typeof(BreedLabDialog), L.CLAN_DIALOG, typeof(ClanDialog),
+		L.GIFT_CLAIM_DIALOG, typeof(GiftClaimDialog), L.EGG_TYPES_DIALOG, typeof(EggTypesDialog), L.ROULETTE_EGG_DIALOG, typeof(RouletteEggDialog),
+		L.BOOST_INFO_DIALOG, typeof(BoostInfoDialog), L.SPECIAL_OFFER_DIALOG, typeof(SpecialOfferDialog), L.BIRD_LIST_DIALOG, typeof(BirdListDialog),
+		L.NEWS_DIALOG, typeof(NewsDialog),
+	};
+
 	public static void AddScenes()
 	{
+		// The Resources folder's placeholder files (the eggs' skeletons).
+		Resources.folder = Path.Combine(AppContext.BaseDirectory, "Resources");
 		Application.AddScene("LoadingScene", delegate
 		{
 			MainCamera().AddComponent<LoadingScene>();
@@ -49,6 +72,19 @@ public static class Player
 			camera.AddComponent<GameScene>();
 			camera.AddComponent<ActionManager>();
 			new GameObject("ScreenLayer").AddComponent<ScreenController>();
+			// The dialogs sit under "Dialog Container", where InputController lists them.
+			GameObject container = new GameObject("Dialog Container");
+			for (int i = 0; i < Dialogs.Length; i += 2)
+			{
+				var dialog = (Component)typeof(L).GetMethod("GetLayoutByName").MakeGenericMethod((Type)Dialogs[i + 1]).Invoke(L.GetInstance(), new[] { Dialogs[i] });
+				dialog.transform.parent.parent = container.transform;
+			}
+			// The profile's Google sign-out button waits hidden until a sign-in.
+			L.GetInstance().GetLayoutByName<FriendsDialog>(L.FRIENDS_DIALOG).profileTabScript.gplusSignOutBtn.SetActive(false);
+			// The elixir popup prefab is touched through its collider.
+			GameObject elixirPopup = Resources.Load<GameObject>("Prefabs/ElixirPopup");
+			if (elixirPopup.GetComponents<BoxCollider2D>().Length == 0)
+				elixirPopup.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
 			// The shop button opens the shop (GameScene binds it again after each tank switch).
 			EventDelegate.Add(camera.GetComponent<GameScene>().shopBtn.onClick, delegate { camera.GetComponent<GameScene>().ShopDialogScript.Show(); });
 			// The loading overlays.

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -70,7 +71,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Stand-in: one frame. A pending scene swap (every object not kept by
-		/// DontDestroyOnLoad is destroyed, then the scene's build runs), Start for scripts not
+		/// DontDestroyOnLoad is destroyed, newest first, then the scene's build runs), Start for scripts not
 		/// started, Update, coroutines, Invoke timers, LateUpdate, the destroy queue; then game time
 		/// moves on by one step.</summary>
 		public static void RunFrame()
@@ -100,7 +101,9 @@ namespace UnityEngine
 		{
 			int level = pendingLevel;
 			pendingLevel = -1;
-			foreach (GameObject go in Scene.objects.ToArray())
+			// Newest first, so the camera the scene began with is still there for the scripts'
+			// OnDestroy (Unity promises no order).
+			foreach (GameObject go in Enumerable.Reverse(Scene.objects.ToArray()))
 				if (go.transform.m_Parent == null && !go.keep) Scene.DestroyNow(go);
 			loadedLevel = level;
 			loadedLevelName = scenes[level].Key;
@@ -113,7 +116,7 @@ namespace UnityEngine
 		/// the input, and sets game time back to zero.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in Scene.objects.ToArray())
+			foreach (GameObject go in Enumerable.Reverse(Scene.objects.ToArray()))
 				if (go.transform.m_Parent == null) Scene.DestroyNow(go);
 			Scene.objects.Clear();
 			Scene.behaviours.Clear();

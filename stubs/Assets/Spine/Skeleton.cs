@@ -1,6 +1,6 @@
 // Stand-in for the Spine runtime's skeleton model (SkeletonData, Skeleton, Bone, Slot, Skin and
-// their setup data). No skeleton files are read: slots, skins and animations are found by name and
-// made blank on first request; colours and bone scales are kept and copied as Spine does.
+// their setup data). Of a skeleton file only the size is read (SkeletonDataAsset): slots, skins and
+// animations are found by name and made blank on first request; colours and bone scales are kept and copied as Spine does.
 using System.Collections.Generic;
 
 namespace Spine
