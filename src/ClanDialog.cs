@@ -690,8 +690,6 @@ public class ClanDialog : Dialog {
 			}
 			else
 			{
-				ActionManager.getInstanse().DoAction(ActionManager.Actions.ACTION_CREATE_CLAN);
-				
 				DialogManager.GetInstance().ShowLoadingScreen();
 				
 				if(clanRequired.value.Equals(string.Empty))

@@ -2998,9 +2998,6 @@ public class GameScene : GlobalScene
                 }
 
                 DataLoader.getInstance().downloadDataPath.Add(DataManager.GetInstanse().backgroundPath);
-
-
-                ActionManager.getInstanse().DoAction(ActionManager.Actions.ACTION_BUY_THEME, itmData, false);
             });
 
             DataManager.GetInstanse().userData.currentTheme = itmData.ItemId;
@@ -3849,7 +3846,7 @@ public class GameScene : GlobalScene
         byte[] bytes = screenShot.EncodeToPNG();
         // Each screenshot overwrites the same file.
         string path = string.Format(@"{0}/screenshot.png", Constants.SCREENSHOT_PATH);
-        FileStream stream = File.OpenWrite(path);
+        FileStream stream = File.Create(path);
         stream.Write(bytes, 0, bytes.Length);
         stream.Close();
 

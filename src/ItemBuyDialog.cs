@@ -71,6 +71,7 @@ public class ItemBuyDialog : Dialog
 					IDictionary resObj = (IDictionary)response;
 					gameScene.RunOnMainThread(new GlobalScene.Runnable( ()=>{
 						GoalManager.getInstance().SpendCoin(((ShopItemData)itmData).SalePrice);
+						ActionManager.getInstanse().DoAction(ActionManager.Actions.ACTION_BUY_THEME, itmData, false);
 						gameScene.SetCurentTheme(itmData);
 					}));
 				};

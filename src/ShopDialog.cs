@@ -535,7 +535,6 @@ public class ShopDialog : Dialog
 				DialogManager.GetInstance().HideLoadingScreen();
 
 				int unlockId = Util.OptInt(jsonObject, "unlock_id", 0);
-				UnlockedGoodsManager.GetInstance().unlockedGoods.Add(new UserUnlockedGoodData(type, unlockId, int.Parse(code)));
 			}));
 
 		};

@@ -212,7 +212,10 @@ public class AccountTests : System.IDisposable
 		using var game = Game.Known(out _);
 		GameScene scene = game.EnterGameScene();
 		string file = util.Constants.SCREENSHOT_PATH + "/screenshot.png";
+		Screen.width *= 2;
 		scene.ScreenShot();
+		Screen.width /= 2;
+		scene.ScreenShot(); // a smaller one replaces it
 		try
 		{
 			byte[] png = System.IO.File.ReadAllBytes(file);

@@ -79,17 +79,22 @@ public class ClanTests
 	[Fact]
 	public void CreateAClubForCoinsThenEditIt()
 	{
-		using var game = StartAtClubLevel(out User me);
+		using var game = StartAtClubLevel(out User me, (s, u) => AddClub(s, "Coral Reef"));
 		GameScene scene = game.EnterGameScene();
 		int coins = Me.coin;
 		scene.initClanDialog(null);
 		ClanDialog dialog = scene.clanDialog;
 		dialog.CreateClanTabSelected(false);
+		dialog.clanName.value = "Coral Reef"; // taken: nothing is charged or created
+		dialog.CreateClan();
+		game.RunUntil(() => !scene.loadingDialog.isOpen, "the refusal");
+		Assert.Equal(coins, Me.coin);
+		Assert.True(dialog.IsOpen);
 		dialog.clanName.value = "Goldies";
 		dialog.clanDesc.value = "For goldfish";
 		dialog.CreateClan();
 		game.RunUntil(() => Me.clanData != null, "the new club");
-		Clan clan = game.Server.State.Clans.Values.Single();
+		Clan clan = game.Server.State.Clans.Values.Single(c => c.Name != "Coral Reef");
 		Assert.Equal("Goldies", clan.Name);
 		Assert.Equal(me.Id, clan.Members.Single(m => m.Role == "owner").UserId);
 		Assert.Equal(coins - ClanDialog.createClanPrice, Me.coin);
@@ -180,6 +185,9 @@ public class ClanTests
 		scene.chatScript.Send();
 		game.RunUntil(() => Rows(scene).Contains("hello all"), "my message in the chat");
 		Assert.Equal("hello all", System.Net.WebUtility.UrlDecode(clan.Chat.Last().Message));
+		scene.chatScript.messageInput.value = "fish & chips 100%";
+		scene.chatScript.Send();
+		game.RunUntil(() => Rows(scene).Contains("fish & chips 100%"), "my next message in the open chat");
 		scene.initChat();
 
 		// While the chat is closed another member writes and a new player joins: the next poll
@@ -193,9 +201,9 @@ public class ClanTests
 			clan.Chat.Add(new ChatMessage { Id = "m2", Time = game.Server.State.NextChatTime(), Type = "message", SenderId = fin.Id, SenderName = "Fin", Message = "hi%20there" });
 		}
 		game.RunFrames((int)(Me.configData.pullingSeconds / Time.deltaTime) + 1);
-		game.RunUntil(() => manager.ClanChatManager.GetInstance().GetChatItemDataList().Count == 2, "the poll");
+		game.RunUntil(() => manager.ClanChatManager.GetInstance().GetChatItemDataList().Count == 3, "the poll");
 		scene.initChat();
-		Assert.Equal(new[] { "hi there", "hello all" }, Rows(scene));
+		Assert.Equal(new[] { "hi there", "fish & chips 100%", "hello all" }, Rows(scene));
 		Assert.Contains(Me.clanData.getMembersDataList(), m => m.userId == "99");
 		Assert.Empty(game.Errors);
 	}

@@ -37,6 +37,8 @@ public class DecorationTests
 		float x = item.transform.position.x;
 		Touch(item, -100, 0);
 		Assert.True(item.transform.position.x < x);
+		ItemController feeder = Placed(scene, user, GameServer.Data.FeederId);
+		Touch(feeder, 100, 0);
 		Touch(item);
 		ItemPropertiesDialog properties = scene.itemPropertiesDialogScript;
 		Assert.True(properties.IsOpen);
@@ -51,6 +53,8 @@ public class DecorationTests
 		Assert.StartsWith("dir:", plant.Position);
 		Assert.Contains(",x:" + screenX + ",", plant.Position);
 		Assert.EndsWith(",flip:-1,zoom:0.3", plant.Position);
+		int feederY = (int)Camera.main.WorldToScreenPoint(feeder.transform.position).y;
+		Assert.StartsWith("dir:0,x:300,y:" + feederY + ",", user.Items.Single(i => i.ItemId == GameServer.Data.FeederId).Position);
 	}
 
 	[Fact]

@@ -60,7 +60,7 @@ public class ShopTests
 		third.EnterGameScene();
 		third.RunUntil(() => PreferenceManager.getInstance().GetShopItemsVersion() == 2, "the new catalogue");
 		Assert.Equal("Goldfish", ((ShopBirdData)ShopDataManager.GetInstance().birds[0]).Title);
-		Assert.Contains("\"name\":\"Goldfish\"", File.ReadAllText(path));
+		Assert.Equal("Goldfish", System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(path))["parrots"][0]["name"].ToString());
 	}
 
 	[Fact]
@@ -104,21 +104,16 @@ public class ShopTests
 		Assert.Equal(700, user.Money);
 		game.RunFrames(5);
 		Assert.Equal("700", scene.coinsLabel.text);
-	}
 
-	[Fact]
-	public void UnlockingAGoodSpendsFeathersAndIsKept()
-	{
-		using var game = Game.Known(out GameServer.User user);
-		GameScene scene = game.EnterGameScene();
-		FlingerItem angelfish = Tile(OpenCategory(game, scene, s => s.birdButton), "Angelfish");
-		scene.ShopDialogScript.UnlockGoods(angelfish.flingerItemData);
-		game.RunUntil(() => UnlockedGoodsManager.GetInstance().unlockedGoods.Count == 1, "the unlocked good");
-		UserUnlockedGoodData good = UnlockedGoodsManager.GetInstance().unlockedGoods[0];
-		Assert.Equal((UnlockedGoodsManager.TYPE_FISH, 201), (good.Type, good.GoodId));
-		Assert.Equal(20 - GameServer.Data.UnlockFeather, user.Feather);
-		game.RunFrames(2);
-		Assert.Equal(user.Feather.ToString(), scene.feathersLabel.text);
+		// Owned themes are applied again without a charge.
+		foreach (var (theme, id) in new[] { ("Ocean", "1"), ("Lagoon", "3") })
+		{
+			EventDelegate.Execute(Tile(OpenCategory(game, scene, s => s.themeButton), theme).buyBtn.onClick);
+			EventDelegate.Execute(scene.itemBuyDialogScript.buyBtn.onClick);
+			game.RunUntil(() => DataManager.GetInstanse().backGroundId == id && !scene.ShopDialogScript.IsOpen, theme);
+		}
+		game.RunFrames(5);
+		Assert.Equal((700, "700"), (DataManager.GetInstanse().userData.coin, scene.coinsLabel.text));
 	}
 
 	[Fact]

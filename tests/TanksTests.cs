@@ -69,17 +69,18 @@ public class TanksTests
 			u.Level = 3;
 			s.AddItem(u, Data.ItemById(Data.GiftBoxId), u.Cages[0].Id, null);
 			s.AddCage(u);
+			s.AddCage(u);
 		});
 		GameScene scene = game.EnterGameScene();
 		User user = game.Server.State.Users.Values.Single();
-		Cage second = user.Cages[1];
+		Cage third = user.Cages[2];
 		scene.InitCageCells();
 		EventDelegate.Execute(scene.cagesDialogScript.editBtn.onClick);
-		EventDelegate.Execute(Cell(scene.cagesDialogScript, 1).setDefaultBtn.onClick);
+		EventDelegate.Execute(Cell(scene.cagesDialogScript, 2).setDefaultBtn.onClick);
 		EventDelegate.Execute(scene.alertDialogScript.okButton.onClick);
-		game.RunUntil(() => DataManager.GetInstanse().userData.cages[0].userCageId == second.Id, "the new order");
-		Assert.Same(second, user.OrderedCages.First());
-		Assert.Equal(second.Id, user.Items.Single(i => i.ItemId == Data.GiftBoxId).CageId);
+		game.RunUntil(() => DataManager.GetInstanse().userData.cages[0].userCageId == third.Id, "the new order");
+		Assert.Equal(DataManager.GetInstanse().userData.cages.Select(c => c.userCageId), user.OrderedCages.Select(c => c.Id));
+		Assert.Equal(third.Id, user.Items.Single(i => i.ItemId == Data.GiftBoxId).CageId);
 		Assert.Null(scene.GetGiftBoxItem());
 	}
 

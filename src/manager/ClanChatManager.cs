@@ -229,12 +229,10 @@ namespace manager
 				// are applied twice.
 				UpdateClanDataByMessage (tempChatItemDataList [i]);
 			}
-			int prevRecevedMesagesCount = GetRecievedMessagesCount ();
 			SetNewMessageRecieved (IsNewMessageRecieved (tempChatItemDataList.Count));
 			SetRecievedMessagesCount (tempChatItemDataList.Count);
-			// The chat UI is rebuilt only when this batch holds more displayable messages than the
-			// last one.
-			if (prevRecevedMesagesCount < GetRecievedMessagesCount () && Chat.instance != null) {
+			// The chat UI is rebuilt when this batch holds displayable messages.
+			if (tempChatItemDataList.Count > 0 && Chat.instance != null) {
 				Chat.instance.InitChat ();
 			}
 		}

@@ -186,10 +186,6 @@ namespace manager
         }
 
 
-        /// <summary>
-        /// Shows the "created" toast and closes the dialog whenever a response comes back, even
-        /// when the status is not "ok".
-        /// </summary>
         public void createClan(string clanName, string clanSymbolId, string clanDescription, string clanTypeId,
             string requiredTrophies)
         {
@@ -199,10 +195,11 @@ namespace manager
                 scene.RunOnMainThread(new GlobalScene.Runnable(() =>
                 {
                     DialogManager.GetInstance().HideLoadingScreen();
-                    closeClanDialog(false);
                     IDictionary jsonData = (IDictionary) jsonObject;
                     if (jsonData["status"].ToString().Equals("ok"))
                     {
+                        ActionManager.getInstanse().DoAction(ActionManager.Actions.ACTION_CREATE_CLAN);
+                        closeClanDialog(false);
                         DataManager.GetInstanse().userData.clanData =
                             new ClanData((IDictionary) jsonData["clan_data"]);
                         // The creator becomes owner locally without waiting for a member list from

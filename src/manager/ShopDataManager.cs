@@ -118,7 +118,7 @@ namespace manager
                 Directory.CreateDirectory(PATH_JSON_CACHE_DIR);
             }
 
-            FileStream fs = File.OpenWrite(ShopDataManager.PATH_JSON_CACHE);
+            FileStream fs = File.Create(ShopDataManager.PATH_JSON_CACHE);
             StreamWriter writer = new StreamWriter(fs);
             writer.Write(response);
             writer.Close();
@@ -455,7 +455,7 @@ namespace manager
 
         public void SaveCacheJson(object json)
         {		
-            FileStream fs = File.OpenWrite(ShopDataManager.PATH_JSON_CACHE);
+            FileStream fs = File.Create(ShopDataManager.PATH_JSON_CACHE);
             StreamWriter writer = new StreamWriter(fs);
             writer.Write((string)json);
             writer.Close();

@@ -1,11 +1,7 @@
-using System.Collections.Generic;
-using data;
-
 namespace manager
 {
 	/// <summary>
-	/// Keeps the shop goods the player unlocked early with feathers. The TYPE_ values are the
-	/// good types sent with UnlockGood and stored in UserUnlockedGoodData.Type.
+	/// The good types sent with UnlockGood (UserUnlockedGoodData.Type).
 	/// </summary>
 	public class UnlockedGoodsManager
 	{
@@ -14,21 +10,6 @@ namespace manager
 		public static readonly string TYPE_FISH = "fish";
 
 		private static UnlockedGoodsManager instance;
-
-		public IList<UserUnlockedGoodData> unlockedGoods = new List<UserUnlockedGoodData>();
-
-		private UnlockedGoodsManager()
-		{
-		}
-
-		public static UnlockedGoodsManager GetInstance()
-		{
-			if (instance == null)
-			{
-				instance = new UnlockedGoodsManager();
-			}
-			return instance;
-		}
 
 		public static void ClearInstance()
 		{

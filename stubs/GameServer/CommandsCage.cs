@@ -180,13 +180,13 @@ namespace GameServer
 			return Ok();
 		}
 
-		/// <summary>Swaps two tanks' order; the gift basket moves along into the new first tank.</summary>
+		/// <summary>Makes the second tank the first (order 0) and the first tank order 1, as the game does; the gift basket moves along into the new first tank.</summary>
 		public static JsonNode ChangeCagesOrder(Call c)
 		{
 			var first = c.Me.Cage(c["firstUserCageId"]);
 			var second = c.Me.Cage(c["secondUserCageId"]);
 			if (first == null || second == null) throw new Refusal(404, "no cage");
-			(first.Order, second.Order) = (second.Order, first.Order);
+			(first.Order, second.Order) = (1, 0);
 			var reply = Ok();
 			var basket = c.Me.Items.Find(i => i.ItemId == Data.GiftBoxId && !i.InInventory);
 			var newFirst = c.Me.OrderedCages.First();

@@ -215,7 +215,7 @@ namespace GameServer
 			{
 				var sb = new StringBuilder("<items>");
 				foreach (var t in Items.Where(t => t.Pack != null))
-					sb.Append("<item id=\"" + t.Id + "\"" + (t.Standable ? " point1_x=\"4\" point1_y=\"8\" point2_x=\"" + (ItemFrame - 4) + "\" point2_y=\"20\"" : "") + "/>");
+					sb.Append("<item id=\"" + t.Id + "\"" + (t.Standable || t.Type == "food" ? " point1_x=\"4\" point1_y=\"8\" point2_x=\"" + (ItemFrame - 4) + "\" point2_y=\"20\"" : "") + "/>");
 				return Encoding.UTF8.GetBytes(sb.Append("</items>").ToString());
 			}
 			if (p.Length == 3 && p[0] == "items" && Packs.Contains(p[1]))
