@@ -1449,20 +1449,9 @@ public class GameScene : GlobalScene
                       .SetEventValue(elixirCount));
                     if (elixirCount > 0)
                     {
-                        // The id and count strings are closed with "]" after the last
-                        // configured entry or the single friend-mode hit. Other hits are followed
-                        // by ",", and the lists are closed after the loop when the last entry
-                        // was not drawn.
-                        if ((i + 1) == DataManager.GetInstanse().userData.configData.elixirDataList.Count || Global.currentViewMode == Global.ViewMode.viewModeFriend)
-                        {
-                            elixirsData += elixirToAdd.id + "]";
-                            elixirCounts += elixirCount + "]";
-                        }
-                        else
-                        {
-                            elixirsData += elixirToAdd.id + ",";
-                            elixirCounts += elixirCount + ",";
-                        }
+                        // Each hit is followed by ","; the lists are closed after the loop.
+                        elixirsData += elixirToAdd.id + ",";
+                        elixirCounts += elixirCount + ",";
                     }
                 }
                 if (isBreak)
@@ -1470,11 +1459,8 @@ public class GameScene : GlobalScene
                     break;
                 }
             }
-            if (!elixirsData.EndsWith("]"))
-            {
-                elixirsData = elixirsData.TrimEnd(',') + "]";
-                elixirCounts = elixirCounts.TrimEnd(',') + "]";
-            }
+            elixirsData = elixirsData.TrimEnd(',') + "]";
+            elixirCounts = elixirCounts.TrimEnd(',') + "]";
             HttpClientManager.getInstance().UpdateUserElixir(elixirsData, elixirCounts, requestObject);
         }
     }

@@ -9,11 +9,9 @@ namespace manager
 		public static readonly string TYPE_ITEM = "item";
 		public static readonly string TYPE_FISH = "fish";
 
-		private static UnlockedGoodsManager instance;
-
+		/// <summary>Nothing is kept here, so there is nothing to clear.</summary>
 		public static void ClearInstance()
 		{
-			instance = null;
 		}
 	}
 }
