@@ -64,10 +64,11 @@ public class GoalCompleteDialog : Dialog {
     if (openDialog != null)
     {
       Dialog.DialogAction action = null;
+      Dialog attachedTo = openDialog;
       // The handler removes itself and clears the queue before showing again, so it runs once.
       action = () => {
-        openDialog.onHide -= action;
-        openDialog.dialogToShow = null;
+        attachedTo.onHide -= action;
+        attachedTo.dialogToShow = null;
         openDialog = null;
         Show(goal);
       };

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Text.Json.Nodes;
 using GameServer;
+using manager;
 using UnityEngine;
 using Xunit;
 
@@ -44,6 +45,42 @@ public class BreedLabTests
 		game.RunUntil(() => daisy.BreedReadyAt <= game.Server.State.Now, "the mother ready");
 		Assert.False(mother.isBlocked);
 		Assert.Equal(user.Feather, DataManager.GetInstanse().userData.feather);
+		Assert.Empty(game.Errors);
+	}
+
+	/// <summary>Issue 23: a breed that completes two goals with the lab open queues both goal popups, and the next breed runs to its end.</summary>
+	[Fact]
+	public void TwoGoalsCompletedInTheLabShowInTurnAndTheNextBreedRuns()
+	{
+		using var game = Game.Known(out _, (s, u) => {
+			u.Level = 3;
+			s.AddBird(u, Data.FishById("201"), u.Cages[0].Id, "Coral", 0, 3);
+			s.AddBird(u, Data.FishById("201"), u.Cages[0].Id, "Blue", 1, 3);
+		});
+		GameScene scene = game.EnterGameScene();
+		game.RunUntil(() => GoalManager.getInstance().GetCurrentGoals(false).Count > 0, "the goals");
+		void BreedPair(string female, string male)
+		{
+			scene.InitBreedLab();
+			BreedLabDialog lab = scene.breedLabScript;
+			foreach (string name in new[] { female, male })
+				lab.GetComponentsInChildren<BreedLabItem>().Single(i => i.birdController.birdData.name == name).Selected();
+			lab.AnimateLeftContainer();
+			game.RunUntil(() => ActionManager.getInstanse().sendingMoney == 0, "the spin paid");
+			lab.Breed();
+		}
+		BreedPair("Coral", "Blue");
+		GoalCompleteDialog popup = scene.goalCompleteDialogScript;
+		foreach (string goal in new[] { "Breed a fish", "Spend coins" })
+		{
+			Assert.True(popup.IsOpen);
+			Assert.Equal(string.Format(StringsConstants.rewardNote, goal), popup.rewardNote.text);
+			popup.Hide();
+		}
+		Assert.False(popup.IsOpen);
+		game.RunUntil(() => game.Server.State.Users.Values.Single().Birds.Count == 5, "the first egg");
+		BreedPair("Daisy", "Nemo");
+		game.RunUntil(() => game.Server.State.Users.Values.Single().Birds.Count == 6, "the second egg");
 		Assert.Empty(game.Errors);
 	}
 
