@@ -68,8 +68,7 @@ public class TankTests
 		Assert.Equal(nemo.birdData.maxValue, nemo.birdData.happy);
 		Assert.Equal(1002, DataManager.GetInstanse().userData.coin);
 		Back(game, scene);
-		game.RunUntil(() => user.Money == 1002, "happy_money 2 sent with syncCage");
-		Assert.Equal(2, user.Exp);
+		game.RunUntil(() => user.Money == 1002 && user.Exp == 2, "happy_money 2 and happy_exp 2 sent with syncCage");
 		Assert.Equal(100, user.Birds.First(b => b.Name == "Nemo").Happiness);
 	}
 
