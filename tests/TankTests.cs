@@ -68,8 +68,7 @@ public class TankTests
 		Assert.Equal(nemo.birdData.maxValue, nemo.birdData.happy);
 		Assert.Equal(1002, DataManager.GetInstanse().userData.coin);
 		Back(game, scene);
-		game.RunUntil(() => user.Money == 1002 && user.Exp == 2, "happy_money 2 and happy_exp 2 sent with syncCage");
-		Assert.Equal(100, user.Birds.First(b => b.Name == "Nemo").Happiness);
+		game.RunUntil(() => user.Money == 1002 && user.Exp == 2 && user.Birds.First(b => b.Name == "Nemo").Happiness == 100, "happy_money 2, happy_exp 2 and the happiness sent with syncCage");
 	}
 
 	[Fact]
@@ -131,8 +130,7 @@ public class TankTests
 		Item<ChestItem>().gameObject.SendMessage("OnMouseDown");
 		Assert.Equal(2, scene.userElixirsList.Count);
 		game.RunUntil(() => user.Elixirs.Count == 2 && user.Elixirs.Values.All(c => c == 1), "UpdateUserElixir");
-		game.RunUntil(() => user.Money == 1050 && user.Feather == 21, "chest_money from setOpenChest, chest_feather from syncCage");
-		Assert.Equal(10, user.Exp);
+		game.RunUntil(() => user.Money == 1050 && user.Feather == 21 && user.Exp == 10, "chest_money and chest_exp from setOpenChest, chest_feather from syncCage");
 		ElixirPopupPrefab popup = scene.userElixirsList[0].GetComponent<ElixirPopupPrefab>();
 		game.RunUntil(() => popup.isReady, "the elixir to land");
 		// The chest's goal reward dialog is closed first: a touch does not go through it.
