@@ -22,9 +22,8 @@ public class BreedLabTests
 	[Fact]
 	public void BreedWithAnElixirThenSpeedUpTheMother()
 	{
-		using var game = Game.Known(out _, (s, u) => { u.Level = 3; u.Elixirs[1] = 1; });
+		using var game = Game.Known(out User user, (s, u) => { u.Level = 3; u.Elixirs[1] = 1; });
 		GameScene scene = game.EnterGameScene();
-		User user = game.Server.State.Users.Values.Single();
 		Bird daisy = user.Birds.Single(b => b.Name == "Daisy"); // taken now: the egg may get the same name
 		BreedLabDialog lab = ChoosePair(scene);
 		EventDelegate.Execute(lab.elixirGridView.transform.GetChild(0).GetComponent<UIButton>().onClick);
@@ -52,7 +51,7 @@ public class BreedLabTests
 	[Fact]
 	public void TwoGoalsCompletedInTheLabShowInTurnAndTheNextBreedRuns()
 	{
-		using var game = Game.Known(out _, (s, u) => {
+		using var game = Game.Known(out User user, (s, u) => {
 			u.Level = 3;
 			s.AddBird(u, Data.FishById("201"), u.Cages[0].Id, "Coral", 0, 3);
 			s.AddBird(u, Data.FishById("201"), u.Cages[0].Id, "Blue", 1, 3);
@@ -78,18 +77,17 @@ public class BreedLabTests
 			popup.Hide();
 		}
 		Assert.False(popup.IsOpen);
-		game.RunUntil(() => game.Server.State.Users.Values.Single().Birds.Count == 5, "the first egg");
+		game.RunUntil(() => user.Birds.Count == 5, "the first egg");
 		BreedPair("Daisy", "Nemo");
-		game.RunUntil(() => game.Server.State.Users.Values.Single().Birds.Count == 6, "the second egg");
+		game.RunUntil(() => user.Birds.Count == 6, "the second egg");
 		Assert.Empty(game.Errors);
 	}
 
 	[Fact]
 	public void RespinsCostTheCategorysFeathersAndWidenTheWheel()
 	{
-		using var game = Game.Known(out _, (s, u) => u.Level = 3);
+		using var game = Game.Known(out User user, (s, u) => u.Level = 3);
 		GameScene scene = game.EnterGameScene();
-		User user = game.Server.State.Users.Values.Single();
 		BreedLabDialog lab = ChoosePair(scene);
 		lab.AnimateLeftContainer();
 		game.RunUntil(() => ActionManager.getInstanse().sendingMoney == 0, "the spin paid");
@@ -139,7 +137,7 @@ public class BreedLabTests
 	[InlineData(1000, 2)]
 	public void NoBreedWithoutCoinsOrAnAdultPair(int money, int motherStage)
 	{
-		using var game = Game.Known(out _, (s, u) => { u.Money = money; u.Birds.Single(b => b.Gender == 0).Stage = motherStage; u.Birds.Single(b => b.Gender == 0).StageEndsAt = s.Now + 600; });
+		using var game = Game.Known(out User user, (s, u) => { u.Money = money; u.Birds.Single(b => b.Gender == 0).Stage = motherStage; u.Birds.Single(b => b.Gender == 0).StageEndsAt = s.Now + 600; });
 		GameScene scene = game.EnterGameScene();
 		BreedLabDialog lab = ChoosePair(scene);
 		Assert.Equal(motherStage == 3, lab.breedBtn.enabled);
@@ -147,7 +145,7 @@ public class BreedLabTests
 			lab.AnimateLeftContainer();
 		game.RunFrames(5);
 		Assert.Equal(money < 50, scene.buyCoinsDialogScript.IsOpen);
-		Assert.Equal(2, game.Server.State.Users.Values.Single().Birds.Count);
+		Assert.Equal(2, user.Birds.Count);
 		Assert.Equal(money, DataManager.GetInstanse().userData.coin);
 	}
 }
