@@ -313,8 +313,8 @@ public class APIManager
 		public void run ()
 		{
 			while (threadStarted) {
-				// Count is read outside the lock. A request queued between this loop ending and
-				// Wait would sit until the next addRequest pulse.
+				// Count is read outside the lock here and read again under the lock before Wait, so
+				// a request queued after this loop ends is not left waiting.
 				while (requestQueue.Count > 0) {
 					try {
 						// Queue from manager.network, guarded by the lock in addRequest.
@@ -335,7 +335,9 @@ public class APIManager
 					}
 				}
 				lock (requestQueue) {
-					System.Threading.Monitor.Wait (requestQueue);
+					if (requestQueue.Count == 0) {
+						System.Threading.Monitor.Wait (requestQueue);
+					}
 				}
 			}
 		}
@@ -464,9 +466,9 @@ public class APIManager
 	/// <param name="asynchronousResult">Asynchronous result.</param>
 	private static void GetRequestStreamCallback (IAsyncResult asynchronousResult)
 	{
-		// Failures here are only logged; onError is not raised, so callers get no callback.
+		// Failures here are logged and reported through onError.
+		RequestObject requestObject = (RequestObject)asynchronousResult.AsyncState;
 		try {
-			RequestObject requestObject = (RequestObject)asynchronousResult.AsyncState;
 
 			HttpWebRequest request = requestObject.request;
 
@@ -481,6 +483,7 @@ public class APIManager
 			request.BeginGetResponse (new AsyncCallback (GetResponseCallback), requestObject);
 		} catch (Exception ex) {
 			Debug.Log (ex.Message + ex.StackTrace);
+			requestObject.OnRequestOnError (ex.Message);
 		}
 	}
 
@@ -501,6 +504,8 @@ public class APIManager
 			
 				StreamReader sr = new StreamReader (responseStream);
 				string str = sr.ReadToEnd ();
+				sr.Close ();
+				httpWebResponse.Close ();
 				// The raw text goes to listeners before parsing, so they see it even when the JSON
 				// is not valid.
 				requestObject.OnGetStringResponse (str);
@@ -510,15 +515,21 @@ public class APIManager
 					requestObject.OnRequestOnSuccess (dictionary);
 				} else {
 					// Any reply that is not an object is cast to IList. Scalar JSON or invalid
-					// text (null) reaches onSuccess as null or throws and is logged.
+					// text (null) reaches onSuccess as null or throws and goes to onError.
 					var dictionaryList = (IList)jsonObject;						
 					requestObject.OnRequestOnSuccess (dictionaryList);
 				}
 			} else {
+				httpWebResponse.Close ();
 				requestObject.OnRequestOnError ("Bad response from server..");
 			}
 		} catch (Exception ex) {
 			Debug.Log (ex.Message + ex.StackTrace);
+			var webEx = ex as WebException;
+			if (webEx != null && webEx.Response != null) {
+				webEx.Response.Close ();
+			}
+			requestObject.OnRequestOnError (ex.Message);
 		}
 	}
 
