@@ -19,6 +19,7 @@ public class AchievementDbAdapter {
     private IDictionary<long, AchievementData> achievmentsToWrite;
     private bool dataChanged = false;
     private bool isSaving = false;
+    private readonly object dataLock = new object();
 
     private AchievementDbAdapter() {
         Start();
@@ -48,21 +49,35 @@ public class AchievementDbAdapter {
     private void SaveFile(object state) {
         // achievmentsToWrite is only created by one of the Get methods, so a change must not be
         // made before one of them has loaded the file.
-        if (dataChanged && !isSaving) {
+        IList<string> achievementsListStrings = new List<string>();
+        lock (dataLock) {
+            if (!dataChanged || isSaving) {
+                return;
+            }
             isSaving = true;
 
-            IList<string> achievementsListStrings = new List<string>();
             IEnumerator<long> keys = achievmentsToWrite.Keys.GetEnumerator();
             while (keys.MoveNext()) {
                 long key = keys.Current;
                 AchievementData s = achievmentsToWrite[key];
                 achievementsListStrings.Add(s.ConvertDataToString(ACHIEVEMENT_DATA_SEPARATOR));
             }
-            
-            Util.WriteLinesToFile(Constants.ACHIEVEMENT_DATA_FILE_PATH, achievementsListStrings);
 
             dataChanged = false;
-            isSaving = false;
+        }
+        try {
+            Util.WriteLinesToFile(Constants.ACHIEVEMENT_DATA_FILE_PATH, achievementsListStrings);
+        }
+        catch (Exception e) {
+            lock (dataLock) {
+                dataChanged = true;
+            }
+            Debug.LogException(e);
+        }
+        finally {
+            lock (dataLock) {
+                isSaving = false;
+            }
         }
     }
 
@@ -70,6 +85,7 @@ public class AchievementDbAdapter {
     /// Inserts or replaces by id and flags a save on the next timer tick; returns the id.
     /// </summary>
     public long CreateOrUpdateAchievement(AchievementData data) {
+        lock (dataLock) {
 		if (achievmentsToWrite.ContainsKey(data.id)) {
 			achievmentsToWrite[data.id] = data;
         }
@@ -77,14 +93,17 @@ public class AchievementDbAdapter {
             achievmentsToWrite.Add(data.id, data);
         }
         dataChanged = true;
+        }
         return data.id;
     }
 
     public bool DeleteGoal(long id) {
         // When we are deleting goal we need to update achievment data, since user might currently have progress in this achievments
+        lock (dataLock) {
 		achievmentsToWrite.Remove(id);
 
         dataChanged = true;
+        }
 
         return true;
     }
@@ -223,8 +242,12 @@ public class AchievementDbAdapter {
     }
 
 	public void ClearAchievments() {
-        // Non-recursive delete, so it throws if the directory still holds the data file; the
-        // in-memory cache is not cleared.
-        Directory.Delete(Constants.ACHIEVEMENT_DATA_PATH);
+        // Deletes the directory with the data file, recreates it empty and clears the in-memory cache.
+        lock (dataLock) {
+            Directory.Delete(Constants.ACHIEVEMENT_DATA_PATH, true);
+            Directory.CreateDirectory(Constants.ACHIEVEMENT_DATA_PATH);
+            achievmentsToWrite = new Dictionary<long, AchievementData>();
+            dataChanged = false;
+        }
 	}
 }
