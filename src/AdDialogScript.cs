@@ -157,8 +157,10 @@ public class AdDialogScript : MonoBehaviour {
 			// Stretches the image to fill the screen: world size × 100 px per unit / texture
 			// pixels. For a 10×6 world screen with a 1000×600 texture the scale is 1×1.
 			imageRenderer.gameObject.transform.localScale = new Vector3 (screenSize.x * AdConstants.PIXEL_TO_UNIT / adTexture.width, screenSize.y * AdConstants.PIXEL_TO_UNIT / adTexture.height, 1);
-			uiRoot.SetActive (false);
-			DisableColliders ();
+			if (IsOpen) {
+				uiRoot.SetActive (false);
+				DisableColliders ();
+			}
 
 			// Tap area is the screen less two close-button widths on each axis, divided by the
 			// scale to get local units.
