@@ -150,8 +150,8 @@ public class BirdBuyDialog : Dialog
 				}
 				else
 				{
-					// If starting the download throws, the error is only logged and the loading
-					// screen stays up.
+					// If starting the download throws, the error is logged and the loading
+					// screen and dialogs are closed.
 					try
 					{
 						DataLoader.getInstance().DownloadBirdResources((IDictionary)iDictionary2["resources"], delegate
@@ -165,12 +165,29 @@ public class BirdBuyDialog : Dialog
 					catch (Exception ex)
 					{
 						Debug.LogError(ex);
+						DialogManager.GetInstance().HideLoadingScreen();
+						Hide();
+						gameScene.ShopDialogScript.Hide();
 					}
 				}
 				if (GameScene.gameMode == GameScene.GameMode.game_mode_edit_item)
 				{
 					gameScene.onHandChange();
 				}
+			});
+		};
+		requestObject.onError += delegate(string errorMessage)
+		{
+			gameScene.RunOnMainThread(delegate
+			{
+				DialogManager.GetInstance().HideLoadingScreen();
+				DialogManager.GetInstance().ShowAlertDialog(null, StringsConstants.JSON_ERROR, StringsConstants.quit, StringsConstants.restart, false, delegate()
+				{
+					gameScene.QuitApplication();
+				}, delegate()
+				{
+					GlobalScene.RestartGame();
+				});
 			});
 		};
 		HttpClientManager.getInstance().BuyBirdAsync(DataManager.GetInstanse().userData.id, ((ShopBirdData)flingerItemData).BirdId, inputValue.text, g, BirdData.teenage, util.Global.sizeString, util.Global.animQualityString, 0, requestObject);
