@@ -76,8 +76,7 @@ public class BirdListItem : MonoBehaviour
 
     /// <summary>
     /// The row object may be set up more than once, so the button handlers are cleared before they
-    /// are re-added. videoSpeedUp is never cleared, so each further call adds another ShowVideo
-    /// handler.
+    /// are re-added.
     /// </summary>
     public void InitBirdListItem(BirdController birdController)
     {
@@ -92,13 +91,14 @@ public class BirdListItem : MonoBehaviour
         sellSecondExpValue.text = birdData.sellExp.ToString();
         sellSecondPrice.text = birdData.sellPriceCoins.ToString();
 
-        // isFemale and isAdult are only ever set to true here. A reused row keeps any true value
-        // left from an earlier creature.
+        // isFemale is only ever set to true here. A reused row keeps any true value left from an
+        // earlier creature. isAdult is reset on each call.
         if (birdData.gender == BirdData.female)
         {
             isFemale = true;
         }
 
+        isAdult = false;
         if (birdData.age == BirdData.adult)
         {
             isAdult = true;
@@ -152,6 +152,7 @@ public class BirdListItem : MonoBehaviour
             InstantGrow();
         });
 
+        videoSpeedUp.onClick.Clear();
         EventDelegate.Add(videoSpeedUp.onClick, () =>
         {
             ShowVideo();
