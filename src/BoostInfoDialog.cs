@@ -27,13 +27,13 @@ public class BoostInfoDialog : Dialog
         firstTime = false;
     }
     /// <summary>
-    /// Slots are created only on the first call, so later lists must not be longer than the first.
+    /// Slots are created on the first call and added later when a longer list is passed.
     /// </summary>
     public void InitBoostInfoDialog(IList<ClubBoostData> boostDataList, int nextClanLevel)
     {
-        if (firstTime)
+        if (firstTime || boostDataList.Count > boostsItemList.Count)
         {
-            CreateBoostItems(boostDataList.Count);
+            CreateBoostItems(boostDataList.Count - boostsItemList.Count);
         }
         for (int i = 0; i < boostDataList.Count; i++)
         {
