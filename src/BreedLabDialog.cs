@@ -793,6 +793,8 @@ public class BreedLabDialog : Dialog
     /// </summary>
     private void InitItems()
     {
+        BirdController femaleBc = femaleLabItem != null ? femaleLabItem.birdController : null;
+        BirdController maleBc = maleLabItem != null ? maleLabItem.birdController : null;
         dataList.Clear();
         ClearView(breedFemaleItemList, femaleGrid);
         ClearView(breedMaleItemList, maleGrid);
@@ -827,8 +829,26 @@ public class BreedLabDialog : Dialog
             }
         }
 
+        if (isSpinMode)
+        {
+            femaleLabItem = FindItemByBird(breedFemaleItemList, femaleBc);
+            maleLabItem = FindItemByBird(breedMaleItemList, maleBc);
+        }
+
         femaleGrid.Reposition();
         maleGrid.Reposition();
+    }
+
+    private BreedLabItem FindItemByBird(IList<BreedLabItem> list, BirdController bc)
+    {
+        for (int i = 0; i < list.Count; i++)
+        {
+            if (bc != null && list[i].birdController.birdData.userBirdId.Equals(bc.birdData.userBirdId))
+            {
+                return list[i];
+            }
+        }
+        return null;
     }
 
     public void AddItem(BirdController bc)
@@ -938,6 +958,8 @@ public class BreedLabDialog : Dialog
                 }
                 greenSegments.Add(greenSegment);
             }
+            greenSegments.AddRange(parentSegments.GetRange(parentSegments.Count - configCount, configCount));
+            parentSegments.RemoveRange(parentSegments.Count - configCount, configCount);
             // After the first respin, later respins no longer play the rotation tween.
             startTweening = false;
             colorProbDiscreet += configCount * 5;
@@ -1007,8 +1029,7 @@ public class BreedLabDialog : Dialog
         // Once the last boost has been shown, hidePlusIcon makes any further respin skip the
         // widening step.
         stopSpinning = hidePlusIcon;
-        // Every respin rolls the outcome again. RotateRoulette reloads the config chances, so the
-        // respin boosts added to colorProb1 above do not change the roll.
+        // Every respin rolls the outcome again, using the boosted chances above.
         RotateRoulette();
     }
 
@@ -1020,9 +1041,6 @@ public class BreedLabDialog : Dialog
         rotation.z = 0;
         arrow.transform.rotation = rotation;
 
-        colorProb1 = DataManager.GetInstanse().userData.configData.breedProbabilities[maleLabItem.birdController.birdData.breedCategory].eggColoredProb1;
-        colorProb2 = DataManager.GetInstanse().userData.configData.breedProbabilities[maleLabItem.birdController.birdData.breedCategory].eggColoredProb2;
-        colorProb3 = DataManager.GetInstanse().userData.configData.breedProbabilities[maleLabItem.birdController.birdData.breedCategory].eggColoredProb3;
         // Random.Range with integers excludes the upper bound, so probCoeff runs from 0.00 to 0.99
         // in steps of 0.01.
         float probCoeff = UnityEngine.Random.Range(0, 100) / 100f;
@@ -1087,6 +1105,7 @@ public class BreedLabDialog : Dialog
                 ActionManager.getInstanse().rouletteSpin += spinPricesArray[spinCount];
                 ActionManager.getInstanse().DoAction(ActionManager.Actions.ACTION_ADD_FEATHER, -spinPricesArray[spinCount]);
                 IncreaseColoredArea();
+                isFirstSpin = false;
                 GoalManager.getInstance().HandleGoal((int)GameEvents.SPIN_ROULETTE_MULTI_BIRD);
 
                 if (spinCount < (spinPricesArray.Length - 1))
@@ -1208,9 +1227,12 @@ public class BreedLabDialog : Dialog
                     manager.BreedManager.GetInstanse().newCrossBasketData.elixirId = selectedElixirID;
                 }
 
-                // The outcome is rolled again here right before CheckBreed, so the breedType sent
-                // is from this roll.
-                RotateRoulette();
+                // The breedType sent is the one rolled by the last roulette spin. Without a spin
+                // the outcome is rolled here.
+                if (isFirstSpin)
+                {
+                    RotateRoulette();
+                }
 
                 breedExp = Util.getClubExp(femaleBirdData.sellExp);
                 CageLevelData newCageData = DataManager.GetInstanse().GetCageLevelData(breedExp);
@@ -1665,8 +1687,8 @@ public class BreedLabDialog : Dialog
 
     public void SetLogItems()
     {
-        // This adds new items to the grid without clearing it. Since SetLogItems can run again
-        // from the loader callback, items are indexed against the start of logItemList.
+        // The grid is cleared first, since SetLogItems can run again from the loader callback.
+        ClearLogsView();
         CreateLogItems(logsDataList.Count);
 
         BirdData birdData = null;
