@@ -123,6 +123,10 @@ public class BreedLogItem : MonoBehaviour {
 	
 	private void LoadChild(bool isEgg) {
 		try {
+			if (spineEgg != null) {
+				Destroy(spineEgg.gameObject);
+				spineEgg = null;
+			}
 			if (isEgg) {
 				LoadEgg(logData.childProp.eggType, child);
 			} else {
