@@ -182,6 +182,9 @@ public class CageCell : MonoBehaviour {
 	public void addCageError(string errorMessage)
 	{
 		Debug.Log("Erroooor : " + errorMessage);
+		gameScene.RunOnMainThread(delegate() {
+			DialogManager.GetInstance().HideLoadingScreen();
+		});
 	}
 		
 	public void SwitchCageOnClick()
@@ -228,6 +231,9 @@ public class CageCell : MonoBehaviour {
 					
 			HttpClientManager.RequestObject handler = new HttpClientManager.RequestObject();
 			handler.onSuccess += SwitchCageHandle;
+			handler.onError += delegate(string errorMessage) {
+				gameScene.RunOnMainThread(delegate { DialogManager.GetInstance().HideLoadingScreen(); });
+			};
 					
 			HttpClientManager.getInstance().ChangeParrotCage(CagesDialog.userBirdId,
 			                                                 DataManager.GetInstanse().userData.cages[index].userCageId,
@@ -273,6 +279,9 @@ public class CageCell : MonoBehaviour {
 
 			HttpClientManager.RequestObject handler = new HttpClientManager.RequestObject();
 			handler.onSuccess += SwitchItemHandle;
+			handler.onError += delegate(string errorMessage) {
+				gameScene.RunOnMainThread(delegate { DialogManager.GetInstance().HideLoadingScreen(); });
+			};
 						
 			HttpClientManager.getInstance().ChangeItemCage(ItemPropertiesDialog.userItemId, DataManager.GetInstanse().userData.cages[index].userCageId, handler);
 		}
@@ -323,6 +332,9 @@ public class CageCell : MonoBehaviour {
 	
 		HttpClientManager.RequestObject handler = new HttpClientManager.RequestObject();
 		handler.onSuccess += delegate(object jsonObject) { OrderCagesSuccess(jsonObject); };
+		handler.onError += delegate(string errorMessage) {
+			gameScene.RunOnMainThread(delegate { DialogManager.GetInstance().HideLoadingScreen(); });
+		};
 			
 		HttpClientManager.getInstance().ChangeCagesOrder(firstCageId, secondCageId, handler);
 	}
