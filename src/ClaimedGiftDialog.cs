@@ -156,8 +156,8 @@ public class ClaimedGiftDialog : Dialog{
 					}
 				}
 				
-				// Birds share type 1 with coins, so closing a bird gift still flies a counter.
-				type = 1;
+				// Type -1 makes AnimateMoney skip the reward counter for birds, as for items.
+				type = -1;
 				
 			} else if(String.Compare(giftData.Type, "coin") == 0) {
 				// For coins and seastars Good_id is the amount shown, so 50 gives "50 coins".
@@ -171,9 +171,8 @@ public class ClaimedGiftDialog : Dialog{
             } else if (String.Compare(giftData.Type, "elixir") == 0)
             {
                 itemName = GetElixirImageName(giftData);
-                // The elixir case passes the seastar texture; since SetTexture only loads by name
-                // when the texture is null, the elixir sprite is used only if feathTex is unset.
-                SetTexture(feathTex, GetElixirImage(giftData));
+                // The elixir case passes no texture, so SetTexture loads the elixir sprite by name.
+                SetTexture(null, GetElixirImage(giftData));
                 type = 4;
             }
 		description.text = string.Format(StringsConstants.claimGift, itemName);
