@@ -119,9 +119,9 @@ public class ClanDialog : Dialog {
 		userData = DataManager.GetInstanse().userData;
 		gameScene = Camera.main.GetComponent<GameScene>();
 		
-		// Close calls the base Hide, not the override below, so this path skips re-enabling the
-		// chat button collider.
-		EventDelegate.Add(closeBtn.onClick, base.Hide);
+		// Close calls the Hide override below, so this path re-enables the chat button
+		// collider.
+		EventDelegate.Add(closeBtn.onClick, Hide);
 		instance = this;
 		createClanPrice = DataManager.GetInstanse().userData.configData.createClanCoins;
 		createClanBtnLabel.text = createClanPrice.ToString();
