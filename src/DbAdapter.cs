@@ -217,6 +217,8 @@ public class DbAdapter
 	
 	private bool isSaving = false;
 	
+	private readonly object goalsLock = new object();
+	
 	private System.Threading.Timer timer;
 
 	private DbAdapter ()
@@ -256,18 +258,20 @@ public class DbAdapter
 			isSaving = true;
 			
 			IList<string> goalsDataLines = new List<string>();
+			lock (goalsLock){
+			// The flag is cleared before the lines are built, so a change made during the write
+			// is saved on a later tick.
+			dataChanged = false;
 			foreach (long key in goalsToWrite.Keys){
 				GoalData goals = goalsToWrite[key];
 				// Each goal becomes one line with its fields joined by "@@@". GoalData reads lines
 				// back with the same separator, so both sides must stay in step.
 				goalsDataLines.Add(goals.ConvertDataToString(GOAL_DATA_SEPARATOR));
 			}
+			}
 			
 			// The whole file is rewritten from the dictionary, so deleted goals drop out of it.
 			Util.WriteLinesToFile(Constants.GOAL_DATA_FILE_PATH, goalsDataLines);
-						
-			// The flag is cleared only after the write returns.
-			dataChanged = false;
 			
 			isSaving = false;
 		}
@@ -284,11 +288,13 @@ public class DbAdapter
 	/// </summary>
 	public long CreateOrUpdateGoal (GoalData data)
 	{
+		lock (goalsLock){
 		if (goalsToWrite.ContainsKey(data.Id)){
 			goalsToWrite[data.Id] = data;
 			
 		}else{
 			goalsToWrite.Add(data.Id, data);
+		}
 		}
 		
 		dataChanged = true;
@@ -300,7 +306,9 @@ public class DbAdapter
 	{
 		// Removing an Id that is not present changes nothing, yet the method still returns true
 		// and schedules a save.
-		goalsToWrite.Remove(id);
+		lock (goalsLock){
+			goalsToWrite.Remove(id);
+		}
 		
 		dataChanged = true;
 		
@@ -441,7 +449,14 @@ public class DbAdapter
 	 * */
 	public void ClearGoals (){
 		// This recursively deletes everything under GOAL_DATA_PATH, not just the goals file. The
-		// in-memory dictionary is left as it is.
-		Directory.Delete(Constants.GOAL_DATA_PATH, true);
+		// in-memory goals are cleared too, and the empty folder is made again.
+		lock (goalsLock){
+			Directory.Delete(Constants.GOAL_DATA_PATH, true);
+			if (goalsToWrite != null){
+				goalsToWrite.Clear();
+			}
+			dataChanged = false;
+		}
+		Directory.CreateDirectory(Constants.GOAL_DATA_PATH);
 	}
 }
