@@ -329,7 +329,7 @@ public abstract class FishAI : MonoBehaviour
                 hungerBubble.SetActive(false);
             // Restores the size saved before the shrink-to-zero tween. The fish is already
             // inactive here, so it is full size again when it comes out.
-            transform.localScale = new Vector2(oldSacleX, oldScaleY);
+            transform.localScale = new Vector3(oldSacleX, oldScaleY, transform.localScale.z);
 
             gameScene.AddUpdateable(timerFishHouse);
             // The timer is reset before new seconds are set and it is started, so each stay runs a
