@@ -149,6 +149,7 @@ public class FlingerItem:MonoBehaviour {
 
 	public void SetGoalItemImage(data.FlingerItemData flingerItemData) 
 	{
+		this.flingerItemData = flingerItemData;
 		InitImageLoad (flingerItemData);
 	}
 
@@ -185,9 +186,10 @@ public class FlingerItem:MonoBehaviour {
 				newIcon.gameObject.SetActive (false);
 			}
 			
-			// The sale container is only hidden here, never shown again, so a reused tile keeps it
-			// hidden after showing a non-sale item.
+			// The sale container is shown for items under sale and hidden otherwise, since tiles
+			// are reused.
 			if (flingerItemDataShopItemData.UnderSale) {
+				salesContainer.SetActive (true);
 				salesLabel.text = flingerItemDataShopItemData.SalePercent + "%";
 			} else {
 				salesContainer.SetActive (false);
@@ -271,6 +273,7 @@ public class FlingerItem:MonoBehaviour {
 			}
 			
 			if (flingerItemDataShopItemData.UnderSale) {
+				salesContainer.SetActive (true);
 				salesLabel.text = flingerItemDataShopItemData.SalePercent + "%";
 			} else {
 				salesContainer.SetActive (false);
@@ -290,7 +293,7 @@ public class FlingerItem:MonoBehaviour {
 				
 				buyBtn.gameObject.SetActive (true);
 				price.text = flingerItemDataShopItemData.SalePrice.ToString ();
-				salesLabel.text = flingerItemDataShopItemData.SellPriceCoins.ToString ();
+				salesLabel.text = flingerItemDataShopItemData.SalePercent + "%";
 			}
 			
 			sellsForLabel.text = flingerItemDataShopItemData.SellPriceCoins.ToString ();
