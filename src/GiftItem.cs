@@ -112,7 +112,7 @@ public class GiftItem : MonoBehaviour
 		claimBtn.onClick.Clear ();
         EventDelegate.Add(claimBtn.onClick, delegate
         {
-				// A free claim passes zero, but the request itself still sends claimfeather.
+				// A free claim passes zero, and the request sends that price.
 				InitInstantClaim(0);
 		});
     }
@@ -219,7 +219,7 @@ public class GiftItem : MonoBehaviour
 	}
 
     /// <summary>
-    /// The price is shown to the player, but the request sends the claimfeather field. Bird gifts
+    /// The request sends the price passed in as instantGrowFeather. Bird gifts
     /// go to the cage while below BIRD_MAX_COUNT, then to the inventory (last flag 1), and
     /// otherwise fall through to the sell offer.
     /// </summary>
@@ -231,10 +231,10 @@ public class GiftItem : MonoBehaviour
 		if (curGiftData.Type.Equals (GIFT_TYPE_BIRD)) {
 			if (DataManager.GetInstanse ().birdObjects.Count < Constants.BIRD_MAX_COUNT) {
                 HttpClientManager.getInstance().OpenEasterGift(curGiftData.Id.ToString(), curGiftData.Good_id.ToString(), 
-                    curGiftData.Type, "dir:1,x:55,y:189,flip:1,zoom:0", true, Global.sizeString, Global.animQualityString, claimfeather, 0, request);
+                    curGiftData.Type, "dir:1,x:55,y:189,flip:1,zoom:0", true, Global.sizeString, Global.animQualityString, instantGrowFeather, 0, request);
 			} else if (InventoryManager.GetInstance ().GetInventoryCreatureList().Count < DataManager.GetInstanse().userData.userInventoryBirdsLimit) {
                 HttpClientManager.getInstance().OpenEasterGift(curGiftData.Id.ToString(), curGiftData.Good_id.ToString(), 
-                    curGiftData.Type, "dir:1,x:55,y:189,flip:1,zoom:0", true, Global.sizeString, Global.animQualityString, claimfeather, 1, request);
+                    curGiftData.Type, "dir:1,x:55,y:189,flip:1,zoom:0", true, Global.sizeString, Global.animQualityString, instantGrowFeather, 1, request);
 			} else {
 				// Remembered so SellGift can tell the server whether this was an early claim.
 				claimEarly = 1;
@@ -247,13 +247,13 @@ public class GiftItem : MonoBehaviour
         if (curGiftData.Type.Equals(GIFT_TYPE_ELIXIR))
         {
             HttpClientManager.getInstance().OpenEasterGift(curGiftData.Id.ToString(), curGiftData.Good_id.ToString(),
-                curGiftData.Type, "dir:1,x:55,y:189,flip:1,zoom:0", true, Global.sizeString, Global.animQualityString, claimfeather, 0, request);
+                curGiftData.Type, "dir:1,x:55,y:189,flip:1,zoom:0", true, Global.sizeString, Global.animQualityString, instantGrowFeather, 0, request);
         }
         else
         {
             // Non-bird, non-elixir gifts are sent with position -1,-1.
             HttpClientManager.getInstance().OpenEasterGift(curGiftData.Id.ToString(), curGiftData.Good_id.ToString(),
-                curGiftData.Type, "dir:1,x:-1,y:-1,flip:1,zoom:0", true, Global.sizeString, Global.animQualityString, claimfeather, 0, request);
+                curGiftData.Type, "dir:1,x:-1,y:-1,flip:1,zoom:0", true, Global.sizeString, Global.animQualityString, instantGrowFeather, 0, request);
         }
     }
 
@@ -421,7 +421,7 @@ public class GiftItem : MonoBehaviour
             } 
         }
         else if (string.Compare(curGiftData.Type, "elixir", StringComparison.OrdinalIgnoreCase)==0) {
-            // The elixir path never hides the loading screen itself.
+            DialogManager.GetInstance().HideLoadingScreen();
             gameScene.AddElixirById(curGiftData.Good_id);
             gameScene.giftDialogScript.RemoveGift(curGiftData);
             DialogManager.GetInstance().ShowClaimedGiftDialog(curGiftData, null, null, false);
