@@ -110,7 +110,7 @@ public class GiftsListDialog : Dialog {
 
   /// <summary>
   /// Weighted pick. Example: weights 5,3,2 give a sum of 10; a roll of 6 walks 5 then 8 and returns
-  /// index 1. A roll of 0 is made 1 so that index 0 is reachable through the loop.
+  /// index 1. Rolls run from 1 to the sum so that index 0 is reachable through the loop.
   /// </summary>
   public int GetRandomGiftType () {
     int probabilitySumm = 0;
@@ -121,7 +121,7 @@ public class GiftsListDialog : Dialog {
         probabilitySumm += prob[i];
       }
 
-      int random = Random.Range (0, probabilitySumm);
+      int random = Random.Range (1, probabilitySumm + 1);
       int count = 0;
 
       if (random == 0) {
