@@ -89,7 +89,10 @@ public class GoalCompleteDialog : Dialog {
     // is created before the download.
     if (goalData.Type == 4 || goalData.Type == 2)
     {
-      goalItemUrl = ShopDataManager.GetInstance().GetItemById(goalData.Value.ToString()).Url;
+      var shopItem = ShopDataManager.GetInstance().GetItemById(goalData.Value.ToString());
+      if (shopItem == null)
+        return;
+      goalItemUrl = shopItem.Url;
       if (!Directory.Exists(Constants.SHOP_ITEM_PATH))
         Directory.CreateDirectory(Constants.SHOP_ITEM_PATH);
       HttpClientManager.getInstance().Download(goalItemUrl, Constants.SHOP_ITEM_PATH, false,
@@ -97,7 +100,10 @@ public class GoalCompleteDialog : Dialog {
     }
     else
     {
-      goalItemUrl = ShopDataManager.GetInstance().GetBirdById(goalData.Value.ToString()).Url;
+      var shopBird = ShopDataManager.GetInstance().GetBirdById(goalData.Value.ToString());
+      if (shopBird == null)
+        return;
+      goalItemUrl = shopBird.Url;
       if (!Directory.Exists(Constants.SHOP_BIRD_PATH))
         Directory.CreateDirectory(Constants.SHOP_BIRD_PATH);
       HttpClientManager.getInstance().Download(goalItemUrl, Constants.SHOP_BIRD_PATH, false,
