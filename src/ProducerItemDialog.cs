@@ -44,9 +44,10 @@ public class ProducerItemDialog : Dialog {
         timerLbl.text = leftTime; 
 
         float backgroundHeight = background.worldCorners[1].y - background.worldCorners[0].y; 
-        float arrowHeight =  arrow.worldCorners[2].y - arrow.worldCorners[1].y; 
-        Vector2 screenPoints = Camera.main.WorldToScreenPoint (item.curRegion.sprite.bounds.size); 
-        Vector2 regionSize = (Vector2) InputController.GetInstance().uiCamera.ScreenToWorldPoint( screenPoints );
+        float arrowHeight =  arrow.worldCorners[1].y - arrow.worldCorners[0].y; 
+        Vector2 basePoint = Camera.main.WorldToScreenPoint (item.transform.position); 
+        Vector2 screenPoints = Camera.main.WorldToScreenPoint (item.transform.position + item.curRegion.sprite.bounds.size); 
+        Vector2 regionSize = (Vector2) (InputController.GetInstance().uiCamera.ScreenToWorldPoint( screenPoints ) - InputController.GetInstance().uiCamera.ScreenToWorldPoint( basePoint ));
         
         Vector2 screenPos = (Vector2)Camera.main.WorldToScreenPoint(item.transform.position); 
         Vector2 backgroundPos = (Vector2)InputController.GetInstance().uiCamera.ScreenToWorldPoint(screenPos);
