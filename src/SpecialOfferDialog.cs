@@ -196,6 +196,16 @@ public class SpecialOfferDialog : Dialog
 				manager.InventoryManager.GetInstance().addCreatureDataToInventory(birdData);
 			});
 		};
+		request.onError += (errorMessage) => {
+			gameScene.RunOnMainThread(() => {
+				manager.DialogManager.GetInstance().HideLoadingScreen();
+				manager.DialogManager.GetInstance ().ShowAlertDialog (null, StringsConstants.JSON_ERROR, StringsConstants.quit, StringsConstants.restart, false, delegate() {
+					gameScene.QuitApplication ();
+				}, delegate() {
+					GlobalScene.RestartGame ();
+				});
+			});
+		};
 		manager.HttpClientManager.getInstance().BuyBirdAsync(DataManager.GetInstanse().userData.id, birdId, birdName, sex, BirdData.adult , 
 		                                                     Global.sizeString , Global.animQualityString , 1, request);
 	}
