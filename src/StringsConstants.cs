@@ -167,7 +167,7 @@ public class StringsConstants : MonoBehaviour {
 	public static readonly string REQUIRED_FIELD = "Search";
 	public static readonly string JOIN = "*";
 	
-	public static readonly string EDIT = "Join";
+	public static readonly string EDIT = "Edit";
 	public static readonly string LEAVE = "Edit";
 	public static readonly string PROMOTE_TO_ELDER = "Make Co-Owner";
 	public static readonly string DEMOTE_TO_MEMBER = "Demote To Member";
@@ -256,7 +256,7 @@ public class StringsConstants : MonoBehaviour {
 	
 	
 	public static readonly string INSTANT_BREED_TITLE = "Get next breed";
-	public static readonly string INSTANT_BREED = "Do you want to move the fish to inventory or to other tank?";
+	public static readonly string INSTANT_BREED = "Are you sure you want to get next breed now?";
 	
 	
 	public static readonly string CANT_SELL_TEEN = "Sorry you can't sell teen fish";
