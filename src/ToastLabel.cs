@@ -26,8 +26,8 @@ public class ToastLabel : MonoBehaviour {
 		// the UI camera.
 		Vector2 guiStart = Camera.main.WorldToViewportPoint(objectPoint);
 		Vector2 move = InputController.GetInstance().uiCamera.ViewportToWorldPoint(guiStart);
-		// iTween calls TweenComplete on finish. That method is not defined in this class.
-		iTween.MoveTo(this.gameObject, iTween.Hash("x", move.x, "y", move.y, "delay", delay, "oncomplete", "TweenComplete", "time", 0.5f));
+		// iTween calls OnActionCompleted on finish.
+		iTween.MoveTo(this.gameObject, iTween.Hash("x", move.x, "y", move.y, "delay", delay, "oncomplete", "OnActionCompleted", "time", 0.5f));
 	}
 
 	public void OnActionCompleted()
