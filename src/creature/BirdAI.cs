@@ -137,11 +137,11 @@ public class BirdAI : FishAI
             spineBird.swimSpeed = length;
         }
 
-        // Time grows with the square of the distance over swimSpeed squared, divided by species
+        // Time grows with the square of the distance over swimSpeed, divided by species
         // speed times a random factor of 0.7 to 1; the tween then runs for the square root of
         // this. Example: length 2, swimSpeed 0.4, specieSpeed 1, factor 1 gives 10, so the move
         // takes about 3.16 seconds.
-        float timeSpend = length * length / spineBird.swimSpeed * spineBird.swimSpeed / (specieSpeed * Random.Range(0.7f, 1f));
+        float timeSpend = length * length / spineBird.swimSpeed / (specieSpeed * Random.Range(0.7f, 1f));
         playerAnimTimeScale = timeSpend * SpineAnimationController.FRAMES_PER_SECOND;
         float z = 0;
         if (!sweemFast)
