@@ -520,8 +520,8 @@ namespace creature
 		
 		public void gotoAndPlay(int frameIndex)
 		{
-			// Both comparisons need flyKeyFrameStart and eatKeyFrameStart to be set; the calls
-			// they lead to are followed by the random/swim choice below regardless.
+			// Both comparisons need flyKeyFrameStart and eatKeyFrameStart to be set; other
+			// indices fall through to the random/swim choice below.
 			if(frameIndex == this.flyKeyFrameStart.mIndex)
 			{
 				gotoAndPlay(BaseAnimation.ANIM_NAME_SWIM);
@@ -530,7 +530,7 @@ namespace creature
 			{
 				gotoAndPlay(BaseAnimation.ANIM_NAME_EAT);
 			}
-			if (randomAnimCount != 0)
+			else if (randomAnimCount != 0)
 			{
 				// Random.Range with ints excludes the upper bound, so the highest-numbered random
 				// animation is never chosen, and with one random animation the name ends in 1.
