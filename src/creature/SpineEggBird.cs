@@ -73,7 +73,7 @@ namespace creature
 			
 			if (eggType == COLOURED_EGG_TYPE)
 			{
-				if (colors != null)
+				if (colors != null && colors.Count > 0)
 				{
 					List<SlotData> dataList = new List<SlotData>();
 					foreach (Slot slot in playerAnim.skeleton.Slots)
@@ -86,7 +86,7 @@ namespace creature
 					List<Color32> colorsList = new List<Color32>(dataList.Count);
 					// Spreads the colours over the color slots in blocks, the first
 					// slots-mod-colours colours getting one extra slot; e.g. 7 slots and 3 colours
-					// give 3, 2, 2. An empty colour list divides by zero here.
+					// give 3, 2, 2. An empty colour list is skipped above.
 					int mainCount = dataList.Count / colors.Count;
 					int remainCount = dataList.Count % colors.Count;
 					for (int i = 0; i < colors.Count; i++)
