@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using util;
 
 namespace data
@@ -108,7 +109,7 @@ namespace data
 			gender = int.Parse (birdDataJson ["gender"].ToString ());
 			maxValue =int.Parse ( birdDataJson ["max_value"].ToString ());
 
-			happy =  float.Parse(birdDataJson ["happiness"].ToString ());
+			happy =  float.Parse(Convert.ToString(birdDataJson ["happiness"], CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
 			// The hunger value goes through int.Parse, so a fractional value such as "2.5" throws
 			// here, unlike happiness and cleanness.
 			hunger = int.Parse( birdDataJson ["hunger"].ToString ());//base_6_hours_ile_azalndan_dolu_mu_bos_mu
@@ -140,7 +141,7 @@ namespace data
             }
 
 
-            dirt = float.Parse (birdDataJson ["cleanness"].ToString ());//base_10_seconds_ile_azalndan_dolu_mu_bos_mu
+            dirt = float.Parse (Convert.ToString(birdDataJson ["cleanness"], CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);//base_10_seconds_ile_azalndan_dolu_mu_bos_mu
 			// The server sends seconds here and the value is stored in milliseconds. With no key,
 			// 300 s becomes 300000 ms.
 			updateBreedTimeMillis = Util.OptLong(birdDataJson , "remain_breed_seconds" , 300) * 1000;
@@ -179,7 +180,7 @@ namespace data
                 breedPriceCoins = int.Parse(birdDataJson["breed_price_coins"].ToString());
             }
             
-            scale = float.Parse(birdDataJson["scale"].ToString());
+            scale = float.Parse(Convert.ToString(birdDataJson["scale"], CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
             // This must run after setAge, because the check depends on age being set from "stage".
             if (age == adult)
             {
