@@ -472,10 +472,11 @@ namespace data
 				return 0;
 			}
 			string tempId =birdDataList[0].birdId;
+			HashSet<string> seenIds = new HashSet<string> { tempId };
 			int firstTempId = 1;
 			int typeCount = 1;
 			for (int i = firstTempId; i < birdDataList.Count; i++) {
-				if (!birdDataList[i].birdId.Equals (tempId)) {
+				if (seenIds.Add (birdDataList[i].birdId)) {
 					tempId = birdDataList[i].birdId;
 					typeCount++;
 				}
