@@ -37,7 +37,7 @@ namespace data
 		{
 			// Only the exact string "coin" maps to TYPE_COIN; any other value, including an
 			// unknown type, is treated as feathers.
-			if (type.Equals ("coin")) {
+			if ("coin".Equals (type)) {
 				cageBuyType = TYPE_COIN;
 			} else {
 				cageBuyType = TYPE_FEATHER;
