@@ -585,10 +585,10 @@ namespace data
 				}
 
 				IDictionary giftsProb = (IDictionary)configJson["gifts_probability"];
-				// The array is sized by how many keys the object has, but each value is written to
-				// a fixed slot from 0 to 4. With three keys and "elixir" present, index 4 is out
-				// of range and throws. With six or more keys, the extra slots stay zero.
-				this.giftsProbability = new int[giftsProb.Count];
+				// The array is sized by how many keys the object has, with at least five slots,
+				// and each value is written to a fixed slot from 0 to 4. With six or more keys,
+				// the extra slots stay zero.
+				this.giftsProbability = new int[Math.Max(5, giftsProb.Count)];
 				if(giftsProb.Contains("birds")){
 					this.giftsProbability[0] = Int32.Parse(giftsProb["birds"].ToString ());
 				}
