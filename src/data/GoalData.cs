@@ -230,10 +230,10 @@ namespace data
 			{
 				if (Type == TYPE_HAVE_X_BIRD_Y_ID_Z_CAGE)
 				{
-                    if (Cage == 0) 
+                    if (Cage == 0 && manager.ShopDataManager.GetInstance().GetBirdById(Value.ToString()) != null) 
                     {
-                        // With no cage, the bird lookup result is used without a null check,
-                        // unlike the cage branch.
+                        // With no cage, the bird lookup result is checked for null,
+                        // like the cage branch.
                         return string.Format(format, Count, manager.ShopDataManager.GetInstance().GetBirdById(Value.ToString()).Title);
                     } 
                     else if (manager.ShopDataManager.GetInstance().GetBirdById(Value.ToString()) != null)
@@ -254,7 +254,7 @@ namespace data
 				}
                 else if (Type == TYPE_HAVE_X_ITEM_Y_ID_Z_CAGE)
                 {
-                    if (Cage == 0) 
+                    if (Cage == 0 && manager.ShopDataManager.GetInstance().GetItemById(Value.ToString()) != null) 
                     {
                         return string.Format(format, Count, manager.ShopDataManager.GetInstance().GetItemById(Value.ToString()).Name);
                     } 
@@ -275,7 +275,7 @@ namespace data
                         return string.Format (format, Count, DataManager.GetInstanse ().userData.configData.specie [Value] );                    
                     }
                 }
-                else if (Type == TYPE_GET_X_OF_Y_ITEM)
+                else if (Type == TYPE_GET_X_OF_Y_ITEM && manager.ShopDataManager.GetInstance().GetItemById(Value.ToString()) != null)
                 {
                     return string.Format (format, Count, manager.ShopDataManager.GetInstance().GetItemById(Value.ToString()).Name);
                 }
