@@ -352,6 +352,7 @@ namespace loader {
 		
 		public Texture2D LoadTexture(string path){
 			WWW www = new WWW("file://" + path);
+			while (!www.isDone) { }
 			Texture2D text = www.textureNonReadable;
 			// Add throws if the path is already cached; GetMaterialByTexturePath checks first.
 			textures.Add(path, text);
