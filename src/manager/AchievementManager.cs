@@ -133,6 +133,7 @@ namespace manager
 				bool achievementAlreadyExistsLocally	= false;	/* a flag to indicate if the achievement already exists locally */
 			
 				if (allDBAchievements != null && allDBAchievements.Count > 0) {
+					allDBAchievementIdEnumerator = allDBAchievements.Keys.GetEnumerator ();
 					while (allDBAchievementIdEnumerator.MoveNext ()) {
 						dbAchievements	= allDBAchievements [allDBAchievementIdEnumerator.Current];
 					
@@ -160,7 +161,7 @@ namespace manager
 							break;
 						}
 					}
-				
+				}
 				
 					if (!achievementAlreadyExistsLocally) {
 						AchievementDbAdapter.GetInstance ().CreateOrUpdateAchievement (achievement);
@@ -175,14 +176,14 @@ namespace manager
 						}
 					}
 
-					// Clears the just-connected flag once a response has been processed. Init()
-					// runs inside the loop, so load listeners can fire once per server entry.
-					if (isJustConnected) {
-						PreferenceManager.getInstance ().SetJustConnected (false);
-					}
-					Init ();
-				}
 			}
+
+			// Clears the just-connected flag once a response has been processed. Init()
+			// runs after the loop, so load listeners fire once per response.
+			if (isJustConnected) {
+				PreferenceManager.getInstance ().SetJustConnected (false);
+			}
+			Init ();
 		}
 
 		/// <summary>
