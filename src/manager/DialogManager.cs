@@ -142,7 +142,11 @@ namespace manager
 
 		public void HideAlertDialog ()
 		{
-			gameScene.alertDialogScript.Hide ();
+			if (gameScene != null) {
+				gameScene.alertDialogScript.Hide ();
+			} else {
+				loadingScene.alertDialogScript.Hide ();
+			}
 		}
 		 
 		public void ShowLevelUpDialog (string title, string description, string level, string okLblText, EventDelegate.Callback okBtnClick)
