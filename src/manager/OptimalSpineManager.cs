@@ -224,7 +224,12 @@ namespace manager {
             int iterator = allSpineObjectsList.Count;
             while (iterator != 0) {
                 OptimalSpine spineObj = allSpineObjectsList[0];
-                LoadOptimal(spineObj.Specie, spineObj.Properties, spineObj.transform.parent.GetComponent<UITexture>(), spineObj.isFlipped);
+                UITexture birdTexture = spineObj.transform.parent.GetComponent<UITexture>();
+                BoxCollider2D boxCollider = spineObj.GetComponent<BoxCollider2D>();
+                // The shown scale is the smaller fit ratio times the size coefficient, so the coefficient is recovered from it.
+                float sizeCoef = Mathf.Abs(spineObj.transform.localScale.y)
+                    / Mathf.Min(birdTexture.width / boxCollider.size.x, birdTexture.height / boxCollider.size.y);
+                LoadOptimal(spineObj.Specie, spineObj.Properties, birdTexture, spineObj.isFlipped, sizeCoef);
                 allSpineObjectsList.Remove(spineObj);
                 NGUITools.Destroy(spineObj.gameObject);
                 --iterator;
