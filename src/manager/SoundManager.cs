@@ -145,7 +145,7 @@ namespace manager
                 for (int i = 0; i < preloadSounds.Count; i++)
                 {
                     AudioClip sound = (AudioClip)Resources.Load(getSoundFilePath(preloadSounds[i]));
-                    soundMap.Add(preloadSounds[i], sound);
+                    soundMap[preloadSounds[i]] = sound;
                 }
                 isLoaded = true;
             }
