@@ -317,7 +317,7 @@ public class WalkingFishAI : FishAI
 			spineBird.swimSpeed = dif;
 		
 		// получаем время следования
-		float timeSwim = dif * dif / spineBird.swimSpeed * spineBird.swimSpeed / (specieSpeed * UnityEngine.Random.Range(0.7f, 1f));
+		float timeSwim = dif * dif / spineBird.swimSpeed / (specieSpeed * UnityEngine.Random.Range(0.7f, 1f));
 		playerAnimTimeScale = timeSwim * SpineAnimationController.FRAMES_PER_SECOND;		
 				
 		// выставляем заранее определённую скорость для анимации передвижения
