@@ -59,6 +59,10 @@ public class ClanTests
 		game.RunUntil(() => Me.clanData == null, "leaving");
 		Assert.DoesNotContain(clan.Members, m => m.UserId == me.Id);
 		Assert.Null(game.Server.State.Users[me.Id].ClanId);
+		Assert.False(scene.chatButton.GetComponent<BoxCollider>().enabled);
+		Click(scene.clanDialog.closeBtn);
+		Assert.False(scene.clanDialog.IsOpen);
+		Assert.True(scene.chatButton.GetComponent<BoxCollider>().enabled);
 		Assert.Empty(game.Errors);
 	}
 

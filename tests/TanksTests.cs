@@ -106,6 +106,13 @@ public class TanksTests
 		plant.gameObject.SendMessage("OnMouseDown");
 		plant.gameObject.SendMessage("OnMouseUp");
 		Assert.True(scene.itemPropertiesDialogScript.IsOpen);
+		GameServer.Item onServer = user.Item(plant.itemData.userItemId);
+		user.Items.Remove(onServer); // the server refuses the move of an item it does not have
+		scene.itemPropertiesDialogScript.InitItemSwitch();
+		Tap(Cell(scene.cagesSwitchDialogScript, 1));
+		game.RunUntil(() => !scene.loadingDialog.isOpen, "the refusal");
+		Assert.NotNull(scene.GetItemById(plant.itemData.userItemId));
+		user.Items.Add(onServer);
 		scene.itemPropertiesDialogScript.InitItemSwitch();
 		Tap(Cell(scene.cagesSwitchDialogScript, 1));
 		game.RunUntil(() => scene.GetItemById(plant.itemData.userItemId) == null, "the plant gone");
