@@ -33,6 +33,7 @@ public class BreedLabTests
 		game.RunUntil(() => DataManager.GetInstanse().birdObjects.Count == 3, "the egg");
 		Bird egg = user.Birds.Last();
 		Assert.Equal(1, egg.Stage);
+		Assert.Equal(3, egg.EggType); // the elixir's breed type (5, kept to 3 by the server stand-in), rolled at the breed with no spin
 		Assert.Equal("1", egg.Specie);
 		Assert.Equal(0, user.Elixirs[1]);
 		Assert.DoesNotContain(DataManager.GetInstanse().userData.elixirDataList, e => e.id == 1);
