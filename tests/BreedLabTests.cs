@@ -48,7 +48,7 @@ public class BreedLabTests
 		Assert.Empty(game.Errors);
 	}
 
-	/// <summary>Issue 23: a breed that completes two goals with the lab open queues both goal popups, and the next breed runs to its end.</summary>
+	/// <summary>A breed that completes two goals with the lab open queues both goal popups, and the next breed runs to its end.</summary>
 	[Fact]
 	public void TwoGoalsCompletedInTheLabShowInTurnAndTheNextBreedRuns()
 	{

@@ -4,7 +4,7 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Clubs (J32), club chat (J30) and the club inbox (J31), from GameScene as the Player starts it.</summary>
+/// <summary>Clubs, club chat and the club inbox, from GameScene as the Player starts it.</summary>
 public class ClanTests
 {
 	/// <summary>A known player at level 4, when clubs open.</summary>

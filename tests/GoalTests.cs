@@ -4,7 +4,7 @@ using manager;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Goals and level up (issue 12): a goal reached and claimed, "go" to its good, a goal skipped, a level reached.</summary>
+/// <summary>Goals and level up: a goal reached and claimed, "go" to its good, a goal skipped, a level reached.</summary>
 public class GoalTests
 {
 	/// <summary>A known player in their tank, with the goal list and the shop list loaded.</summary>

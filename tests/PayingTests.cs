@@ -5,7 +5,7 @@ using manager;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Paying (issue 15): coins and feathers behind the billing stand-in, the special offer, free videos, the ad icon.</summary>
+/// <summary>Paying: coins and feathers behind the billing stand-in, the special offer, free videos, the ad icon.</summary>
 public class PayingTests
 {
 	/// <summary>What the store hands over for a paid order: the order data and its signature.</summary>

@@ -4,7 +4,7 @@ using item;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The tank (issue 6): tool modes, feeding, feeders, petting, cleaning, chest and elixirs, pearls, timers, a tap on the water.</summary>
+/// <summary>The tank: tool modes, feeding, feeders, petting, cleaning, chest and elixirs, pearls, timers, a tap on the water.</summary>
 public class TankTests
 {
 	/// <summary>
