@@ -112,15 +112,14 @@ public class InputController : MonoBehaviour{
 			// open one found.
 			if (Input.GetKeyDown(KeyCode.Escape))
 			{
-				int num = InputController.NO_OPEN_DIALOG;
-				Dialog[] array = this.dialogList;
-				for (int i = 0; i < array.Length; i++)
+				int openDialogCount = InputController.NO_OPEN_DIALOG;
+				for (int i = 0; i < this.dialogList.Length; i++)
 				{
-					Dialog dialog = array[i];
+					Dialog dialog = this.dialogList[i];
 					if (dialog.IsOpen)
 					{
-						num++;
-						if (num == InputController.DIALOG_OPEN_IN_DIALOG)
+						openDialogCount++;
+						if (openDialogCount == InputController.DIALOG_OPEN_IN_DIALOG)
 						{
 							break;
 						}
@@ -129,11 +128,11 @@ public class InputController : MonoBehaviour{
 				}
 				// With one dialog open and the shop showing content, back returns to the shop menu
 				// instead of closing the shop.
-				if (num == InputController.SINGLE_OPEN_DIALOG && this.gameScene.ShopDialogScript.IsOpen && this.gameScene.ShopDialogScript.CurrentMode == ShopDialog.ShopMode.content)
+				if (openDialogCount == InputController.SINGLE_OPEN_DIALOG && this.gameScene.ShopDialogScript.IsOpen && this.gameScene.ShopDialogScript.CurrentMode == ShopDialog.ShopMode.content)
 				{
 					this.gameScene.ShopDialogScript.BackToMenuPanel();
 				}
-				else if (num != InputController.NO_OPEN_DIALOG)
+				else if (openDialogCount != InputController.NO_OPEN_DIALOG)
 				{
 					// Spinning breed lab, hidden UI root or a modal dialog cannot be closed by
 					// back; the breed lab button shakes instead.
@@ -150,10 +149,10 @@ public class InputController : MonoBehaviour{
 				// skipped.
 				if (AdDialogScript.instance != null && AdDialogScript.instance.IsOpen)
 				{
-					num++;
+					openDialogCount++;
 					AdDialogScript.instance.Hide();
 				}
-				if (num == InputController.NO_OPEN_DIALOG)
+				if (openDialogCount == InputController.NO_OPEN_DIALOG)
 				{
 					if (this.gameScene.chatScript.isOpen)
 					{
@@ -189,29 +188,28 @@ public class InputController : MonoBehaviour{
 					return;
 				}
 				Touch touch = Input.touches[0];
-				bool flag = false;
+				bool isDialogOpen = false;
 				// Any touch that moves or changes phase restarts the long-press timer.
 				if (touch.phase != TouchPhase.Stationary)
 				{
 					this.touchTime = Time.time;
 					this.longPressDetected = false;
 				}
-				bool flag2 = false;
-				Dialog[] array = this.dialogList;
-				for (int i = 0; i < array.Length; i++)
+				bool isTouchOnDialog = false;
+				for (int i = 0; i < this.dialogList.Length; i++)
 				{
-					Dialog dialog2 = array[i];
-					if (dialog2.IsOpen)
+					Dialog dialog = this.dialogList[i];
+					if (dialog.IsOpen)
 					{
-						if (dialog2.tag.Equals("Alert Dialog"))
+						if (dialog.tag.Equals("Alert Dialog"))
 						{
-							flag2 = true;
+							isTouchOnDialog = true;
 						}
-						flag = true;
+						isDialogOpen = true;
 						break;
 					}
 				}
-				if (flag)
+				if (isDialogOpen)
 				{
 					if (GameScene.gameMode == GameScene.GameMode.game_mode_clean_cage)
 					{
@@ -223,9 +221,9 @@ public class InputController : MonoBehaviour{
 					{
 						this.touchedColliders = new Collider2D[this.dialogList.Length];
 					}
-					Vector2 vector = this.uiCamera.ScreenToWorldPoint(touch.position);
-					int num2 = Physics2D.OverlapPointNonAlloc(vector, this.touchedColliders);
-					for (int j = 0; j < num2; j++)
+					Vector2 touchPoint = this.uiCamera.ScreenToWorldPoint(touch.position);
+					int hitCount = Physics2D.OverlapPointNonAlloc(touchPoint, this.touchedColliders);
+					for (int j = 0; j < hitCount; j++)
 					{
 						Collider2D collider2D = this.touchedColliders[j];
 						if (collider2D.gameObject.GetComponent<Dialog>() != null)
@@ -236,23 +234,22 @@ public class InputController : MonoBehaviour{
 							{
 								collider2D.SendMessage("OnTouchDown", this.inputData, SendMessageOptions.DontRequireReceiver);
 							}
-							flag2 = true;
+							isTouchOnDialog = true;
 							break;
 						}
 					}
-					if (!flag2)
+					if (!isTouchOnDialog)
 					{
 						// A touch that starts outside every dialog collider closes the first open,
 						// ready dialog.
 						if (touch.phase == TouchPhase.Began)
 						{
-							Dialog[] array2 = this.dialogList;
-							for (int k = 0; k < array2.Length; k++)
+							for (int k = 0; k < this.dialogList.Length; k++)
 							{
-								Dialog dialog3 = array2[k];
-								if (dialog3.IsOpen && dialog3.IsReady && this.uiRoot.activeSelf)
+								Dialog dialog = this.dialogList[k];
+								if (dialog.IsOpen && dialog.IsReady && this.uiRoot.activeSelf)
 								{
-									dialog3.Hide();
+									dialog.Hide();
 									break;
 								}
 							}
@@ -260,20 +257,20 @@ public class InputController : MonoBehaviour{
 						}
 						if (touch.phase == TouchPhase.Ended)
 						{
-							flag2 = false;
+							isTouchOnDialog = false;
 							Array.Clear(this.touchedColliders, 0, this.touchedColliders.Length);
 						}
 					}
 					else if (this.gameScene.friendsDialogScript.IsOpen)
 					{
-						for (int l = 0; l < num2; l++)
+						for (int l = 0; l < hitCount; l++)
 						{
-							Collider2D collider2D2 = this.touchedColliders[l];
+							Collider2D collider2D = this.touchedColliders[l];
 							if (touch.phase == TouchPhase.Stationary)
 							{
 								if (!this.longPressDetected && Time.time - this.touchTime > InputController.LONG_TOUCH_TIME)
 								{
-									collider2D2.gameObject.SendMessage("OnLongTouch", this.inputData, SendMessageOptions.DontRequireReceiver);
+									collider2D.gameObject.SendMessage("OnLongTouch", this.inputData, SendMessageOptions.DontRequireReceiver);
 									// A receiver that sets ForwardToDescedants keeps the press
 									// unreported, so it can fire again on later frames.
 									if (!this.inputData.ForwardToDescedants)
@@ -293,27 +290,27 @@ public class InputController : MonoBehaviour{
 				}
 				else
 				{
-					bool flag3 = false;
+					bool isTouchOnUI = false;
 					// Uses the mouse position rather than the touch position for the UI hit test;
 					// Unity maps the first touch to it on mobile.
-					Vector2 vector2 = this.uiCamera.ScreenToWorldPoint(Input.mousePosition);
+					Vector2 touchPoint = this.uiCamera.ScreenToWorldPoint(Input.mousePosition);
 					if (this.touchedColliders == null || this.touchedColliders.Length != this.dialogList.Length)
 					{
 						this.touchedColliders = new Collider2D[this.dialogList.Length];
 					}
-					int num3 = Physics2D.OverlapPointNonAlloc(vector2, this.touchedColliders);
-					for (int m = 0; m < num3; m++)
+					int hitCount = Physics2D.OverlapPointNonAlloc(touchPoint, this.touchedColliders);
+					for (int m = 0; m < hitCount; m++)
 					{
-						Collider2D collider2D3 = this.touchedColliders[m];
-						if (collider2D3.gameObject.tag.Equals("Chat Dialog") || collider2D3.gameObject.tag.Equals("UI"))
+						Collider2D collider2D = this.touchedColliders[m];
+						if (collider2D.gameObject.tag.Equals("Chat Dialog") || collider2D.gameObject.tag.Equals("UI"))
 						{
-							flag3 = true;
+							isTouchOnUI = true;
 							break;
 						}
 					}
 					// Play-area input only runs when the touch is not over chat or UI colliders;
 					// touch-up is always sent so cleaning stops.
-					if (!flag3)
+					if (!isTouchOnUI)
 					{
 						if (touch.phase == TouchPhase.Began)
 						{
@@ -353,22 +350,21 @@ public class InputController : MonoBehaviour{
 		{
 			return false;
 		}
-		Dialog[] array = this.dialogList;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < this.dialogList.Length; i++)
 		{
-			Dialog dialog = array[i];
+			Dialog dialog = this.dialogList[i];
 			if (dialog.IsOpen)
 			{
 				return false;
 			}
 		}
-		Vector2 vector = this.uiCamera.ScreenToWorldPoint(Input.mousePosition);
+		Vector2 touchPoint = this.uiCamera.ScreenToWorldPoint(Input.mousePosition);
 		if (this.touchedColliders == null || this.touchedColliders.Length != this.dialogList.Length)
 		{
 			this.touchedColliders = new Collider2D[this.dialogList.Length];
 		}
-		int num = Physics2D.OverlapPointNonAlloc(vector, this.touchedColliders);
-		for (int j = 0; j < num; j++)
+		int hitCount = Physics2D.OverlapPointNonAlloc(touchPoint, this.touchedColliders);
+		for (int j = 0; j < hitCount; j++)
 		{
 			Collider2D collider2D = this.touchedColliders[j];
 			if (collider2D.gameObject.tag.Equals("Chat Dialog") || (collider2D.gameObject.tag.Equals("UI") && !allowTouchUnderUI))
@@ -387,22 +383,22 @@ public class InputController : MonoBehaviour{
 	{
 		Ray ray = Camera.main.ScreenPointToRay(touchPosition);
 		RaycastHit2D[] rayIntersectionAll = Physics2D.GetRayIntersectionAll(ray);
-		int num = rayIntersectionAll.Length;
-		for (int i = 0; i < num; i++)
+		int hitCount = rayIntersectionAll.Length;
+		for (int i = 0; i < hitCount; i++)
 		{
-			ElixirPopupPrefab component = rayIntersectionAll[i].transform.GetComponent<ElixirPopupPrefab>();
-			if (component != null && component.isReady)
+			ElixirPopupPrefab elixir = rayIntersectionAll[i].transform.GetComponent<ElixirPopupPrefab>();
+			if (elixir != null && elixir.isReady)
 			{
-				component.ClaimElixir();
+				elixir.ClaimElixir();
 				return false;
 			}
 		}
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < hitCount; i++)
 		{
-			creature.SpineEggBird component = rayIntersectionAll[i].transform.GetComponent<creature.SpineEggBird>();
-			if (component != null)
+			creature.SpineEggBird egg = rayIntersectionAll[i].transform.GetComponent<creature.SpineEggBird>();
+			if (egg != null)
 			{
-				component.ShowEggDialog();
+				egg.ShowEggDialog();
 				return false;
 			}
 		}
@@ -453,10 +449,9 @@ public class InputController : MonoBehaviour{
 		}
 		// When a dialog is still open, only its colliders come back and the main UI stays
 		// disabled.
-		Dialog[] array = this.dialogList;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < this.dialogList.Length; i++)
 		{
-			Dialog dialog = array[i];
+			Dialog dialog = this.dialogList[i];
 			if (dialog.IsOpen)
 			{
 				BoxCollider[] componentsInChildren = dialog.GetComponentsInChildren<BoxCollider>();
@@ -467,10 +462,10 @@ public class InputController : MonoBehaviour{
 				return;
 			}
 		}
-		BoxCollider[] componentsInChildren2 = this.uiCamera.GetComponentsInChildren<BoxCollider>();
-		for (int k = 0; k < componentsInChildren2.Length; k++)
+		BoxCollider[] uiColliders = this.uiCamera.GetComponentsInChildren<BoxCollider>();
+		for (int k = 0; k < uiColliders.Length; k++)
 		{
-			componentsInChildren2[k].enabled = true;
+			uiColliders[k].enabled = true;
 		}
 		this.SetChatState(true);
 		if (AdManager.GetInstance().adIcon != null)
@@ -500,10 +495,9 @@ public class InputController : MonoBehaviour{
 		{
 			componentsInChildren[i].enabled = false;
 		}
-		Dialog[] array = this.dialogList;
-		for (int j = 0; j < array.Length; j++)
+		for (int j = 0; j < this.dialogList.Length; j++)
 		{
-			Dialog dialog = array[j];
+			Dialog dialog = this.dialogList[j];
 			if (dialog.IsOpen)
 			{
 				componentsInChildren = dialog.GetComponentsInChildren<BoxCollider>();
