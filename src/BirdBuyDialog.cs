@@ -83,7 +83,7 @@ public class BirdBuyDialog : Dialog
 		this.flingerItemData = flingerItemData;
 		gameScene = Camera.main.GetComponent<GameScene>();
 		ShopBirdData shopBirdData = (ShopBirdData)flingerItemData;
-		string text2 = birdName.text = GetRandomName();
+		birdName.text = GetRandomName();
 		birdImage.mainTexture = image;
 		// A positive Price means a coin purchase; zero or less is shown as a feather price, both
 		// displaying SalePrice.
@@ -129,8 +129,8 @@ public class BirdBuyDialog : Dialog
 			// inside RunOnMainThread.
 			gameScene.RunOnMainThread(delegate
 			{
-				IDictionary iDictionary2 = (IDictionary)response;
-				BirdData birdData = new BirdData((IDictionary)iDictionary2["parrot"]);
+				IDictionary responseJson = (IDictionary)response;
+				BirdData birdData = new BirdData((IDictionary)responseJson["parrot"]);
 				if (DataManager.GetInstanse().GetUserCurCage().themeId.Equals(Constants.VALENTINE_THEME_ID) && birdData.isSwimmingBirdSpecie())
 				{
 					birdData.swimFlag = true;
@@ -154,7 +154,7 @@ public class BirdBuyDialog : Dialog
 					// screen and dialogs are closed.
 					try
 					{
-						DataLoader.getInstance().DownloadBirdResources((IDictionary)iDictionary2["resources"], delegate
+						DataLoader.getInstance().DownloadBirdResources((IDictionary)responseJson["resources"], delegate
 						{
 							gameScene.AddBirdByData(birdData);
 							DialogManager.GetInstance().HideLoadingScreen();

@@ -98,21 +98,20 @@ public class BirdDialog : Dialog
 		setHunger(birdController.birdData.hunger / birdController.birdData.maxValue);
 		setBackground(birdController.birdData);
 		birdName.text = birdController.birdData.name;
-		Vector2 vector = new Vector2(fishAI.transform.position.x, fishAI.transform.position.y);
+		Vector2 dialogPoint = new Vector2(fishAI.transform.position.x, fishAI.transform.position.y);
 		// Offsets 1.5 world units toward the screen centre: right when the creature is left of x
 		// 0, otherwise left.
-		vector = ((!(birdController.getX() < 0f)) ? new Vector2(vector.x + -1.5f, vector.y) : new Vector2(vector.x + 1.5f, vector.y));
-		vector = new Vector2(vector.x, vector.y);
+		dialogPoint = ((!(birdController.getX() < 0f)) ? new Vector2(dialogPoint.x + -1.5f, dialogPoint.y) : new Vector2(dialogPoint.x + 1.5f, dialogPoint.y));
 		// Clamps so the card's height does not extend above the screen top; compares screen pixels
 		// with world units.
-		if (vector.y + (float)background.height > (float)Screen.height)
+		if (dialogPoint.y + background.height > Screen.height)
 		{
-			vector = new Vector2(vector.x, Screen.height - background.height);
+			dialogPoint = new Vector2(dialogPoint.x, Screen.height - background.height);
 		}
 		birdController.birdObject.GetComponent<FishAI>().pauseAI();
-		Vector2 vector2 = Camera.main.WorldToScreenPoint(vector);
-		Vector2 vector3 = InputController.GetInstance().uiCamera.ScreenToWorldPoint(vector2);
-		gameScene.birdDialogScript.transform.position = vector3;
+		Vector2 screenPoint = Camera.main.WorldToScreenPoint(dialogPoint);
+		Vector2 uiPoint = InputController.GetInstance().uiCamera.ScreenToWorldPoint(screenPoint);
+		gameScene.birdDialogScript.transform.position = uiPoint;
 		SetSellButtonView();
 		breedSpeedUpBtn.gameObject.SetActive(false);
 		SetTimer();
@@ -365,10 +364,10 @@ public class BirdDialog : Dialog
 			return;
 		}
 		// onAgeUp selects the teen-to-adult pricing; 0 means free and shows the free art.
-		int num = util.Util.CalculateInstantGrowFeather(birdController.birdData.ageChangeTimeSeconds, onAgeUp: true);
-		if (num > 0)
+		int instantGrowPrice = util.Util.CalculateInstantGrowFeather(birdController.birdData.ageChangeTimeSeconds, onAgeUp: true);
+		if (instantGrowPrice > 0)
 		{
-			instantGrowPriceLabel.text = string.Empty + num;
+			instantGrowPriceLabel.text = string.Empty + instantGrowPrice;
 			hatchBtn.normalSprite = "instantGrowBlue";
 			hatchBtn.pressedSprite = "instantGrowBluePressed";
 			instantGrowFreeLabel.gameObject.SetActive(false);
