@@ -251,15 +251,15 @@ namespace animation
 		private void SetMix()
 		{
 			ExposedList<Spine.Animation> animations = this.playerAnim.skeleton.data.Animations;
-			float num = 0.3f;
+			float mixDuration = 0.3f;
 			for (int i = 0; i < animations.Items.Length - 1; i++)
 			{
 				Spine.Animation anim = animations.Items[i];
 				for (int j = i + 1; j < animations.Items.Length; j++)
 				{
 					Spine.Animation anim2 = animations.Items[j];
-					this.playerAnim.skeletonDataAsset.GetAnimationStateData().SetMix(anim.Name, anim2.Name, num);
-					this.playerAnim.skeletonDataAsset.GetAnimationStateData().SetMix(anim2.Name, anim.Name, num);
+					this.playerAnim.skeletonDataAsset.GetAnimationStateData().SetMix(anim.Name, anim2.Name, mixDuration);
+					this.playerAnim.skeletonDataAsset.GetAnimationStateData().SetMix(anim2.Name, anim.Name, mixDuration);
 				}
 			}
 		}

@@ -181,13 +181,13 @@ namespace creature
 		 */
 		public void setOffset(XmlAttributeCollection xmlAttributes)
 		{
-			Vector2 vector2 = new Vector2();
-			vector2.x = float.Parse(xmlAttributes[TAG_BIRD_ATTRIBUTE_FOOT_X].Value);
-			vector2.y = float.Parse(xmlAttributes[TAG_BIRD_ATTRIBUTE_FOOT_Y].Value);
+			Vector2 offset = new Vector2();
+			offset.x = float.Parse(xmlAttributes[TAG_BIRD_ATTRIBUTE_FOOT_X].Value);
+			offset.y = float.Parse(xmlAttributes[TAG_BIRD_ATTRIBUTE_FOOT_Y].Value);
 			// Foot coordinates are given in pixels in the xml and converted to world units.
 			// Example: with 100 pixels per unit, footX 50 becomes 0.5.
-			vector2.Set(vector2.x / Global.pixelsToUnits, vector2.y / Global.pixelsToUnits);
-			this.footOffset = vector2;
+			offset.Set(offset.x / Global.pixelsToUnits, offset.y / Global.pixelsToUnits);
+			this.footOffset = offset;
 		}
 
 		/**
