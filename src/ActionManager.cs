@@ -141,7 +141,7 @@ public class ActionManager : MonoBehaviour
                 else
                 {
                     // moneyIncrement is still 0 for a feed, so the goal receives 0.
-                    manager.GoalManager.getInstance().HandleGoal(18, -moneyIncrement);
+                    manager.GoalManager.getInstance().HandleGoal(GoalData.TYPE_COIN_SPENDER, -moneyIncrement);
                 }
                 break;
             case Actions.ACTION_LOVE:
@@ -164,7 +164,7 @@ public class ActionManager : MonoBehaviour
                     expIncrement = (int)System.Math.Ceiling(configData.happyExpFriend * (birdData.maxValue - birdData.happy) / birdData.maxValue);
                     moneyIncrement = configData.happyMoneyFriend;
                 }
-                manager.GoalManager.getInstance().HandleGoal(14, moneyIncrement);
+                manager.GoalManager.getInstance().HandleGoal(GoalData.TYPE_LOVE_BIRD, moneyIncrement);
                 sendingExp += expIncrement;
                 sendingMoney += moneyIncrement;
                 break;
@@ -194,7 +194,7 @@ public class ActionManager : MonoBehaviour
                 }
 
                 sendingExp += expIncrement;
-                manager.GoalManager.getInstance().HandleGoal(31);
+                manager.GoalManager.getInstance().HandleGoal(GoalData.TYPE_SELL_X_BIRD);
                 break;
             case Actions.ACTION_SELL_ITEM:
                 ItemData item;
@@ -253,7 +253,7 @@ public class ActionManager : MonoBehaviour
                     // Only the player's own chest pays feathers and is marked empty.
                     DataManager.GetInstanse().userData.isChestEmpty = true;
                 }
-                manager.GoalManager.getInstance().HandleGoal(21, moneyIncrement);
+                manager.GoalManager.getInstance().HandleGoal(GoalData.TYPE_EMPTY_CHEST, moneyIncrement);
                 break;
             case Actions.ACTION_CAGE_CLEAN:
                 if (Global.currentViewMode == Global.ViewMode.viewModeFriend)
@@ -266,7 +266,7 @@ public class ActionManager : MonoBehaviour
                     expIncrement = configData.cleanCageExp;
                     moneyIncrement = configData.cleanCageMoney;
                 }
-                manager.GoalManager.getInstance().HandleGoal(16, moneyIncrement);
+                manager.GoalManager.getInstance().HandleGoal(GoalData.TYPE_CLEAN_CAGE, moneyIncrement);
                 break;
             case Actions.ACTION_BUY_THEME:
                 ShopItemData curTheme = (ShopItemData)actionObject;

@@ -135,8 +135,8 @@ public class BirdBuyDialog : Dialog
 				{
 					birdData.swimFlag = true;
 				}
-				GoalManager.getInstance().HandleGoal(10, birdData.price, int.Parse(birdData.specie));
-				GoalManager.getInstance().HandleGoal(1, birdData.price, int.Parse(birdData.birdId));
+				GoalManager.getInstance().HandleGoal(GoalData.TYPE_HAVE_X_BIRD_Y_SPECIE_Z_CAGE, birdData.price, int.Parse(birdData.specie));
+				GoalManager.getInstance().HandleGoal(GoalData.TYPE_HAVE_X_BIRD_Y_ID_Z_CAGE, birdData.price, int.Parse(birdData.birdId));
 				GoalManager.getInstance().SpendCoin(birdData.price);
 				// Textures already cached or embedded allow the creature to be added immediately;
 				// otherwise its resources are downloaded first and it is added in the download

@@ -166,7 +166,7 @@ public class CageCell : MonoBehaviour {
 				Util.ShowToastMassage(StringsConstants.SUCCESSFULLY_BOUGHT, Color.white, Constants.TOAST_TIME);
 							
 				// Only coin-priced cages count coins toward goals; other cage types report 0.
-				GoalManager.getInstance().HandleGoal(5, cagesConfig.getType() == CagesConfig.TYPE_COIN ? price : 0);
+				GoalManager.getInstance().HandleGoal(GoalData.TYPE_HAVE_CAGE, cagesConfig.getType() == CagesConfig.TYPE_COIN ? price : 0);
 				GoalManager.getInstance().SpendCoin(cagesConfig.getType() == CagesConfig.TYPE_COIN ? price : 0);
 			}
 						

@@ -191,7 +191,7 @@ public class ChatMessageItem: MonoBehaviour {
 		friendData = new FriendData(innerJson);
 		gameScene.friendsDialogScript.friendsTabScript.AddFriend(friendData);
 
-		GoalManager.getInstance().HandleGoal(25);
+		GoalManager.getInstance().HandleGoal(GoalData.TYPE_HAVE_X_FRIEND);
 		DialogManager.GetInstance().HideLoadingScreen();
 		gameScene.friendsDialogScript.communityTabScript.EnableTouches();
 		gameScene.chatScript.Close();

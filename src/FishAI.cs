@@ -182,7 +182,7 @@ public abstract class FishAI : MonoBehaviour
                 hungerBubble.SetActive(false);
                 // Goal 15 is reported each time a visible bubble is hidden because hunger rose
                 // back above half.
-                manager.GoalManager.getInstance().HandleGoal(15);
+                manager.GoalManager.getInstance().HandleGoal(data.GoalData.TYPE_FEED_BIRD);
             }
 
             hungerDecreaseTimeStep += Time.deltaTime;

@@ -188,7 +188,7 @@ public class FriendItem : MonoBehaviour
 		friendData = new FriendData (friendDataJson);
 		gameScene.friendsDialogScript.friendsTabScript.AddFriend (friendData);
 		// 25 is the goal id passed for adding a friend.
-		GoalManager.getInstance ().HandleGoal (25);
+		GoalManager.getInstance ().HandleGoal (GoalData.TYPE_HAVE_X_FRIEND);
 		ChangeToVisitBtn ();
 		DialogManager.GetInstance ().HideLoadingScreen ();
 		gameScene.friendsDialogScript.communityTabScript.EnableTouches ();

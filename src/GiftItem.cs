@@ -365,9 +365,9 @@ public class GiftItem : MonoBehaviour
 
                     // Goal progress is reported before the item is added. itemId must parse as an
                     // int or the rest of the callback is skipped.
-                    GoalManager.getInstance().HandleGoal(2, curData.price, int.Parse(curData.itemId));
-                    GoalManager.getInstance().HandleGoal(12, curData.price);
-                    GoalManager.getInstance().HandleGoal(4, curData.price, int.Parse(curData.itemId));
+                    GoalManager.getInstance().HandleGoal(GoalData.TYPE_HAVE_X_ITEM_Y_ID_Z_CAGE, curData.price, int.Parse(curData.itemId));
+                    GoalManager.getInstance().HandleGoal(GoalData.TYPE_HAVE_X_ITEM_Y_CAGE, curData.price);
+                    GoalManager.getInstance().HandleGoal(GoalData.TYPE_GET_X_OF_Y_ITEM, curData.price, int.Parse(curData.itemId));
                     DataManager.GetInstanse().GetUserCurCage().itemDataList.Add(curData);
                     gameScene.RunOnMainThread(AddItem);
                     DialogManager.GetInstance().HideLoadingScreen();
@@ -400,8 +400,8 @@ public class GiftItem : MonoBehaviour
                     {
                         curData.swimFlag = true;
                     }
-                    GoalManager.getInstance().HandleGoal(10, curData.price, int.Parse(curData.specie));
-                    GoalManager.getInstance().HandleGoal(1, curData.price, int.Parse(curData.birdId));
+                    GoalManager.getInstance().HandleGoal(GoalData.TYPE_HAVE_X_BIRD_Y_SPECIE_Z_CAGE, curData.price, int.Parse(curData.specie));
+                    GoalManager.getInstance().HandleGoal(GoalData.TYPE_HAVE_X_BIRD_Y_ID_Z_CAGE, curData.price, int.Parse(curData.birdId));
                     DialogManager.GetInstance().HideLoadingScreen();
                     gameScene.giftDialogScript.RemoveGift(curGiftData);
                     if (!sellBird)

@@ -96,7 +96,7 @@ public class GiftsListDialog : Dialog {
 
   public void AddGiftForFriendSuccess (object jsonObject) {
     // Goal 28 is passed to the goal manager on each successful send.
-    GoalManager.getInstance ().HandleGoal (28);
+    GoalManager.getInstance ().HandleGoal (GoalData.TYPE_PUT_GIFT);
     DialogManager.GetInstance().HideLoadingScreen();
 
     // Advances the basket picture one frame, stopping at the last frame.

@@ -100,11 +100,11 @@ public class ItemBuyDialog : Dialog
 					// int, or the goal calls throw on the main thread.
 					ItemData itemData = new ItemData((IDictionary) resObj["item"]);
 					// increase amount of spent coins goal
-					GoalManager.getInstance().HandleGoal(2, ((ShopItemData)itmData).SalePrice, int.Parse(itemData.itemId));	
+					GoalManager.getInstance().HandleGoal(data.GoalData.TYPE_HAVE_X_ITEM_Y_ID_Z_CAGE, ((ShopItemData)itmData).SalePrice, int.Parse(itemData.itemId));	
 					// increase amount of steal points goal
-					GoalManager.getInstance().HandleGoal(12, ((ShopItemData)itmData).SalePrice);
+					GoalManager.getInstance().HandleGoal(data.GoalData.TYPE_HAVE_X_ITEM_Y_CAGE, ((ShopItemData)itmData).SalePrice);
 					// increase amount of items bought
-					GoalManager.getInstance().HandleGoal(4, ((ShopItemData)itmData).SalePrice, int.Parse(itemData.itemId));
+					GoalManager.getInstance().HandleGoal(data.GoalData.TYPE_GET_X_OF_Y_ITEM, ((ShopItemData)itmData).SalePrice, int.Parse(itemData.itemId));
 					// The goals are fed SalePrice while the coin spend uses Price, so the two
 					// amounts can differ for the same purchase.
 					GoalManager.getInstance().SpendCoin(((ShopItemData)itmData).Price);

@@ -579,16 +579,16 @@ namespace manager
                 DataLoader.getInstance().DownloadBirdResources((IDictionary)data["resources"], BirdDownloadSuccess);
                 // The numbers 10 and 1 are goal ids passed to GoalManager. Both specie and birdId
                 // must parse as ints.
-                GoalManager.getInstance().HandleGoal(10, bird.price, int.Parse(bird.specie));
-                GoalManager.getInstance().HandleGoal(1, bird.price, int.Parse(bird.birdId));
+                GoalManager.getInstance().HandleGoal(GoalData.TYPE_HAVE_X_BIRD_Y_SPECIE_Z_CAGE, bird.price, int.Parse(bird.specie));
+                GoalManager.getInstance().HandleGoal(GoalData.TYPE_HAVE_X_BIRD_Y_ID_Z_CAGE, bird.price, int.Parse(bird.birdId));
             }
             );
         }
 
         public void CheckColoursGoals(int specie)
         {
-            GoalManager.getInstance().HandleGoal(29, 0, specie);
-            GoalManager.getInstance().HandleGoal(30, 0, specie);
+            GoalManager.getInstance().HandleGoal(GoalData.TYPE_HAVE_X_OF_Y_BIRDS_WITH_W_AMOUNT_OF_COLORS_IN_Z_CAGE, 0, specie);
+            GoalManager.getInstance().HandleGoal(GoalData.TYPE_HAVE_X_OF_Y_BIRDS_WITH_W_EXACT_COLORS_IN_Z_CAGE, 0, specie);
         }
 
         private void BirdDownloadSuccess()

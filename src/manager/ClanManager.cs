@@ -219,7 +219,7 @@ namespace manager
                         ClanChatManager.GetInstance().SetTimerForEventPooling();
                         // Same goal call as a successful join, so creating and joining count
                         // alike.
-                        GoalManager.getInstance().HandleGoal(26, 0, 0);
+                        GoalManager.getInstance().HandleGoal(GoalData.TYPE_JOIN_CHAT_ROOM, 0, 0);
                         scene.InitClubButtonExpBar();
                     }
                 }));
@@ -293,7 +293,7 @@ namespace manager
                         updateClanAndChatViewAfterJoin();
                         // Repeats the hide above; it has no further effect.
                         DialogManager.GetInstance().HideLoadingScreen();
-                        GoalManager.getInstance().HandleGoal(26, 0, 0);
+                        GoalManager.getInstance().HandleGoal(GoalData.TYPE_JOIN_CHAT_ROOM, 0, 0);
                     }
                     else if (jsonData["status"].ToString().Equals("no_clan"))
                     {
