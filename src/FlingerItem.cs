@@ -325,7 +325,7 @@ public class FlingerItem:MonoBehaviour {
 			priceImg.gameObject.SetActive (false);
 			
 			gender.gameObject.SetActive (true);
-			if (birdData.gender == 0) {
+			if (birdData.gender == BirdData.female) {
 				gender.spriteName = "girl";
 			} else {
 				gender.spriteName = "boy";

@@ -87,7 +87,7 @@ public class GoalCompleteDialog : Dialog {
 
     // Types 4 and 2 take their image from shop items and other types from shop birds. The folder
     // is created before the download.
-    if (goalData.Type == 4 || goalData.Type == 2)
+    if (goalData.Type == GoalData.TYPE_GET_X_OF_Y_ITEM || goalData.Type == GoalData.TYPE_HAVE_X_ITEM_Y_ID_Z_CAGE)
     {
       var shopItem = ShopDataManager.GetInstance().GetItemById(goalData.Value.ToString());
       if (shopItem == null)
@@ -125,13 +125,13 @@ public class GoalCompleteDialog : Dialog {
 
     // Goal types 1, 2 and 4 use a downloaded picture, type 30 uses an animated bird, and the rest
     // use the "goal_<type>" sprite.
-    if (goalData.Type == 4 || goalData.Type == 1 || goalData.Type == 2)
+    if (goalData.Type == GoalData.TYPE_GET_X_OF_Y_ITEM || goalData.Type == GoalData.TYPE_HAVE_X_BIRD_Y_ID_Z_CAGE || goalData.Type == GoalData.TYPE_HAVE_X_ITEM_Y_ID_Z_CAGE)
     {
       InitImageLoad(goalData);
       GoalItemimage.gameObject.SetActive(false);
       IconTexture.gameObject.SetActive(true);
     }
-    else if (goalData.Type == 30)
+    else if (goalData.Type == GoalData.TYPE_HAVE_X_OF_Y_BIRDS_WITH_W_EXACT_COLORS_IN_Z_CAGE)
     {
       IconTexture.gameObject.SetActive(true);
       GoalItemimage.gameObject.SetActive(false);

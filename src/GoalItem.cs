@@ -54,7 +54,7 @@ public class GoalItem : MonoBehaviour
         string imgUrl = string.Empty;
         // Types 4 and 2 are items and the rest are birds. If the shop has no entry, the download
         // is still asked for with an empty URL.
-        if (goalData.Type == 4 || goalData.Type==2)
+        if (goalData.Type == GoalData.TYPE_GET_X_OF_Y_ITEM || goalData.Type == GoalData.TYPE_HAVE_X_ITEM_Y_ID_Z_CAGE)
         {
             isItem = true;
             if (ShopDataManager.GetInstance().GetItemById(goalData.Value.ToString()) != null)
@@ -128,13 +128,13 @@ public class GoalItem : MonoBehaviour
 
         // Types 1, 2 and 4 load a downloaded shop icon, type 30 builds a Spine model, and the
         // others use the sprite "goal_" plus the type.
-        if (goalData.Type == 4 || goalData.Type == 1 || goalData.Type == 2)
+        if (goalData.Type == GoalData.TYPE_GET_X_OF_Y_ITEM || goalData.Type == GoalData.TYPE_HAVE_X_BIRD_Y_ID_Z_CAGE || goalData.Type == GoalData.TYPE_HAVE_X_ITEM_Y_ID_Z_CAGE)
         {
             InitImageLoad(goalData);
             this.IconTexture.gameObject.SetActive(true);
             this.GoalItemimage.gameObject.SetActive(false);
         }
-        else if (goalData.Type == 30)
+        else if (goalData.Type == GoalData.TYPE_HAVE_X_OF_Y_BIRDS_WITH_W_EXACT_COLORS_IN_Z_CAGE)
         {
             this.IconTexture.gameObject.SetActive(true);
             this.GoalItemimage.gameObject.SetActive(false);
