@@ -30,6 +30,9 @@ public class OptimalSpine : MonoBehaviour
 
     public bool isFlipped { get; set; }
 
+    /// <summary>The size coefficient the fish was fitted with, so UpdateObjects rebuilds it at the same size.</summary>
+    public float SizeCoef { get; set; }
+
     public BirdProperties Properties { get; set; }
 
 

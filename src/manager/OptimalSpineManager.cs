@@ -90,6 +90,7 @@ namespace manager {
                 optSpineBird.transform.localPosition = Vector3.zero;
                 optSpineBird.Specie = gameObj.GetComponent<OptimalSpine>().Specie;
                 optSpineBird.isFlipped = female;
+                optSpineBird.SizeCoef = sizeCoef;
                 allSpineObjectsList.Add(optSpineBird);
             } catch (Exception e) {
                 Debug.Log(e.Message + "\n" + e.StackTrace);
@@ -209,6 +210,7 @@ namespace manager {
             prefObj.SetActive(false);
             spineBirdObjects.Add(specie, prefObj);
             optSpineBird.isFlipped = female;
+            optSpineBird.SizeCoef = sizeCoef;
             optSpineBird.transform.localScale = new Vector2(female ? -scale : scale, scale);
             allSpineObjectsList.Add(optSpineBird);
             return true;
@@ -224,12 +226,7 @@ namespace manager {
             int iterator = allSpineObjectsList.Count;
             while (iterator != 0) {
                 OptimalSpine spineObj = allSpineObjectsList[0];
-                UITexture birdTexture = spineObj.transform.parent.GetComponent<UITexture>();
-                BoxCollider2D boxCollider = spineObj.GetComponent<BoxCollider2D>();
-                // The shown scale is the smaller fit ratio times the size coefficient, so the coefficient is recovered from it.
-                float sizeCoef = Mathf.Abs(spineObj.transform.localScale.y)
-                    / Mathf.Min(birdTexture.width / boxCollider.size.x, birdTexture.height / boxCollider.size.y);
-                LoadOptimal(spineObj.Specie, spineObj.Properties, birdTexture, spineObj.isFlipped, sizeCoef);
+                LoadOptimal(spineObj.Specie, spineObj.Properties, spineObj.transform.parent.GetComponent<UITexture>(), spineObj.isFlipped, spineObj.SizeCoef);
                 allSpineObjectsList.Remove(spineObj);
                 NGUITools.Destroy(spineObj.gameObject);
                 --iterator;
