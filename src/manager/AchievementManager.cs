@@ -125,7 +125,6 @@ namespace manager
 			int curLevel = DataManager.GetInstanse ().userData.level;
 
 			IDictionary<long, List<AchievementData>> allDBAchievements = AchievementDbAdapter.GetInstance ().GetAllAchievements ();
-			IEnumerator<long> allDBAchievementIdEnumerator = allDBAchievements.Keys.GetEnumerator ();
 			List<AchievementData> dbAchievements = null;
 
 			for (int i = 0; i < achievementDataList.Count; i++) {
@@ -133,7 +132,7 @@ namespace manager
 				bool achievementAlreadyExistsLocally	= false;	/* a flag to indicate if the achievement already exists locally */
 			
 				if (allDBAchievements != null && allDBAchievements.Count > 0) {
-					allDBAchievementIdEnumerator = allDBAchievements.Keys.GetEnumerator ();
+					IEnumerator<long> allDBAchievementIdEnumerator = allDBAchievements.Keys.GetEnumerator ();
 					while (allDBAchievementIdEnumerator.MoveNext ()) {
 						dbAchievements	= allDBAchievements [allDBAchievementIdEnumerator.Current];
 					
