@@ -293,7 +293,6 @@ public class FlingerItem:MonoBehaviour {
 				
 				buyBtn.gameObject.SetActive (true);
 				price.text = flingerItemDataShopItemData.SalePrice.ToString ();
-				salesLabel.text = flingerItemDataShopItemData.SalePercent + "%";
 			}
 			
 			sellsForLabel.text = flingerItemDataShopItemData.SellPriceCoins.ToString ();

@@ -124,10 +124,6 @@ public class GiftsListDialog : Dialog {
       int random = Random.Range (1, probabilitySumm + 1);
       int count = 0;
 
-      if (random == 0) {
-        random++;
-      }
-
       while (count < random) {
         count += prob[randomIndex++];
       }

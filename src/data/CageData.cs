@@ -477,7 +477,6 @@ namespace data
 			int typeCount = 1;
 			for (int i = firstTempId; i < birdDataList.Count; i++) {
 				if (seenIds.Add (birdDataList[i].birdId)) {
-					tempId = birdDataList[i].birdId;
 					typeCount++;
 				}
 			}
