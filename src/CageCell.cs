@@ -231,9 +231,7 @@ public class CageCell : MonoBehaviour {
 					
 			HttpClientManager.RequestObject handler = new HttpClientManager.RequestObject();
 			handler.onSuccess += SwitchCageHandle;
-			handler.onError += delegate(string errorMessage) {
-				gameScene.RunOnMainThread(delegate { DialogManager.GetInstance().HideLoadingScreen(); });
-			};
+			handler.onError += addCageError;
 					
 			HttpClientManager.getInstance().ChangeParrotCage(CagesDialog.userBirdId,
 			                                                 DataManager.GetInstanse().userData.cages[index].userCageId,
@@ -279,9 +277,7 @@ public class CageCell : MonoBehaviour {
 
 			HttpClientManager.RequestObject handler = new HttpClientManager.RequestObject();
 			handler.onSuccess += SwitchItemHandle;
-			handler.onError += delegate(string errorMessage) {
-				gameScene.RunOnMainThread(delegate { DialogManager.GetInstance().HideLoadingScreen(); });
-			};
+			handler.onError += addCageError;
 						
 			HttpClientManager.getInstance().ChangeItemCage(ItemPropertiesDialog.userItemId, DataManager.GetInstanse().userData.cages[index].userCageId, handler);
 		}
@@ -332,9 +328,7 @@ public class CageCell : MonoBehaviour {
 	
 		HttpClientManager.RequestObject handler = new HttpClientManager.RequestObject();
 		handler.onSuccess += delegate(object jsonObject) { OrderCagesSuccess(jsonObject); };
-		handler.onError += delegate(string errorMessage) {
-			gameScene.RunOnMainThread(delegate { DialogManager.GetInstance().HideLoadingScreen(); });
-		};
+		handler.onError += addCageError;
 			
 		HttpClientManager.getInstance().ChangeCagesOrder(firstCageId, secondCageId, handler);
 	}
