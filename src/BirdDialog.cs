@@ -258,6 +258,7 @@ public class BirdDialog : Dialog
 		DialogManager.GetInstance().ShowLoadingScreen();
 		HttpClientManager.RequestObject requestObject = new HttpClientManager.RequestObject();
 		requestObject.onSuccess += initSellBird;
+		requestObject.onError += delegate(string errorMessage) { DialogManager.GetInstance().HideLoadingScreen(); };
 		HttpClientManager.getInstance().SellBird(birdController.birdData.userBirdId, requestObject);
 	}
 

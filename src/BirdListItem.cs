@@ -550,6 +550,7 @@ public class BirdListItem : MonoBehaviour
         adultSellBtn.GetComponent<BoxCollider>().enabled = false;
         var request = new HttpClientManager.RequestObject();
         request.onSuccess += initSellBird;
+        request.onError += delegate(string errorMessage) { DialogManager.GetInstance().HideLoadingScreen(); };
         HttpClientManager.getInstance().SellBird(birdController.birdData.userBirdId, request, false);
     }
 

@@ -25,7 +25,7 @@ public class GiftContentDialog : Dialog {
     HttpClientManager.RequestObject request = new HttpClientManager.RequestObject ();
     // The server answer comes off the main thread, so scene changes are posted back to it. The
     // item is added only after its resources finish downloading, and then the loading screen is
-    // hidden.
+    // hidden. A failed purchase hides it too.
     request.onSuccess += delegate(object response) {
       gameScene.RunOnMainThread (delegate {
         IDictionary json = (IDictionary)response;
@@ -36,6 +36,7 @@ public class GiftContentDialog : Dialog {
         });
       });
     };
+    request.onError += delegate(string errorMessage) { DialogManager.GetInstance ().HideLoadingScreen (); };
     HttpClientManager.getInstance ().BuyItem (
           Constants.GIFT_BOX_ID,
           "dir:1,x:-1,y:-1,flip:1,zoom:0",

@@ -293,9 +293,8 @@ public class ItemPropertiesDialog : Dialog{
 																	manager.DialogManager.GetInstance().ShowLoadingScreen();
 
 																	HttpClientManager.RequestObject requestObj = new HttpClientManager.RequestObject();
-																	// Only success is handled, so after a failed sell
-																	// the loading screen is not hidden here.
 																	requestObj.onSuccess += new HttpClientManager.RequestOnSuccess(SellItemHandle);
+																	requestObj.onError += delegate(string errorMessage) { manager.DialogManager.GetInstance().HideLoadingScreen(); };
 																	HttpClientManager.getInstance().SellItem(userItemId, requestObj, false);
 																}
 		                                                    }), new EventDelegate.Callback(manager.DialogManager.GetInstance().HideAlertDialog), null, false);

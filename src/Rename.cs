@@ -33,10 +33,11 @@ public class Rename : Dialog
 	public void RenameUser()
 	{
 		curName = input.value;
-		// The loading screen stays until the reply; no error handler is added here.
+		// The loading screen stays until the reply; a failed request hides it.
 		DialogManager.GetInstance().ShowLoadingScreen();
 				HttpClientManager.RequestObject requestObject = new HttpClientManager.RequestObject();
 		requestObject.onSuccess += HandleSetUserName;
+		requestObject.onError += delegate(string errorMessage) { DialogManager.GetInstance().HideLoadingScreen(); };
 		HttpClientManager.getInstance().RenameUser(curName, requestObject);
 	}
 

@@ -77,6 +77,11 @@ public class AccountTests : System.IDisposable
 		Rename rename = scene.renameUserScript;
 		Assert.True(rename.IsOpen);
 		rename.input.value = "Marina";
+		lock (game.Server.State.Lock) game.Server.State.Users.Remove(user.Id); // the server answers an error
+		rename.RenameUser();
+		game.RunUntil(() => !scene.loadingDialog.isOpen, "the failure");
+		Assert.True(rename.IsOpen);
+		lock (game.Server.State.Lock) game.Server.State.Users[user.Id] = user;
 		rename.RenameUser();
 		game.RunUntil(() => !rename.IsOpen, "the new name");
 		Assert.Equal("Marina", user.Name);

@@ -64,6 +64,14 @@ public class DecorationTests
 		GameScene scene = game.EnterGameScene();
 		scene.onItemChange();
 		ItemController plant = Placed(scene, user, "22");
+		GameServer.Item onServer = user.Items.Single(i => i.ItemId == "22");
+		user.Items.Remove(onServer); // the server refuses to sell an item it does not have
+		Touch(plant);
+		scene.itemPropertiesDialogScript.SellItem();
+		EventDelegate.Execute(scene.alertDialogScript.okButton.onClick);
+		game.RunUntil(() => !scene.loadingDialog.isOpen, "the refusal");
+		Assert.NotNull(scene.GetItemById(onServer.Id));
+		user.Items.Add(onServer);
 		Touch(plant);
 		scene.itemPropertiesDialogScript.SellItem();
 		EventDelegate.Execute(scene.alertDialogScript.okButton.onClick);

@@ -48,6 +48,14 @@ public class FishTests
 	{
 		using Game game = Game.Known(out GameServer.User user);
 		GameScene scene = game.EnterGameScene();
+		GameServer.Bird nemo = user.Birds.Single(b => b.Name == "Nemo");
+		user.Birds.Remove(nemo); // the server refuses to sell a fish it does not have
+		Tap(game, scene, "Nemo");
+		scene.birdDialogScript.confirmBirdSellDialog();
+		EventDelegate.Execute(scene.alertDialogScript.okButton.onClick);
+		game.RunUntil(() => !scene.loadingDialog.isOpen, "the refusal");
+		Assert.Equal(2, DataManager.GetInstanse().birdObjects.Count);
+		user.Birds.Add(nemo);
 		Tap(game, scene, "Nemo");
 		scene.birdDialogScript.confirmBirdSellDialog();
 		EventDelegate.Execute(scene.alertDialogScript.okButton.onClick);
@@ -66,6 +74,12 @@ public class FishTests
 		game.RunFrames(2);
 		BirdListItem[] items = scene.birdListDialog.GetComponentsInChildren<BirdListItem>();
 		Assert.Equal(new[] { "Daisy", "Nemo" }, items.Select(i => i.name.text).OrderBy(n => n));
+		GameServer.Bird daisy = user.Birds.Single(b => b.Name == "Daisy");
+		user.Birds.Remove(daisy);
+		items.Single(i => i.name.text == "Daisy").confirmBirdSellDialog();
+		game.RunUntil(() => !scene.loadingDialog.isOpen, "the refusal");
+		Assert.Equal(2, DataManager.GetInstanse().birdObjects.Count);
+		user.Birds.Add(daisy);
 		items.Single(i => i.name.text == "Daisy").confirmBirdSellDialog();
 		game.RunUntil(() => DataManager.GetInstanse().birdObjects.Count == 1, "the fish to leave");
 		Assert.DoesNotContain(user.Birds, b => b.Name == "Daisy");

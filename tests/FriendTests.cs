@@ -214,9 +214,13 @@ public class FriendTests
 		game.RunUntil(() => scene.tutorialDialogScript.IsOpen, "the tutorial");
 		scene.tutorialDialogScript.CloseDialog();
 		Assert.True(scene.giftContentDialogScript.IsOpen);
+		GameServer.User user = game.Server.State.Users.Values.Single();
+		user.HasGiftBox = true; // the server refuses a second basket
+		scene.giftContentDialogScript.SetGiftBox();
+		game.RunUntil(() => !scene.loadingDialog.isOpen, "the refusal");
+		user.HasGiftBox = false;
 		scene.giftContentDialogScript.SetGiftBox();
 		game.RunUntil(() => DataManager.GetInstanse().itemObjects.Any(o => o.GetComponent<item.CollectionItem>() != null), "the basket in the tank");
-		GameServer.User user = game.Server.State.Users.Values.Single();
 		Assert.True(user.HasGiftBox);
 		Assert.Equal(Basket().itemData.userItemId, user.Items.Single(i => i.ItemId == GameServer.Data.GiftBoxId).Id);
 		Assert.Equal("", Errors(game));
