@@ -109,9 +109,7 @@ public class APIManager
 	/// </summary>
 	public void Download (string url, string path, DownloadCompleted downloadCompleted = null)
 	{
-		// Spaces become %20 in both the URL and the folder path, so a local folder that has real
-		// spaces will not match.
-		path = path.Replace (" ", "%20");
+		// Spaces become %20 in the URL only; the folder path is kept as it is on disk.
 		url = url.Replace (" ", "%20");
 		var downloadData = new DownloadData { url = url, path = path, downloadCompleted = downloadCompleted };
 		downloadDataList.Add (downloadData);

@@ -27,7 +27,7 @@ public sealed class Game : IDisposable
 	{
 		Port = previous?.Port ?? FreePort();
 		Server = previous?.Server ?? GameServer.Server.Start(Port);
-		DataPath = dataPath ?? Directory.CreateTempSubdirectory("game-").FullName;
+		DataPath = dataPath ?? Directory.CreateTempSubdirectory("game ").FullName;
 		Application.persistentDataPath = DataPath;
 		FreshProcess(previous?.DataPath == DataPath);
 		setUp?.Invoke(Server.State);
