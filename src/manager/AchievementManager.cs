@@ -78,12 +78,12 @@ namespace manager
 		}
 
 		/// <summary>
-		/// Overwrites the config-derived isDisabled. An empty current set now counts as disabled.
+		/// An empty current set counts as disabled. The config-derived isDisabled, which stops
+		/// UpdateCurAchievements, is left as it is.
 		/// </summary>
 		public bool GetIsDisabled()
 		{
-			isDisabled = curAchievements == null || curAchievements.Count == 0;
-			return isDisabled;
+			return curAchievements == null || curAchievements.Count == 0;
 		}
 
 		/// <summary>
