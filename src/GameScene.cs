@@ -3104,6 +3104,7 @@ public class GameScene : GlobalScene
         DataManager.GetInstanse().birdObjects.Remove(birdObject);
         allObjects.Remove(birdObject.getGameObject().GetComponent<BaseAnimation>());
         allBirdsCheckY.Remove(birdObject.getGameObject().GetComponent<BaseAnimation>());
+        allItemsCheckY.Remove(birdObject.getGameObject().GetComponent<BaseAnimation>());
         DataManager.GetInstanse().GetUserCurCage().birdDataList.Remove(birdObject.birdData);
 
         Destroy(birdObject.getGameObject());

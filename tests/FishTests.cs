@@ -113,11 +113,14 @@ public class FishTests
 		Assert.Equal(data.BirdData.adult, teen.birdData.age);
 
 		BirdController egg = Fish("Eggy");
+		BaseAnimation eggSprite = egg.birdObject.GetComponent<BaseAnimation>();
+		Assert.Contains(eggSprite, scene.allItemsCheckY);
 		// A touch on the egg's body (its collider sits above the pivot).
 		game.Touch(Camera.main.WorldToScreenPoint(egg.birdObject.transform.position + new Vector3(0, 0.2f, 0)));
 		Assert.True(scene.eggDialogScript.IsOpen);
 		EventDelegate.Execute(scene.eggDialogScript.hatchBtn.onClick);
 		game.RunUntil(() => Fish("Eggy").birdObject.GetComponent<FishAI>() != null, "the egg to hatch");
+		Assert.DoesNotContain(eggSprite, scene.allItemsCheckY);
 		Assert.Equal("18", scene.feathersLabel.text);
 		game.RunUntil(() => user.Feather == 18, "the sync of the speed-ups");
 		Assert.Equal(3, user.Bird(teen.birdData.userBirdId).Stage);
