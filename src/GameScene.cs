@@ -2093,17 +2093,17 @@ public class GameScene : GlobalScene
         bgHeight = SpineAnimationController.BACKGROUND_HEIGHT / 100f;
 
         GameObject bkgd = new GameObject("backGround");
+        newBackground = bkgd;
 
         SpriteRenderer spriteRenderer = bkgd.AddComponent("SpriteRenderer") as SpriteRenderer;
         spriteRenderer.sortingOrder = 0; // 0 sorting order for backGound
         String spritePath = DataManager.GetInstanse().backgroundPath + "/" + DataManager.GetInstanse().backGroundId + ".png";
         try
         {
-            // A background texture that is not loaded yet only logs an error, and newBackground
-            // keeps its previous value.
+            // A background texture that is not loaded yet only logs an error, and the new
+            // background stays without a sprite.
             Texture2D theTexture = DataLoader.getInstance().textures[spritePath];
             spriteRenderer.sprite = Sprite.Create(theTexture, new Rect(0, 0, theTexture.width, theTexture.height), new Vector2(0.5f, 0.5f));
-            newBackground = bkgd;
         }
         catch (KeyNotFoundException ex)
         {

@@ -96,9 +96,13 @@ public class ShopTests
 	{
 		using var game = Game.Known(out GameServer.User user);
 		GameScene scene = game.EnterGameScene();
+		game.Server.State.Unserved.Add("3.png"); // the new background's image fails to download
 		EventDelegate.Execute(Tile(OpenCategory(game, scene, s => s.themeButton), "Lagoon").buyBtn.onClick);
 		EventDelegate.Execute(scene.itemBuyDialogScript.buyBtn.onClick);
 		game.RunUntil(() => DataManager.GetInstanse().backGroundId == "3" && !scene.ShopDialogScript.IsOpen, "the new background");
+		game.RunFrames(5);
+		Assert.True(DataManager.GetInstanse().background != null); // shown without its image, not destroyed
+		game.Server.State.Unserved.Clear();
 		Assert.Equal("3", user.Cages[0].Theme);
 		Assert.Contains("3", user.Themes);
 		Assert.Equal(700, user.Money);

@@ -75,7 +75,7 @@ namespace GameServer
 				}
 				else
 				{
-					body = Data.File(path);
+					body = State.Unserved.Contains(Path.GetFileName(path)) ? null : Data.File(path);
 					type = path.EndsWith(".png") || path.EndsWith(".jpg") ? "image/png" : path.EndsWith(".xml") ? "text/xml" : "text/plain";
 					if (body == null) { status = 404; body = new byte[0]; }
 				}

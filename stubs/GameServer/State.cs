@@ -121,6 +121,8 @@ namespace GameServer
 		/// <summary>Seconds added to the clock, so a test can let time pass (eggs hatch, chests refill).</summary>
 		public long ClockOffset;
 		public readonly object Lock = new object();
+		/// <summary>File names answered with 404, so a test can fail a download.</summary>
+		public HashSet<string> Unserved = new HashSet<string>();
 		public Dictionary<string, User> Users = new Dictionary<string, User>();
 		public List<Gift> Gifts = new List<Gift>();
 		public Dictionary<string, Clan> Clans = new Dictionary<string, Clan>();
